@@ -12,7 +12,7 @@ namespace zenlaFen.Model
 
         public Task<List<M_UOM>> GetUOMList()
         {
-            string strSQL = "SELECT u.[ID], u.[U_CODE], u.[U_NAME], u.[P_UNIT_ID], u.[P_UNIT_QTY], u.[U_TYPE_ID], u.[IS_ACTIVE], " +
+            string strSQL = "SELECT u.[ID], u.[U_CODE], u.[U_NAME], u.[P_UNIT_ID], u.[P_UNIT_QTY], u.[U_TYPE_ID], u.[UQC_ID], u.[NO_OF_DECIMAL], u.[IS_ACTIVE], " +
                 " pu.U_NAME AS P_UNIT_NAME, ut.STD_VALUE AS U_TYPE_NAME, (uqc.UQC_CODE+'-'+uqc.QUANTITY_NAME) CODE_NAME " +
                 " FROM @YEAR.[M_UOM] u " +
                 " LEFT JOIN @YEAR.[M_UOM] AS pu ON u.P_UNIT_ID = pu.ID " +

@@ -1,5 +1,4 @@
-using swfBlazor;
-using swfCommon;
+using valbemexBlazor;
 using System.ComponentModel.DataAnnotations;
 
 namespace zenlaFen.Model;

@@ -1,4 +1,4 @@
-using swfBlazor;
+using valbemexBlazor;
 using System.ComponentModel.DataAnnotations;
 
 namespace zenlaFen.Model;

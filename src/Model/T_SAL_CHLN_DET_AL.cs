@@ -1,5 +1,5 @@
 using System.ComponentModel.DataAnnotations;
-using swfBlazor;
+using valbemexBlazor;
 
 namespace zenlaFen.Model;
 

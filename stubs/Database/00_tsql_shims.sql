@@ -1,0 +1,38 @@
+-- Part of the SQL Server stand-in: what lets the module's T-SQL run on PostgreSQL as written.
+-- Created once per database, in public; safe to run again.
+
+DO $$
+BEGIN
+    -- Text compares as under SQL Server's default collation, without regard to case; text
+    -- columns are of the domain vc.
+    IF NOT EXISTS (SELECT 1 FROM pg_collation WHERE collname = 'ci') THEN
+        CREATE COLLATION public.ci (provider = icu, locale = 'und-u-ks-level2', deterministic = false);
+    END IF;
+    IF NOT EXISTS (SELECT 1 FROM pg_type WHERE typname = 'vc') THEN
+        CREATE DOMAIN public.vc AS varchar COLLATE public.ci;
+    END IF;
+    -- 'a' + 'b' joins text, and NULL + 'x' stays NULL (textcat is strict).
+    IF NOT EXISTS (SELECT 1 FROM pg_operator
+                   WHERE oprname = '+' AND oprleft = 'text'::regtype AND oprright = 'text'::regtype) THEN
+        CREATE OPERATOR public.+ (LEFTARG = text, RIGHTARG = text, FUNCTION = textcat);
+    END IF;
+END
+$$;
+
+-- RTRIM of a number turns it into text.
+CREATE OR REPLACE FUNCTION public.rtrim(numeric) RETURNS text
+    LANGUAGE sql IMMUTABLE AS 'SELECT $1::text';
+
+-- IDENT_CURRENT('schema.table'): the last identity value given out for the table, in any session.
+CREATE OR REPLACE FUNCTION public.ident_current(tbl text) RETURNS numeric
+    LANGUAGE plpgsql AS $$
+DECLARE
+    seq text := pg_get_serial_sequence(tbl, 'id');
+    val numeric;
+BEGIN
+    IF seq IS NOT NULL THEN
+        EXECUTE 'SELECT last_value FROM ' || seq INTO val;
+    END IF;
+    RETURN val;
+END
+$$;

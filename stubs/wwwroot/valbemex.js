@@ -1,0 +1,3 @@
+// Part of the stand-in for the maker's valbemexBlazor.Controls: the browser functions the pages
+// and controls call.
+window.setFocus = id => document.getElementById(id)?.focus();

@@ -1,0 +1,83 @@
+using Dapper;
+using Host;
+using Microsoft.Extensions.Configuration;
+using Npgsql;
+using valbemexBlazor;
+
+namespace zenlaFen.Tests;
+
+/// <summary>
+/// A fresh database for each test, built by the host's own setup from the same scripts as the
+/// start, with the host's settings.
+/// </summary>
+public sealed class TestDatabase : IAsyncLifetime
+{
+    public IConfiguration Configuration { get; }
+    public SqlSettings Settings { get; }
+
+    public TestDatabase()
+    {
+        var host = new ConfigurationBuilder().SetBasePath(AppContext.BaseDirectory).AddJsonFile("appsettings.json").Build();
+        var cs = new NpgsqlConnectionStringBuilder(host.GetConnectionString("zenlaFen"))
+        {
+            Database = "zenlafen_test_" + Guid.NewGuid().ToString("N")[..12],
+        };
+        Configuration = new ConfigurationBuilder().AddConfiguration(host)
+            .AddInMemoryCollection(new Dictionary<string, string?> { ["ConnectionStrings:zenlaFen"] = cs.ConnectionString })
+            .Build();
+        Settings = new SqlSettings(cs.ConnectionString, Configuration["YEAR"]!);
+    }
+
+    public Task InitializeAsync() => ZenlaFenSetup.EnsureDatabaseAsync(Settings);
+
+    public async Task DisposeAsync()
+    {
+        NpgsqlConnection.ClearAllPools();
+        var server = new NpgsqlConnectionStringBuilder(Settings.ConnectionString);
+        string name = server.Database!;
+        server.Database = "postgres";
+        await using var conn = new NpgsqlConnection(server.ConnectionString);
+        await conn.ExecuteAsync($"DROP DATABASE IF EXISTS \"{name}\" WITH (FORCE)");
+    }
+
+    /// <summary>Rows read straight from the database; @YEAR stands for the year's schema.</summary>
+    public List<T> Query<T>(string sql, object? param = null)
+    {
+        using var conn = new NpgsqlConnection(Settings.ConnectionString);
+        return conn.Query<T>(sql.Replace("@YEAR", Settings.Year), param).ToList();
+    }
+
+    public void Execute(string sql, object? param = null)
+    {
+        using var conn = new NpgsqlConnection(Settings.ConnectionString);
+        conn.Execute(sql.Replace("@YEAR", Settings.Year), param);
+    }
+}
+
+/// <summary>Renders pages with the host's own service registrations over a fresh TestDatabase.</summary>
+public abstract class PageTest : BunitContext, IAsyncLifetime
+{
+    protected TestDatabase Db { get; } = new();
+
+    protected PageTest()
+    {
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        Services.AddZenlaFen(Db.Configuration);
+    }
+
+    Task IAsyncLifetime.InitializeAsync() => Db.InitializeAsync();
+
+    Task IAsyncLifetime.DisposeAsync() => Db.DisposeAsync();
+
+    /// <summary>The toast container of the host's layout, to read the messages pages show.</summary>
+    protected IRenderedComponent<Blazored.Toast.BlazoredToasts> RenderToasts() => Render<Blazored.Toast.BlazoredToasts>();
+
+    /// <summary>A click or a change, returning once the page has handled it and rendered.</summary>
+    protected static Task Press(AngleSharp.Dom.IElement element) => element.ClickAsync(new());
+
+    protected static Task Set(AngleSharp.Dom.IElement element, object value) => element.ChangeAsync(new() { Value = value });
+
+    /// <summary>The grid row with a cell that reads text.</summary>
+    protected static AngleSharp.Dom.IElement Row<T>(IRenderedComponent<T> page, string text) where T : Microsoft.AspNetCore.Components.IComponent
+        => page.FindAll("tbody tr").First(tr => tr.Children.Any(td => td.TextContent.Trim() == text));
+}
