@@ -1,6 +1,7 @@
 using Blazored.Toast;
 using DataAccessLib;
 using Npgsql;
+using valbemexAccount.Model;
 using valbemexBlazor;
 using valbemexCommon.Model;
 using zenlaFen.Model;
@@ -20,6 +21,7 @@ public static class ZenlaFenSetup
         services.AddScoped<ISqlDB, SqlDB>();
         services.AddScoped<ISqlDataAccess, SqlDataAccess>();
         services.AddScoped<ICommon_Service, Common_Service>();
+        services.AddScoped<IAccount_Services, Account_Services>();
         services.AddScoped<IInventory_Services, Inventory_Services>();
         services.AddLocalization();
         services.AddBlazoredToast();

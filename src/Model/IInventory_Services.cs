@@ -4,7 +4,7 @@ namespace zenlaFen.Model
     {
         Task<List<M_UOM>> GetUOMList();
         Task<List<M_GST_UQC>> GetUQCList();
-        Task<List<M_ITEM_GROUP>> GetItemGroupList(bool WithCode = true);
+        Task<List<M_ITEM_GROUP>> GetItemGroupList(bool WithCode = true, bool lOnlyActive = false);
         Task<List<M_ITEM_COMPANY>> GetItemCompanyList();
         Task<List<M_ITEM>> GetItemList(short itemGroupId = 0, bool WithCode = true, string cWhere = "");
         Task<List<M_TAX>> GetTaxList();

@@ -29,17 +29,18 @@ namespace zenlaFen.Model
             return _db.LoadDataAsync<M_GST_UQC>(strSQL, new { });
         }
 
-        public Task<List<M_ITEM_GROUP>> GetItemGroupList(bool WithCode = true)
+        public Task<List<M_ITEM_GROUP>> GetItemGroupList(bool WithCode = true, bool lOnlyActive = false)
         {
             string code_name = "ig.[ITEM_GROUP]";
             if (WithCode)
                 code_name = "(ISNULL(RTRIM(ig.[GROUP_CODE]) + '-','') + ig.[ITEM_GROUP])";
 
-            string strSQL = "SELECT ig.[ID], ig.[GROUP_CODE], " + code_name + " AS [ITEM_GROUP], ig.USE_AS, ig.[P_ITEM_GROUP_ID], ig.[IS_ACTIVE], ua.STD_VALUE AS USE_AS_NAME, " +
+            string strSQL = "SELECT ig.[ID], ig.[GROUP_CODE], " + code_name + " AS [ITEM_GROUP], ig.USE_AS, ig.[P_ITEM_GROUP_ID], ig.[HSN_CODE], ig.[IS_ACTIVE], ua.STD_VALUE AS USE_AS_NAME, " +
                 " ipg.[ITEM_GROUP] AS [P_ITEM_GROUP] " +
                 " FROM @YEAR.[M_ITEM_GROUP] ig " +
                 " LEFT JOIN @YEAR.M_ITEM_GROUP AS ipg ON ig.[P_ITEM_GROUP_ID] = ipg.[ID] " +
                 " LEFT JOIN @YEAR.[M_STD_LIST] AS ua ON ig.USE_AS = ua.STD_ID AND ua.LIST_NAME = 'ITEM_USE_AS' " +
+                (lOnlyActive ? " WHERE ig.IS_ACTIVE = 1 " : "") +
                 " ORDER BY ig.IS_ACTIVE DESC, ig.[ITEM_GROUP]";
 
             return _db.LoadDataAsync<M_ITEM_GROUP>(strSQL, new { });

@@ -1,8 +1,9 @@
 // Stand-in for the maker's valbemexBlazor.ISqlDB, the data layer the pages inject: runs their SQL
-// Server queries on PostgreSQL (see TSql.cs) and writes model rows from their [Key] and [IsSave]
-// properties.
+// Server queries on PostgreSQL (see TSql.cs), batches a save into one transaction, and writes model
+// rows from their [Key] and [IsSave] properties.
 using System.ComponentModel.DataAnnotations;
 using System.Data;
+using System.Reflection;
 using Dapper;
 using valbemexBlazor.Controls;
 
@@ -10,25 +11,93 @@ namespace valbemexBlazor;
 
 public interface ISqlDB
 {
+    Task<List<T>> GetDataAsync<T>(string sql, object? param = null, CommandType commandType = CommandType.Text);
     Task<T> ExecScalerAsync<T>(string sql, object? param = null, CommandType commandType = CommandType.Text);
+    Task<int> GetNewIDAsync(string table, string column, int step = 1);
+    Task<int> GetMaxNoAsync(string table, string column, string where = "");
+    void Beging();
+    void AddSql(string sql);
+    Task<string> End();
+    string GetUpdateSql<T>(string table, AEDVStatus status, T newRow, T? oldRow = default);
+    string GetUpdateSql<T>(string table, AEDVStatus status, List<T> newRows, List<T> oldRows);
     Task UpdateAutoAsync<T>(string table, AEDVStatus status, T newRow, T oldRow);
     void CopyClassValue<T>(T dest, T src);
+    List<T> CopyClass<T>(List<T> src) where T : new();
 }
 
+/// <summary>One per circuit: the batch of Beging/AddSql/End and its parameters live here.</summary>
 public class SqlDB(SqlSettings settings) : ISqlDB
 {
     private readonly PgDb db = new(settings);
+    private readonly List<string> batch = new();
+    private DynamicParameters args = new();
+
+    public Task<List<T>> GetDataAsync<T>(string sql, object? param = null, CommandType commandType = CommandType.Text)
+        => db.QueryAsync<T>(sql, param);
 
     public Task<T> ExecScalerAsync<T>(string sql, object? param = null, CommandType commandType = CommandType.Text)
         => db.ScalarAsync<T>(sql, param);
 
+    /// <summary>The next free key of the table: its highest plus one.</summary>
+    public Task<int> GetNewIDAsync(string table, string column, int step = 1)
+        => db.ScalarAsync<int>($"SELECT COALESCE(MAX({column}), 0) + @step FROM {TSql.Table(table, settings.Year)}", new { step });
+
+    /// <summary>The highest number plus one among the rows the condition (a WHERE without the word) keeps.</summary>
+    public Task<int> GetMaxNoAsync(string table, string column, string where = "")
+        => db.ScalarAsync<int>($"SELECT COALESCE(MAX({column}), 0) + 1 FROM {TSql.Table(table, settings.Year)}"
+                               + (where.isEmpty() ? "" : " WHERE " + where), null);
+
+    public void Beging()
+    {
+        batch.Clear();
+        args = new DynamicParameters();
+    }
+
+    public void AddSql(string sql)
+    {
+        sql = sql.Trim().TrimEnd(';');
+        if (sql.Length > 0)
+            batch.Add(sql);
+    }
+
+    public async Task<string> End()
+    {
+        string result = batch.Count == 0 ? "" : await db.RunBatchAsync(batch, args);
+        Beging();
+        return result;
+    }
+
+    public string GetUpdateSql<T>(string table, AEDVStatus status, T newRow, T? oldRow = default)
+        => RowSql(table, status, newRow, args);
+
+    /// <summary>
+    /// The lines of a document: on Add every row is inserted (the old rows are the previous
+    /// document's); on Edit new keys are inserted, kept ones updated and missing ones deleted; on
+    /// Delete the rows are deleted.
+    /// </summary>
+    public string GetUpdateSql<T>(string table, AEDVStatus status, List<T> newRows, List<T> oldRows)
+    {
+        var key = Key<T>();
+        var statements = new List<string>();
+        if (status == AEDVStatus.Edit)
+        {
+            var newKeys = newRows.Select(r => key.GetValue(r)).ToHashSet();
+            var oldKeys = oldRows.Select(r => key.GetValue(r)).ToHashSet();
+            statements.AddRange(oldRows.Where(r => !newKeys.Contains(key.GetValue(r))).Select(r => RowSql(table, AEDVStatus.Delete, r, args)));
+            statements.AddRange(newRows.Select(r => RowSql(table, oldKeys.Contains(key.GetValue(r)) ? AEDVStatus.Edit : AEDVStatus.Add, r, args)));
+        }
+        else
+            statements.AddRange(newRows.Select(r => RowSql(table, status, r, args)));
+        return string.Join(";\n", statements.Where(s => s.Length > 0));
+    }
+
     /// <summary>Writes one row at once; the old row is the before-image and names no key.</summary>
     public async Task UpdateAutoAsync<T>(string table, AEDVStatus status, T newRow, T oldRow)
     {
-        var args = new DynamicParameters();
-        string sql = RowSql(table, status, newRow, args);
+        var rowArgs = new DynamicParameters();
+        string sql = RowSql(table, status, newRow, rowArgs);
         if (sql.Length > 0)
-            await db.ExecuteAsync(sql, args);
+            await db.ExecuteAsync(sql, rowArgs);
     }
 
     public void CopyClassValue<T>(T dest, T src)
@@ -38,6 +107,11 @@ public class SqlDB(SqlSettings settings) : ISqlDB
                 p.SetValue(dest, p.GetValue(src));
     }
 
+    public List<T> CopyClass<T>(List<T> src) where T : new()
+        => src.Select(row => { var copy = new T(); CopyClassValue(copy, row); return copy; }).ToList();
+
+    private static PropertyInfo Key<T>() => typeof(T).GetProperties().First(p => p.IsDefined(typeof(KeyAttribute), true));
+
     /// <summary>
     /// INSERT, UPDATE or DELETE of one row. The columns are the [IsSave] properties; the [Key]
     /// property keys UPDATE and DELETE, and a key without [IsSave] is an identity left out of
@@ -45,16 +119,15 @@ public class SqlDB(SqlSettings settings) : ISqlDB
     /// </summary>
     internal static string RowSql<T>(string table, AEDVStatus status, T row, DynamicParameters args)
     {
-        var props = typeof(T).GetProperties();
-        var key = props.FirstOrDefault(p => p.IsDefined(typeof(KeyAttribute), true));
-        var cols = props.Where(p => p.IsDefined(typeof(IsSaveAttribute), true)).ToList();
+        var key = Key<T>();
+        var cols = typeof(T).GetProperties().Where(p => p.IsDefined(typeof(IsSaveAttribute), true)).ToList();
         string Arg(object? value)
         {
             string name = "@w" + args.ParameterNames.Count();
             args.Add(name, DbValue(value));
             return name;
         }
-        string Where() => $" WHERE {key!.Name} = {Arg(key.GetValue(row))}";
+        string Where() => $" WHERE {key.Name} = {Arg(key.GetValue(row))}";
 
         switch (status)
         {
@@ -74,11 +147,11 @@ public class SqlDB(SqlSettings settings) : ISqlDB
     /// <summary>Bit columns are smallint (the SQL compares them with 1/0); an unset date is NULL.</summary>
     private static object? DbValue(object? value) => value switch
     {
-        null => DBNull.Value,
+        null => null,
         bool b => (short)(b ? 1 : 0),
         byte n => (short)n,
         char c => c.ToString(),
-        DateTime d when d == DateTime.MinValue => DBNull.Value,
+        DateTime d when d == DateTime.MinValue => null,
         _ => value,
     };
 }

@@ -18,12 +18,20 @@ internal static partial class TSql
     [GeneratedRegex(@"\bISNULL\s*\(", RegexOptions.IgnoreCase)]
     private static partial Regex IsNull();
 
+    // EXEC proc a, b, c (a statement of its own) calls the function of that name.
+    [GeneratedRegex(@"\bEXEC\s+([\w.]+)[ \t]*([^;\r\n]*)", RegexOptions.IgnoreCase)]
+    private static partial Regex Exec();
+
     public static string Translate(string sql, string year)
     {
         sql = sql.Replace("@YEAR", year);
         sql = Brackets().Replace(sql, "$1");
+        sql = Exec().Replace(sql, "SELECT $1($2)");
         return IsNull().Replace(sql, "COALESCE(");
     }
+
+    /// <summary>The name of a table as the code gives it, in the year's schema when it names none.</summary>
+    public static string Table(string table, string year) => Translate(table.Contains('.') ? table : "@YEAR." + table, year);
 }
 
 /// <summary>Each call opens its own connection, as the pages run several calls at once.</summary>
@@ -58,5 +66,23 @@ internal sealed class PgDb(SqlSettings settings)
     {
         await using var conn = await OpenAsync();
         await conn.ExecuteAsync(Translate(sql), param);
+    }
+
+    /// <summary>Runs the statements as one transaction; "" when it commits, else the error text.</summary>
+    public async Task<string> RunBatchAsync(IEnumerable<string> statements, object? param)
+    {
+        await using var conn = await OpenAsync();
+        await using var tx = await conn.BeginTransactionAsync();
+        try
+        {
+            await conn.ExecuteAsync(Translate(string.Join(";\n", statements)), param, tx);
+            await tx.CommitAsync();
+            return "";
+        }
+        catch (Exception e) when (e is NpgsqlException or InvalidOperationException)
+        {
+            await tx.RollbackAsync();
+            return e.Message;
+        }
     }
 }

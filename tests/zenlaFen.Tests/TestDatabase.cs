@@ -62,6 +62,7 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
     protected PageTest()
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
+        JSInterop.Setup<int[]>("getBrowserDimension").SetResult([900, 1400]);
         Services.AddZenlaFen(Db.Configuration);
     }
 

@@ -674,6 +674,9 @@ namespace zenlaFen.Pages.Masters
                         else if (paging.PageLastStatus == AEDVStatus.Delete)
                         { dataItems.Remove(bindRow.ID); }
                         tSrv.ShowSuccess($"{localizer["Item"]} {localizer[paging.PageLastStatus.toString()]} {localizer["Successfully..."]}");
+                        // The saved item is read back, so the next edit knows the keys its new
+                        // opening-stock rows were given.
+                        PageChange(new[] { 0, 0, bindRow.ID });
                         // Returning to status None ends the add or edit mode.
                         paging.PageStatus = AEDVStatus.None;
                     }

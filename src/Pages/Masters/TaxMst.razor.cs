@@ -3,11 +3,11 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;
 using Blazor = Microsoft.AspNetCore.Components;
 using Blazored.Toast.Services;
-using swfBlazor;
-using swfBlazor.Controls;
-using swfCommon.Resources;
+using valbemexBlazor;
+using valbemexBlazor.Controls;
+using valbemexCommon.Resources;
 using zenlaFen.Model;
-using swfCommon.Model;
+using valbemexCommon.Model;
 
 using static System.String;
 

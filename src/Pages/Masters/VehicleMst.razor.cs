@@ -219,6 +219,8 @@ public class VehicleMst : ComponentBase
             await _db.UpdateAutoAsync<M_VEHICLE>("@YEAR.[M_VEHICLE]", EntryStatus, editRow, itemGrpRow);
             if (EntryStatus == AEDVStatus.Add)
             {
+                // The new key is read back, so the row can be edited or deleted at once.
+                editRow.ID = await _db.ExecScalerAsync<short>("SELECT IDENT_CURRENT('@YEAR.[M_VEHICLE]')");
                 // The new row goes to the end of dataItems. The grid holds this same list
                 // instance, so the row shows after the re-render below.
                 dataItems.Add(editRow);

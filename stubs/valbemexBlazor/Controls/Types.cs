@@ -1,17 +1,51 @@
 // Stand-in for the maker's valbemexBlazor.Controls types: grid columns, the paging state shared by
-// a page and its pager or grid, event arguments and enums.
+// a page and its pager or grid, event arguments and enums. The pages spell one value several ways;
+// such names share the value.
+using System.Collections;
+
 namespace valbemexBlazor.Controls;
 
-/// <summary>Entry mode of a page, its pager or its master grid.</summary>
-public enum AEDVStatus { None, Add, Edit, Delete }
+/// <summary>
+/// Entry mode of a page, its pager or its master grid. The name shows in messages, so each value's
+/// plain name is declared first and the names stay in value order: .NET then prints that name.
+/// </summary>
+public enum AEDVStatus
+{
+    None,
+    Add, New = Add,
+    Edit,
+    Delete,
+    View,
+}
 
 /// <summary>Which buttons a grid or pager offers.</summary>
 [Flags]
-public enum GridViewStatus { Add = 1, Edit = 2, Delete = 4, View = 8 }
+public enum GridViewStatus
+{
+    None = 0, Pagination = 0, canExcel = 0,
+    Add = 1, canAdd = 1,
+    Edit = 2, canUpdate = 2,
+    Delete = 4,
+    AED = 7, AddEditDelete = 7, single_click_Expedit = 7,
+    View = 8, canView = 8,
+    Search = 16,
+    Print = 128,
+    All = 255,
+}
 
-public enum inputType { Text, Integer, CheckBox }
+public enum inputType
+{
+    Text,
+    Number, Integer = Number, numeric = Number,
+    Date, tdate = Date,
+    combo,
+    CheckBox, Check = CheckBox, Checked = CheckBox, checkbox = CheckBox,
+}
 
-public enum CellAlignment { Left, Center }
+public enum CellAlignment { Left, Center, MiddleCenter = Center }
+
+/// <summary>How an entry grid edits; every page edits cell by cell.</summary>
+public enum rowEditAt { Cell = 1 }
 
 public class DGColumn
 {
@@ -21,23 +55,56 @@ public class DGColumn
     public string? Width { get; set; }
     public inputType InputType { get; set; }
     public CellAlignment CellAlignment { get; set; }
+    public string? Format { get; set; }
+    /// <summary>"SUM" totals the column; any other text is shown as it is.</summary>
+    public string? FooterText { get; set; }
+    public int MaxLength { get; set; }
+    /// <summary>A combo column's items: ValueMember is the value, DisplayMember the text shown.</summary>
+    public IEnumerable? DataSource { get; set; }
+    public string? ValueMember { get; set; }
+    public string? DisplayMember { get; set; }
 }
 
 /// <summary>
 /// Paging and entry state of a page. The pager or the master grid sets PageStatus and
-/// PageLastStatus; controls given it are read-only unless it is adding or editing.
+/// PageLastStatus; controls given it are read-only unless it is adding or editing, and the required
+/// ones report through IsValid.
 /// </summary>
 public class DGPaging
 {
+    internal readonly Dictionary<string, Func<string?>> Checks = new();
+
     public bool Enabled { get; set; }
     public int PageSize { get; set; }
     public string? PageName { get; set; }
     public AEDVStatus PageStatus { get; set; }
     public AEDVStatus PageLastStatus { get; internal set; }
-    internal bool ReadOnly => PageStatus is not (AEDVStatus.Add or AEDVStatus.Edit);
+    /// <summary>The rights of the user on the page.</summary>
+    public GridViewStatus UserCan { get; set; }
+    public bool ReadOnly => PageStatus is not (AEDVStatus.Add or AEDVStatus.Edit);
+
+    /// <summary>The errors given, with one more for each required control left empty.</summary>
+    public Dictionary<string, string> IsValid(Dictionary<string, string> errors)
+    {
+        foreach (var (name, check) in Checks)
+            if (check() is string message)
+                errors.TryAdd(name, message);
+        return errors;
+    }
+}
+
+public class sEventArgs
+{
+    public object? Value { get; set; }
 }
 
 public class sRowEventArg
 {
+    public object? Row { get; set; }
+}
+
+public class sColumnEventArg
+{
+    public DGColumn? Column { get; set; }
     public object? Row { get; set; }
 }

@@ -13,13 +13,16 @@ public class M_STD_LIST
 
 public interface ICommon_Service
 {
-    Task<List<M_STD_LIST>> GetStdList(string lCardName);
+    Task<List<M_STD_LIST>> GetStdList(string lCardName, string cWhere = "", string cOrderBy = "");
 }
 
 public class Common_Service(ISqlDataAccess db) : ICommon_Service
 {
-    public Task<List<M_STD_LIST>> GetStdList(string lCardName)
+    /// <summary>The entries of a list; cWhere adds a condition and cOrderBy replaces the order by STD_ID.</summary>
+    public Task<List<M_STD_LIST>> GetStdList(string lCardName, string cWhere = "", string cOrderBy = "")
         => db.LoadDataAsync<M_STD_LIST>(
-            "SELECT STD_ID, STD_VALUE FROM @YEAR.M_STD_LIST WHERE LIST_NAME = @lCardName ORDER BY STD_ID",
+            "SELECT STD_ID, STD_VALUE FROM @YEAR.M_STD_LIST WHERE LIST_NAME = @lCardName"
+            + (string.IsNullOrWhiteSpace(cWhere) ? "" : $" AND ({cWhere})")
+            + " ORDER BY " + (string.IsNullOrWhiteSpace(cOrderBy) ? "STD_ID" : cOrderBy),
             new { lCardName });
 }
