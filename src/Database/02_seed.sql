@@ -10,6 +10,39 @@ FROM (VALUES
 ) AS v(l, i, s)
 WHERE NOT EXISTS (SELECT 1 FROM @YEAR.M_STD_LIST x WHERE x.LIST_NAME = v.l AND x.STD_ID = v.i);
 
+-- Pay types: NUM_VALUE is the account type of the parties paid that way (3 cash, 4 bank; on
+-- credit, 2 suppliers or 1 customers).
+INSERT INTO @YEAR.M_STD_LIST (LIST_NAME, STD_ID, STD_VALUE, NUM_VALUE)
+SELECT v.l, v.i, v.s, v.n
+FROM (VALUES
+    ('PUR_PAY_TYPE', 1, 'Cash', 3), ('PUR_PAY_TYPE', 2, 'Bank', 4), ('PUR_PAY_TYPE', 3, 'Credit', 2),
+    ('SAL_PAY_TYPE', 1, 'Cash', 3), ('SAL_PAY_TYPE', 2, 'Bank', 4), ('SAL_PAY_TYPE', 3, 'Credit', 1)
+) AS v(l, i, s, n)
+WHERE NOT EXISTS (SELECT 1 FROM @YEAR.M_STD_LIST x WHERE x.LIST_NAME = v.l AND x.STD_ID = v.i);
+
+-- The taxes and add/less rows of each document page: 'D' rows are line columns (DB_FIELD_NAME
+-- gives <F>_PER and <F>_AMT), 'M' rows the document's add/less rows, the first the round-off.
+INSERT INTO @YEAR.M_TAX_SETUP (MENU_NAME, DB_FIELD_NAME, AL_BASE_FIELD, AL_CAPTION, AL_TYPE, AL_PER, AL_AMT, INDEX_NO, SHOW_IN)
+SELECT m.menu, v.f, v.b, v.c, v.t, 0, 0, v.i, v.s
+FROM (VALUES ('purchase'), ('sales'), ('purchasereturn'), ('salesreturn'), ('creditnote'), ('debitnote')) AS m(menu)
+CROSS JOIN (VALUES
+    ('TAX1', '', 'CGST', '+', 1, 'D'), ('TAX2', '', 'SGST', '+', 2, 'D'), ('TAX3', '', 'IGST', '+', 3, 'D'),
+    ('ADLS1', 'TOT_NET_AMT', 'Round Off', '+', 4, 'M'), ('ADLS2', 'TOT_AMT', 'Freight', '+', 5, 'M'),
+    ('ADLS3', 'TOT_AMT', 'Discount', '-', 6, 'M')
+) AS v(f, b, c, t, i, s)
+WHERE NOT EXISTS (SELECT 1 FROM @YEAR.M_TAX_SETUP x WHERE x.MENU_NAME = m.menu AND x.DB_FIELD_NAME = v.f);
+
+-- How the purchase documents print (the procedures are in 03_procedures.sql; the purchase
+-- challan always prints through PRINT_PURCHASE_CHLN).
+INSERT INTO @YEAR.M_PRINT_SETUP (MENU_NAME, SP_NAME, XLS_FILE_NAME, DIRECT_PRINT, NO_OF_COPY)
+SELECT v.m, v.p, v.x, 0, 1
+FROM (VALUES
+    ('purchase', 'PRINT_PURCHASE_BILL', 'PurchaseBill.xlsx'),
+    ('purchasechallan', 'PRINT_PURCHASE_CHLN', 'PurchaseChallan.xlsx'),
+    ('purchasereturn', 'PRINT_SALE_BILL', 'PurchaseReturn.xlsx')
+) AS v(m, p, x)
+WHERE NOT EXISTS (SELECT 1 FROM @YEAR.M_PRINT_SETUP x WHERE x.MENU_NAME = v.m);
+
 -- GST unit quantity codes.
 INSERT INTO @YEAR.M_GST_UQC (ID, UQC_CODE, QUANTITY_NAME, QUANTITY_TYPE)
 SELECT v.* FROM (VALUES

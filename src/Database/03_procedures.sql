@@ -64,3 +64,140 @@ BEGIN
     GROUP BY m.DEPT_ID, m.ITEM_ID, m.COMP, m.BATCH;
 END
 $$;
+
+-- SYNC_ITEM_JRNL doc, id: brings the stock of a document's items up to date. doc names the
+-- document's tables (PUR_BILL: T_PUR_BILL_DET, whose lines point at PUR_BILL_ID). The items it
+-- held before (T_ITEM_JRNL) and those it holds now, the second item of a line too, are
+-- rebalanced; then the journal holds the current ones. A deleted document holds none.
+CREATE OR REPLACE FUNCTION @YEAR.SYNC_ITEM_JRNL(p_doc text, p_id integer)
+    RETURNS void LANGUAGE plpgsql AS $$
+DECLARE
+    r record;
+    lines text := format('SELECT ITEM_ID, ITEM_COMP_ID, ITEM_BATCH_NO FROM @YEAR.T_%1$s_DET WHERE %1$s_ID = $1
+                          UNION SELECT ITEM2_ID, NULL, NULL FROM @YEAR.T_%1$s_DET WHERE %1$s_ID = $1 AND ITEM2_ID > 0', p_doc);
+BEGIN
+    FOR r IN EXECUTE 'SELECT DISTINCT ITEM_ID, COALESCE(ITEM_COMP_ID, 0) AS COMP, COALESCE(ITEM_BATCH_NO, '''') AS BATCH FROM ('
+                     || lines || ' UNION SELECT ITEM_ID, ITEM_COMP_ID, ITEM_BATCH_NO FROM @YEAR.T_ITEM_JRNL WHERE DOC_TYPE = $2 AND DOC_ID = $1) k'
+        USING p_id, p_doc
+    LOOP
+        PERFORM @YEAR.UPDATE_ITEM_STK_BAL(r.ITEM_ID, r.COMP, r.BATCH);
+    END LOOP;
+    DELETE FROM @YEAR.T_ITEM_JRNL WHERE DOC_TYPE = p_doc AND DOC_ID = p_id;
+    EXECUTE 'INSERT INTO @YEAR.T_ITEM_JRNL (DOC_TYPE, DOC_ID, ITEM_ID, ITEM_COMP_ID, ITEM_BATCH_NO) SELECT $2, $1, l.* FROM ('
+            || lines || ') l' USING p_id, p_doc;
+END
+$$;
+
+-- The item journals of purchase bills (with sales returns and credit notes), purchase challans,
+-- sales bills (with purchase returns and debit notes) and sales challans: id, 0, voucher type.
+CREATE OR REPLACE FUNCTION @YEAR.UPDATE_PUR_JRNL_BI(p_id integer, p_x integer, p_vou_type text)
+    RETURNS void LANGUAGE sql AS $$ SELECT @YEAR.SYNC_ITEM_JRNL('PUR_BILL', p_id) $$;
+CREATE OR REPLACE FUNCTION @YEAR.UPDATE_PUR_JRNL_CI(p_id integer, p_x integer, p_vou_type text)
+    RETURNS void LANGUAGE sql AS $$ SELECT @YEAR.SYNC_ITEM_JRNL('PUR_CHLN', p_id) $$;
+CREATE OR REPLACE FUNCTION @YEAR.UPDATE_SAL_JRNL_BI(p_id integer, p_x integer, p_vou_type text)
+    RETURNS void LANGUAGE sql AS $$ SELECT @YEAR.SYNC_ITEM_JRNL('SAL_BILL', p_id) $$;
+CREATE OR REPLACE FUNCTION @YEAR.UPDATE_SAL_JRNL_CI(p_id integer, p_x integer, p_vou_type text)
+    RETURNS void LANGUAGE sql AS $$ SELECT @YEAR.SYNC_ITEM_JRNL('SAL_CHLN', p_id) $$;
+
+-- UPDATE_PUR_JRNL voucher type, id / UPDATE_SAL_JRNL voucher type, id: the document's posting for
+-- the accounts module, which replaces the one before (none once the document is deleted): the
+-- party (supplier or customer) for the net amount against the book. A purchase-side document
+-- (T_PUR_BILL) credits the party, a sales-side one (T_SAL_BILL) debits it.
+CREATE OR REPLACE FUNCTION @YEAR.UPDATE_PUR_JRNL(p_vou_type text, p_id integer)
+    RETURNS void LANGUAGE sql AS $$
+    DELETE FROM @YEAR.T_ACC_JRNL WHERE VOU_TYPE = p_vou_type AND DOC_ID = p_id;
+    INSERT INTO @YEAR.T_ACC_JRNL (VOU_TYPE, DOC_ID, TRANS_DATE, ACC_ID, AMOUNT)
+    SELECT p_vou_type, h.ID, h.TRANS_DATE, x.ACC_ID, x.AMOUNT
+    FROM @YEAR.T_PUR_BILL h
+    CROSS JOIN LATERAL (VALUES (h.SUPPLIER_ID, -h.TOT_NET_AMT), (h.BOOK_ID, h.TOT_NET_AMT)) AS x(ACC_ID, AMOUNT)
+    WHERE h.ID = p_id;
+$$;
+CREATE OR REPLACE FUNCTION @YEAR.UPDATE_SAL_JRNL(p_vou_type text, p_id integer)
+    RETURNS void LANGUAGE sql AS $$
+    DELETE FROM @YEAR.T_ACC_JRNL WHERE VOU_TYPE = p_vou_type AND DOC_ID = p_id;
+    INSERT INTO @YEAR.T_ACC_JRNL (VOU_TYPE, DOC_ID, TRANS_DATE, ACC_ID, AMOUNT)
+    SELECT p_vou_type, h.ID, h.TRANS_DATE, x.ACC_ID, x.AMOUNT
+    FROM @YEAR.T_SAL_BILL h
+    CROSS JOIN LATERAL (VALUES (h.CUSTOMER_ID, h.TOT_NET_AMT), (h.BOOK_ID, -h.TOT_NET_AMT)) AS x(ACC_ID, AMOUNT)
+    WHERE h.ID = p_id;
+$$;
+
+-- The rows of a bill print (INVPrints.M_BILL_PRINT): one a line, the document's fields repeated.
+DO $$
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pg_type t JOIN pg_namespace n ON n.oid = t.typnamespace
+                   WHERE t.typname = 'bill_print' AND n.nspname = lower('@YEAR')) THEN
+        CREATE TYPE @YEAR.BILL_PRINT AS (
+            ID integer, TRANS_DATE text, TRANS_CHR text, TRANS_NO text, DUE_DAYS integer, AGENT_NAME text, PAY_TYPE text,
+            PARTY_NAME text, PARTY_ADDR_1 text, PARTY_ADDR_2 text, PARTY_AREA_NAME text, PARTY_CITY_NAME text,
+            PARTY_STATE_NAME text, PARTY_PINCODE text, PARTY_GST_NO text, PARTY_PAN_NO text,
+            DELIVERY_NAME text, DELIVERY_ADDR_1 text, DELIVERY_ADDR_2 text, DELIVERY_AREA_NAME text,
+            DELIVERY_CITY_NAME text, DELIVERY_STATE_NAME text, DELIVERY_PINCODE text,
+            SR_NO integer, ITEM_NAME text, HSN_CODE text, QTY1 smallint, QTY2 numeric, QTY3 numeric, RATE numeric,
+            RATE_ON text, AMOUNT numeric, ADD_AMT numeric, LESS_AMT numeric, TAX1_AMT numeric, TAX2_AMT numeric,
+            TAX3_AMT numeric, TAX4_AMT numeric, TAX5_AMT numeric, NET_AMOUNT numeric, ITEM_BATCH_NO text,
+            ITEM_SERIAL_NO text, MFG_DATE text, EXP_DATE text, ITEM_COMPANY text,
+            TOT_AMT numeric, TOT_ADD numeric, TOT_LESS numeric, TOT_TAX1 numeric, TOT_TAX2 numeric, TOT_TAX3 numeric,
+            TOT_TAX4 numeric, TOT_TAX5 numeric, X_TOT_NET_AMT numeric, AL_CAPTION text, AL_AMT numeric,
+            AL2_CAPTION text, AL2_AMT numeric, AL3_CAPTION text, AL3_AMT numeric, TOT_NET_AMT numeric,
+            DRIVER_NAME text, VEHICLE_NO text, REMARKS text, TOT_AMT_IN_WORDS text, COMPANY_FYEAR text,
+            COMPANY_NAME text, COMPANY_ADDR text, COMPANY_GST_NO text, COMPANY_GST_CODE text, COMPANY_PAN_NO text,
+            COMPANY_PHONE_NO text, COMPANY_EMAIL_ADDR text, COMPANY_LOGO text);
+    END IF;
+END
+$$;
+
+-- PRINT_DOC doc, party column, pay list, ids: the print rows of the documents whose ids are
+-- listed (comma-separated), in id and line order. The add/less rows come as the first three, a
+-- '-' row with a minus amount. Addresses, GST numbers and the company's own details live outside
+-- this module and stay empty.
+CREATE OR REPLACE FUNCTION @YEAR.PRINT_DOC(p_doc text, p_party text, p_pay_list text, p_ids text)
+    RETURNS SETOF @YEAR.BILL_PRINT LANGUAGE plpgsql AS $$
+BEGIN
+    RETURN QUERY EXECUTE format($q$
+        SELECT h.ID, to_char(h.TRANS_DATE, 'DD-MM-YYYY'), h.TRANS_CHR::text, h.TRANS_NO::text, h.DUE_DAYS::integer,
+               ag.ACC_NAME::text, pt.STD_VALUE::text,
+               pa.ACC_NAME::text, NULL, NULL, par.AREA_NAME::text, NULL, NULL, NULL, NULL, NULL,
+               dl.ACC_NAME::text, NULL, NULL, dla.AREA_NAME::text, NULL, NULL, NULL,
+               d.SR_NO::integer, i.ITEM_NAME::text, i.HSN_CODE::text, d.QTY1::smallint, d.QTY2, d.QTY3, d.RATE,
+               u.U_NAME::text, d.AMOUNT, d.ADD_AMT, d.LESS_AMT, d.TAX1_AMT, d.TAX2_AMT, d.TAX3_AMT, d.TAX4_AMT,
+               d.TAX5_AMT, d.NET_AMOUNT, d.ITEM_BATCH_NO::text, d.ITEM_SERIAL_NO::text,
+               to_char(d.MFG_DATE, 'DD-MM-YYYY'), to_char(d.EXP_DATE, 'DD-MM-YYYY'), ic.COMP_NAME::text,
+               h.TOT_AMT, h.TOT_ADD, h.TOT_LESS, h.TOT_TAX1, h.TOT_TAX2, h.TOT_TAX3, h.TOT_TAX4, h.TOT_TAX5,
+               SUM(d.NET_AMOUNT) OVER (PARTITION BY h.ID),
+               a1.AL_CAPTION::text, a1.AMT, a2.AL_CAPTION::text, a2.AMT, a3.AL_CAPTION::text, a3.AMT, h.TOT_NET_AMT,
+               h.DRIVER_NAME::text, h.VEHICLE_NO::text, h.REMARKS::text, NULL, NULL, NULL, NULL, NULL, NULL, NULL,
+               NULL, NULL, NULL
+        FROM @YEAR.T_%1$s h
+        JOIN @YEAR.T_%1$s_DET d ON d.%1$s_ID = h.ID
+        LEFT JOIN @YEAR.M_ITEM i ON i.ID = d.ITEM_ID
+        LEFT JOIN @YEAR.M_UOM u ON u.ID = d.RATE_ON
+        LEFT JOIN @YEAR.M_ITEM_COMPANY ic ON ic.ID = d.ITEM_COMP_ID
+        LEFT JOIN @YEAR.M_ACCOUNT pa ON pa.ID = h.%2$s
+        LEFT JOIN @YEAR.M_AREA par ON par.ID = pa.AREA_ID
+        LEFT JOIN @YEAR.M_ACCOUNT dl ON dl.ID = h.DELIVERY_ID
+        LEFT JOIN @YEAR.M_AREA dla ON dla.ID = dl.AREA_ID
+        LEFT JOIN @YEAR.M_ACCOUNT ag ON ag.ID = h.AGENT_ID
+        LEFT JOIN @YEAR.M_STD_LIST pt ON pt.LIST_NAME = %3$L AND pt.STD_ID = h.PAY_TYPE
+        LEFT JOIN LATERAL (SELECT x.AL_CAPTION, CASE WHEN x.AL_TYPE = '-' THEN -x.AL_AMT ELSE x.AL_AMT END AS AMT,
+                                  row_number() OVER (ORDER BY x.SR_NO) AS n
+                           FROM @YEAR.T_%1$s_DET_AL x WHERE x.%1$s_ID = h.ID) a1 ON a1.n = 1
+        LEFT JOIN LATERAL (SELECT x.AL_CAPTION, CASE WHEN x.AL_TYPE = '-' THEN -x.AL_AMT ELSE x.AL_AMT END AS AMT,
+                                  row_number() OVER (ORDER BY x.SR_NO) AS n
+                           FROM @YEAR.T_%1$s_DET_AL x WHERE x.%1$s_ID = h.ID) a2 ON a2.n = 2
+        LEFT JOIN LATERAL (SELECT x.AL_CAPTION, CASE WHEN x.AL_TYPE = '-' THEN -x.AL_AMT ELSE x.AL_AMT END AS AMT,
+                                  row_number() OVER (ORDER BY x.SR_NO) AS n
+                           FROM @YEAR.T_%1$s_DET_AL x WHERE x.%1$s_ID = h.ID) a3 ON a3.n = 3
+        WHERE h.ID = ANY (string_to_array($1, ',')::integer[])
+        ORDER BY h.ID, d.SR_NO
+    $q$, p_doc, p_party, p_pay_list) USING p_ids;
+END
+$$;
+
+-- The print procedures M_PRINT_SETUP names, called with the ids to print (BILL_IDs).
+CREATE OR REPLACE FUNCTION @YEAR.PRINT_PURCHASE_BILL(bill_ids text) RETURNS SETOF @YEAR.BILL_PRINT
+    LANGUAGE sql AS $$ SELECT * FROM @YEAR.PRINT_DOC('PUR_BILL', 'SUPPLIER_ID', 'PUR_PAY_TYPE', bill_ids) $$;
+CREATE OR REPLACE FUNCTION @YEAR.PRINT_PURCHASE_CHLN(bill_ids text) RETURNS SETOF @YEAR.BILL_PRINT
+    LANGUAGE sql AS $$ SELECT * FROM @YEAR.PRINT_DOC('PUR_CHLN', 'SUPPLIER_ID', 'PUR_PAY_TYPE', bill_ids) $$;
+CREATE OR REPLACE FUNCTION @YEAR.PRINT_SALE_BILL(bill_ids text) RETURNS SETOF @YEAR.BILL_PRINT
+    LANGUAGE sql AS $$ SELECT * FROM @YEAR.PRINT_DOC('SAL_BILL', 'CUSTOMER_ID', 'SAL_PAY_TYPE', bill_ids) $$;

@@ -107,7 +107,7 @@ namespace zenlaFen.Model
             if (partyID > 0)
                 strWhere += $" AND M.SUPPLIER_ID = {partyID}";
 
-            string strSQL = "SELECT D.ID, (ISNULL(M.TRANS_CHR + '-','') + RTRIM(M.TRANS_NO) + ' (' + RTRIM(D.SR_NO) + ')') CHALLAN_NO, M.TRANS_DATE AS CHALLAN_DATE, " +
+            string strSQL = "SELECT D.ID, (ISNULL(M.TRANS_CHR + '-','') + RTRIM(M.TRANS_NO) + ' (' + RTRIM(D.SR_NO) + ')') ORDER_NO, M.TRANS_DATE AS ORDER_DATE, " +
                 " IT.ITEM_NAME, D.QTY1, D.QTY2, D.QTY3, D.RATE, UM.U_NAME RATE_ON_NAME, D.RATE_ON, D.AMOUNT, D.ITEM_BATCH_NO, D.ITEM_SERIAL_NO, " +
                 " D.MFG_DATE, D.EXP_DATE, D.ITEM_COMP_ID, D.ADD_PER, D.ADD_AMT, D.LESS_PER, D.LESS_AMT, D.TAX1_PER, D.TAX1_AMT, " +
                 " D.TAX2_PER, D.TAX2_AMT, D.TAX3_PER, D.TAX3_AMT, D.TAX4_PER, D.TAX4_AMT, D.TAX5_PER, D.TAX5_AMT, D.NET_AMOUNT, D.ITEM_GRP_ID, " +
@@ -153,7 +153,7 @@ namespace zenlaFen.Model
             if (partyID > 0)
                 strWhere += $" AND M.CUSTOMER_ID = {partyID}";
 
-            string strSQL = "SELECT D.ID, (ISNULL(M.TRANS_CHR + '-','') + RTRIM(M.TRANS_NO) + ' (' + RTRIM(D.SR_NO) + ')') CHALLAN_NO, M.TRANS_DATE AS CHALLAN_DATE, " +
+            string strSQL = "SELECT D.ID, (ISNULL(M.TRANS_CHR + '-','') + RTRIM(M.TRANS_NO) + ' (' + RTRIM(D.SR_NO) + ')') ORDER_NO, M.TRANS_DATE AS ORDER_DATE, " +
                 " IT.ITEM_NAME, D.QTY1, D.QTY2, D.QTY3, D.RATE, UM.U_NAME RATE_ON_NAME, D.RATE_ON, D.AMOUNT, D.ITEM_BATCH_NO, D.ITEM_SERIAL_NO, " +
                 " D.MFG_DATE, D.EXP_DATE, D.ITEM_COMP_ID, D.ADD_PER, D.ADD_AMT, D.LESS_PER, D.LESS_AMT, D.TAX1_PER, D.TAX1_AMT, " +
                 " D.TAX2_PER, D.TAX2_AMT, D.TAX3_PER, D.TAX3_AMT, D.TAX4_PER, D.TAX4_AMT, D.TAX5_PER, D.TAX5_AMT, D.NET_AMOUNT, D.ITEM_GRP_ID, " +

@@ -1,9 +1,8 @@
-using swfBlazor;
-using swfCommon;
-using swfCommon.Model;
+using valbemexBlazor;
+using valbemexCommon.Model;
 using Microsoft.JSInterop;
 using System.Data;
-using swfBlazor.Controls;
+using valbemexBlazor.Controls;
 
 namespace zenlaFen.Prints;
 
@@ -74,7 +73,7 @@ internal class INVPrints : IDisposable
             if (noOfPrint > 1) { bit[1] = noOfPrint.toString().ToCharArray()[0]; }
 
             // Rows are grouped by the "ID" column in the template output, one bill per ID.
-            SwfExcelPrint.PrintExcel<M_BILL_PRINT>(_js, ps.XLS_FILE_NAME, lst, "ID", new string(bit));
+            ValbemexExcelPrint.PrintExcel<M_BILL_PRINT>(_js, ps.XLS_FILE_NAME, lst, "ID", new string(bit));
         }
         // True is returned even when the procedure returned no rows and nothing was printed.
         return true;
@@ -112,7 +111,7 @@ internal class INVPrints : IDisposable
             bit[2] = '0';
             bit[3] = '0';
 
-            SwfExcelPrint.PrintExcel<M_BILL_PRINT>(_js, ps.XLS_FILE_NAME, lst, "ID", new string(bit));
+            ValbemexExcelPrint.PrintExcel<M_BILL_PRINT>(_js, ps.XLS_FILE_NAME, lst, "ID", new string(bit));
         }
         return true;
     }
@@ -151,7 +150,7 @@ internal class INVPrints : IDisposable
             bit[2] = '0';
             bit[3] = '0';
 
-            SwfExcelPrint.PrintExcel<M_BILL_PRINT>(_js, ps.XLS_FILE_NAME, lst, "ID", new string(bit));
+            ValbemexExcelPrint.PrintExcel<M_BILL_PRINT>(_js, ps.XLS_FILE_NAME, lst, "ID", new string(bit));
         }
         return true;
     }

@@ -36,3 +36,7 @@ BEGIN
     RETURN val;
 END
 $$;
+
+-- MONTH(date): the month of a date.
+CREATE OR REPLACE FUNCTION public.month(date) RETURNS integer
+    LANGUAGE sql IMMUTABLE AS 'SELECT EXTRACT(MONTH FROM $1)::integer';

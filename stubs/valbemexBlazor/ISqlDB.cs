@@ -13,6 +13,7 @@ public interface ISqlDB
 {
     Task<List<T>> GetDataAsync<T>(string sql, object? param = null, CommandType commandType = CommandType.Text);
     Task<T> ExecScalerAsync<T>(string sql, object? param = null, CommandType commandType = CommandType.Text);
+    T ExecScaler<T>(string sql, object? param = null, CommandType commandType = CommandType.Text);
     Task<int> GetNewIDAsync(string table, string column, int step = 1);
     Task<int> GetMaxNoAsync(string table, string column, string where = "");
     void Beging();
@@ -33,14 +34,22 @@ public class SqlDB(SqlSettings settings) : ISqlDB
     private DynamicParameters args = new();
 
     public Task<List<T>> GetDataAsync<T>(string sql, object? param = null, CommandType commandType = CommandType.Text)
-        => db.QueryAsync<T>(sql, param);
+        => db.QueryAsync<T>(sql, param, commandType);
 
     public Task<T> ExecScalerAsync<T>(string sql, object? param = null, CommandType commandType = CommandType.Text)
         => db.ScalarAsync<T>(sql, param);
 
-    /// <summary>The next free key of the table: its highest plus one.</summary>
+    public T ExecScaler<T>(string sql, object? param = null, CommandType commandType = CommandType.Text)
+        => db.Scalar<T>(sql, param);
+
+    /// <summary>
+    /// A new key: with no table, the next of the counter shared by every document row (the
+    /// sequence named by the column); with a table, its highest key plus one.
+    /// </summary>
     public Task<int> GetNewIDAsync(string table, string column, int step = 1)
-        => db.ScalarAsync<int>($"SELECT COALESCE(MAX({column}), 0) + @step FROM {TSql.Table(table, settings.Year)}", new { step });
+        => table.isEmpty()
+            ? db.ScalarAsync<int>($"SELECT nextval('{settings.Year}.{column}')", null)
+            : db.ScalarAsync<int>($"SELECT COALESCE(MAX({column}), 0) + @step FROM {TSql.Table(table, settings.Year)}", new { step });
 
     /// <summary>The highest number plus one among the rows the condition (a WHERE without the word) keeps.</summary>
     public Task<int> GetMaxNoAsync(string table, string column, string where = "")

@@ -1,6 +1,7 @@
 // Part of the SQL Server stand-in (valbemexBlazor.ISqlDB, DataAccessLib.ISqlDataAccess): runs the
 // module's T-SQL on PostgreSQL. What PostgreSQL can't express is rewritten here; the rest is left to
-// the shims of stubs/Database (text +, RTRIM of numbers, IDENT_CURRENT).
+// the shims of stubs/Database (text +, RTRIM of numbers, IDENT_CURRENT, MONTH).
+using System.Data;
 using System.Text.RegularExpressions;
 using Dapper;
 using Npgsql;
@@ -22,13 +23,29 @@ internal static partial class TSql
     [GeneratedRegex(@"\bEXEC\s+([\w.]+)[ \t]*([^;\r\n]*)", RegexOptions.IgnoreCase)]
     private static partial Regex Exec();
 
+    // SELECT TOP n … (a statement of its own) keeps its first n rows.
+    [GeneratedRegex(@"^\s*SELECT\s+TOP\s+(\d+)\s+(.*?)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline)]
+    private static partial Regex Top();
+
+    // DECLARE @X VARCHAR(MAX) = ''; SELECT @X += expr FROM …; SELECT @X; joins expr over the rows.
+    [GeneratedRegex(@"DECLARE\s+@(\w+)\s+VARCHAR\(MAX\)\s*=\s*''\s*;\s*SELECT\s+@\1\s*\+=\s*(.+?)\s+FROM\s+(.+?);\s*SELECT\s+@\1\s*;?",
+                    RegexOptions.IgnoreCase | RegexOptions.Singleline)]
+    private static partial Regex Concat();
+
     public static string Translate(string sql, string year)
     {
         sql = sql.Replace("@YEAR", year);
         sql = Brackets().Replace(sql, "$1");
+        sql = Concat().Replace(sql, "SELECT COALESCE(string_agg($2, ''), '') FROM $3");
+        sql = Top().Replace(sql, "SELECT $2 LIMIT $1");
         sql = Exec().Replace(sql, "SELECT $1($2)");
         return IsNull().Replace(sql, "COALESCE(");
     }
+
+    /// <summary>A stored procedure called by name with the parameters of an object: the rows of its function.</summary>
+    public static string Procedure(string name, object? param, string year)
+        => $"SELECT * FROM {Translate(name, year)}(" + string.Join(", ",
+               (param?.GetType().GetProperties() ?? []).Select(p => $"{p.Name} => @{p.Name}")) + ")";
 
     /// <summary>The name of a table as the code gives it, in the year's schema when it names none.</summary>
     public static string Table(string table, string year) => Translate(table.Contains('.') ? table : "@YEAR." + table, year);
@@ -46,10 +63,11 @@ internal sealed class PgDb(SqlSettings settings)
 
     public string Translate(string sql) => TSql.Translate(sql, settings.Year);
 
-    public async Task<List<T>> QueryAsync<T>(string sql, object? param)
+    public async Task<List<T>> QueryAsync<T>(string sql, object? param, CommandType type = CommandType.Text)
     {
         await using var conn = await OpenAsync();
-        return (await conn.QueryAsync<T>(Translate(sql), param)).ToList();
+        sql = type == CommandType.StoredProcedure ? TSql.Procedure(sql, param, settings.Year) : Translate(sql);
+        return (await conn.QueryAsync<T>(sql, param)).ToList();
     }
 
     public async Task<T> ScalarAsync<T>(string sql, object? param)
@@ -58,9 +76,18 @@ internal sealed class PgDb(SqlSettings settings)
         var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
         if (type.IsClass && type != typeof(string))
             return (await conn.QueryFirstOrDefaultAsync<T>(Translate(sql), param))!;
-        object? value = await conn.ExecuteScalarAsync(Translate(sql), param);
-        return value is null or DBNull ? default! : (T)Convert.ChangeType(value, type);
+        return Value<T>(await conn.ExecuteScalarAsync(Translate(sql), param));
     }
+
+    public T Scalar<T>(string sql, object? param)
+    {
+        using var conn = new NpgsqlConnection(settings.ConnectionString);
+        return Value<T>(conn.ExecuteScalar(Translate(sql), param));
+    }
+
+    // The first column of the first row in T; no row or NULL gives T's default.
+    private static T Value<T>(object? value)
+        => value is null or DBNull ? default! : (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
 
     public async Task ExecuteAsync(string sql, object? param)
     {

@@ -70,6 +70,25 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
 
     Task IAsyncLifetime.DisposeAsync() => Db.DisposeAsync();
 
+    /// <summary>Two units (pieces; kilograms of type weight), a category and two items taxed in the state.</summary>
+    protected void SeedItems() => Db.Execute("""
+        INSERT INTO @YEAR.M_UOM (ID, U_CODE, U_NAME, U_TYPE_ID, IS_ACTIVE) VALUES (1, 'PCS', 'Pieces', 1, 1), (2, 'KG', 'Kilogram', 2, 1);
+        INSERT INTO @YEAR.M_ITEM_GROUP (ID, GROUP_CODE, ITEM_GROUP, USE_AS, IS_ACTIVE) VALUES (1, 'G', 'Grocery', 1, 1);
+        INSERT INTO @YEAR.M_ITEM (ID, ITEM_CODE, ITEM_NAME, GROUP_ID, UNIT_ID, BUY_RATE, SALE_RATE, TAX1_PER, TAX2_PER, TAX3_PER, IS_ACTIVE)
+            VALUES (1, 1, 'Sugar', 1, 2, 40, 45, 2.5, 2.5, 5, 1), (2, 2, 'Soap', 1, 1, 20, 25, 9, 9, 18, 1);
+        """);
+
+    /// <summary>The id of the seeded account with the code given (stubs/Database).</summary>
+    protected short Account(string code) => Db.Query<short>("SELECT ID FROM @YEAR.M_ACCOUNT WHERE ACC_CODE = @code", new { code }).Single();
+
+    /// <summary>Sets the cells of line n (from 1) of a grid, as name/value pairs, each as a user would.</summary>
+    protected static async Task Line<T>(IRenderedComponent<T> page, string grid, int n, params (string name, object value)[] cells)
+        where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        foreach (var (name, value) in cells)
+            await Set(page.FindAll($"#{grid} tbody tr")[n - 1].QuerySelector($"[name={name}]")!, value);
+    }
+
     /// <summary>The toast container of the host's layout, to read the messages pages show.</summary>
     protected IRenderedComponent<Blazored.Toast.BlazoredToasts> RenderToasts() => Render<Blazored.Toast.BlazoredToasts>();
 

@@ -15,10 +15,8 @@ using valbemexBlazor;
 using valbemexBlazor.Controls;
 
 using valbemexCommon.Model;
-using valbemexCommon.Model.ViewModel;
 using valbemexCommon.Resources;
 
-using valbemexDataAccessLib;
 using zenlaFen.Model;
 
 using System.Data;

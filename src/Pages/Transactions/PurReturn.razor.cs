@@ -3,10 +3,10 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using swfAccount.Model;
-using swfBlazor;
-using swfBlazor.Controls;
-using swfCommon.Model;
+using valbemexAccount.Model;
+using valbemexBlazor;
+using valbemexBlazor.Controls;
+using valbemexCommon.Model;
 using zenlaFen.Model;
 using System.Data;
 using System.Data.Common;
@@ -24,7 +24,7 @@ namespace zenlaFen.Pages.Transactions
         [Inject] private ICommon_Service _dbCmn { get; set; }
         [Inject] private IAccount_Services _dbAccLst { get; set; }
         [Inject] private ISqlDB _db { get; set; }
-        [Inject] private IStringLocalizer<swfCommon.Resources.Resource> localizer { get; set; }
+        [Inject] private IStringLocalizer<valbemexCommon.Resources.Resource> localizer { get; set; }
 
         [SupplyParameterFromQuery] public int EntryID { get; set; } = 0;
 
@@ -147,33 +147,33 @@ namespace zenlaFen.Pages.Transactions
                 await LoadData();
 
                 viewColumns.AddRange(new[] {
-                        new DGColumn(){ Name = "TRANS_CHR", Caption =localizer["Bill Chr."], Width ="50px", CellAlignment= swfBlazor.Controls.CellAlignment.MiddleCenter },
-                        new DGColumn(){ Name = "TRANS_NO", Caption =localizer["Bill No."], Width ="90px", InputType= swfBlazor.Controls.inputType.Number,Format= "N0",CellAlignment= swfBlazor.Controls.CellAlignment.MiddleCenter },
-                        new DGColumn(){ Name = "TRANS_DATE", Caption =localizer["Date"], Width ="100px", InputType= swfBlazor.Controls.inputType.Date,Format= "dd-MM-yyyy",CellAlignment= swfBlazor.Controls.CellAlignment.MiddleCenter },
+                        new DGColumn(){ Name = "TRANS_CHR", Caption =localizer["Bill Chr."], Width ="50px", CellAlignment= valbemexBlazor.Controls.CellAlignment.MiddleCenter },
+                        new DGColumn(){ Name = "TRANS_NO", Caption =localizer["Bill No."], Width ="90px", InputType= valbemexBlazor.Controls.inputType.Number,Format= "N0",CellAlignment= valbemexBlazor.Controls.CellAlignment.MiddleCenter },
+                        new DGColumn(){ Name = "TRANS_DATE", Caption =localizer["Date"], Width ="100px", InputType= valbemexBlazor.Controls.inputType.Date,Format= "dd-MM-yyyy",CellAlignment= valbemexBlazor.Controls.CellAlignment.MiddleCenter },
                         new DGColumn(){ Name = "BOOK_NAME", Caption =localizer["Book"], Width ="240px" },
                         new DGColumn(){ Name = "CUSTOMER_NAME", Caption =localizer["Customer"], Width ="330px"  },
-                        new DGColumn(){ Name = "TOT_QTY1", Caption =localizer["Piece"], Width ="80px", InputType= swfBlazor.Controls.inputType.Number, Format = "N0",FooterText="SUM"},
-                        new DGColumn(){ Name = "TOT_QTY2", Caption =localizer["Weight"]+"/"+localizer["Meter"], Width ="140px", InputType= swfBlazor.Controls.inputType.Number, Format = "N3",FooterText="SUM"},
-                        new DGColumn(){ Name = "AVG_RATE", Caption =localizer["Rate"], InputType= swfBlazor.Controls.inputType.Number, Format = "N2"},
-                        new DGColumn(){ Name = "TOT_NET_AMT", Caption =localizer["Total"]+" "+localizer["Amount"], Width ="140px", InputType= swfBlazor.Controls.inputType.Number,Format = "N2",CellAlignment= swfBlazor.Controls.CellAlignment.MiddleRight,FooterText="SUM"},
-                        new DGColumn(){ Name = "DUE_DAYS", Caption =localizer["Due Days"], Width ="70px", InputType= swfBlazor.Controls.inputType.Number, Format = "N0",CellAlignment= swfBlazor.Controls.CellAlignment.MiddleCenter},
-                        new DGColumn(){ Name = "SALE_REF_NO", Caption =localizer["Ref. No."], Width ="150px", CellAlignment= swfBlazor.Controls.CellAlignment.MiddleCenter }
+                        new DGColumn(){ Name = "TOT_QTY1", Caption =localizer["Piece"], Width ="80px", InputType= valbemexBlazor.Controls.inputType.Number, Format = "N0",FooterText="SUM"},
+                        new DGColumn(){ Name = "TOT_QTY2", Caption =localizer["Weight"]+"/"+localizer["Meter"], Width ="140px", InputType= valbemexBlazor.Controls.inputType.Number, Format = "N3",FooterText="SUM"},
+                        new DGColumn(){ Name = "AVG_RATE", Caption =localizer["Rate"], InputType= valbemexBlazor.Controls.inputType.Number, Format = "N2"},
+                        new DGColumn(){ Name = "TOT_NET_AMT", Caption =localizer["Total"]+" "+localizer["Amount"], Width ="140px", InputType= valbemexBlazor.Controls.inputType.Number,Format = "N2",CellAlignment= valbemexBlazor.Controls.CellAlignment.MiddleRight,FooterText="SUM"},
+                        new DGColumn(){ Name = "DUE_DAYS", Caption =localizer["Due Days"], Width ="70px", InputType= valbemexBlazor.Controls.inputType.Number, Format = "N0",CellAlignment= valbemexBlazor.Controls.CellAlignment.MiddleCenter},
+                        new DGColumn(){ Name = "SALE_REF_NO", Caption =localizer["Ref. No."], Width ="150px", CellAlignment= valbemexBlazor.Controls.CellAlignment.MiddleCenter }
                     });
 
                 detColumns.AddRange(new[] {
-                        new DGColumn(){ Name = "SR_NO", Caption =localizer["Sr."], Width ="40px", AllowEdit=false,CellAlignment= swfBlazor.Controls.CellAlignment.MiddleCenter },
-                        new DGColumn(){ Name = "SAL_ORDR_NO", Width="150px",Caption =localizer["Order"], Visible=false, InputType = swfBlazor.Controls.inputType.ButtonText },
-                        new DGColumn(){ Name = "SAL_CHLN_NO", Width="150px",Caption =localizer["Challan"], Visible=false, InputType = swfBlazor.Controls.inputType.ButtonText },
-                        new DGColumn(){ Name = "ITEM_ID", Caption =localizer["Item Name"], InputType= swfBlazor.Controls.inputType.Combo, DataSource=itemList,ValueMember="ID",DisplayMember="ITEM_NAME", Width ="350px", Required=true },
-                        new DGColumn(){ Name = "QTY1", Caption =localizer["Piece"], Width ="80px", InputType= swfBlazor.Controls.inputType.Number, Format = "N0",FooterText="SUM"},
-                        new DGColumn(){ Name = "QTY2", Caption =localizer["Weight"]+"/"+localizer["Meter"], InputType= swfBlazor.Controls.inputType.Number, Format = "N3",FooterText="SUM"},
-                        new DGColumn(){ Name = "RATE", Caption =localizer["Rate"], InputType= swfBlazor.Controls.inputType.Number, Format = "N2" },
-                        new DGColumn(){ Name = "RATE_ON", Caption =localizer["Rate On"], Width="120px", InputType= swfBlazor.Controls.inputType.Combo, DataSource=uomList,ValueMember="ID",DisplayMember="U_NAME" },
-                        new DGColumn(){ Name = "AMOUNT", Caption =localizer["Amount"], Width ="140px", InputType= swfBlazor.Controls.inputType.Number, Format = "N2",FooterText="SUM" },
-                        new DGColumn(){ Name = "ITEM_BATCH_NO", Width="200px",Caption =localizer["Item"]+" "+localizer["Batch"]+" "+localizer["No."], MaxLength = 30, InputType = swfBlazor.Controls.inputType.Combo, DataSource=itemBatchList, ValueMember="ITEM_BATCH_NO", DisplayMember="ITEM_BATCH_NO" },
-                        new DGColumn(){ Name = "MFG_DATE", Caption =localizer["Mfg.Date"], Width ="160px", InputType= swfBlazor.Controls.inputType.Date, Format = "dd-MM-yyyy" },
-                        new DGColumn(){ Name = "EXP_DATE", Caption =localizer["Exp.Date"], Width ="160px", InputType= swfBlazor.Controls.inputType.Date, Format = "dd-MM-yyyy" },
-                        new DGColumn(){ Name = "ITEM_COMP_ID", Caption =localizer["Item"]+" "+localizer["Company"], Width="250px",InputType= swfBlazor.Controls.inputType.Combo, DataSource=icompList,ValueMember="ID",DisplayMember="COMP_NAME"}
+                        new DGColumn(){ Name = "SR_NO", Caption =localizer["Sr."], Width ="40px", AllowEdit=false,CellAlignment= valbemexBlazor.Controls.CellAlignment.MiddleCenter },
+                        new DGColumn(){ Name = "SAL_ORDR_NO", Width="150px",Caption =localizer["Order"], Visible=false, InputType = valbemexBlazor.Controls.inputType.ButtonText },
+                        new DGColumn(){ Name = "SAL_CHLN_NO", Width="150px",Caption =localizer["Challan"], Visible=false, InputType = valbemexBlazor.Controls.inputType.ButtonText },
+                        new DGColumn(){ Name = "ITEM_ID", Caption =localizer["Item Name"], InputType= valbemexBlazor.Controls.inputType.Combo, DataSource=itemList,ValueMember="ID",DisplayMember="ITEM_NAME", Width ="350px", Required=true },
+                        new DGColumn(){ Name = "QTY1", Caption =localizer["Piece"], Width ="80px", InputType= valbemexBlazor.Controls.inputType.Number, Format = "N0",FooterText="SUM"},
+                        new DGColumn(){ Name = "QTY2", Caption =localizer["Weight"]+"/"+localizer["Meter"], InputType= valbemexBlazor.Controls.inputType.Number, Format = "N3",FooterText="SUM"},
+                        new DGColumn(){ Name = "RATE", Caption =localizer["Rate"], InputType= valbemexBlazor.Controls.inputType.Number, Format = "N2" },
+                        new DGColumn(){ Name = "RATE_ON", Caption =localizer["Rate On"], Width="120px", InputType= valbemexBlazor.Controls.inputType.Combo, DataSource=uomList,ValueMember="ID",DisplayMember="U_NAME" },
+                        new DGColumn(){ Name = "AMOUNT", Caption =localizer["Amount"], Width ="140px", InputType= valbemexBlazor.Controls.inputType.Number, Format = "N2",FooterText="SUM" },
+                        new DGColumn(){ Name = "ITEM_BATCH_NO", Width="200px",Caption =localizer["Item"]+" "+localizer["Batch"]+" "+localizer["No."], MaxLength = 30, InputType = valbemexBlazor.Controls.inputType.Combo, DataSource=itemBatchList, ValueMember="ITEM_BATCH_NO", DisplayMember="ITEM_BATCH_NO" },
+                        new DGColumn(){ Name = "MFG_DATE", Caption =localizer["Mfg.Date"], Width ="160px", InputType= valbemexBlazor.Controls.inputType.Date, Format = "dd-MM-yyyy" },
+                        new DGColumn(){ Name = "EXP_DATE", Caption =localizer["Exp.Date"], Width ="160px", InputType= valbemexBlazor.Controls.inputType.Date, Format = "dd-MM-yyyy" },
+                        new DGColumn(){ Name = "ITEM_COMP_ID", Caption =localizer["Item"]+" "+localizer["Company"], Width="250px",InputType= valbemexBlazor.Controls.inputType.Combo, DataSource=icompList,ValueMember="ID",DisplayMember="COMP_NAME"}
                     });
 
                 //Add Tax Coulmn for Detail

@@ -6,13 +6,25 @@ using DataAccessLib;
 namespace valbemexAccount.Model;
 
 /// <summary>
-/// The account list a page asks for. The value is the account type id that the accounts of the
-/// list carry in M_ACCOUNT.ACC_TYPE_IDs; names of the same list share the value.
+/// The account list a page asks for; names of the same list share the value. Below 100 the value
+/// is an account type id, which the accounts of the list carry in M_ACCOUNT.ACC_TYPE_IDs
+/// (1 customer, 2 supplier, 3 cash, 4 bank, 5 agent, 6 transport, 7 sales book, 8 purchase book,
+/// 9 driver, 10 godown, 12 other ledger); from 100 up it stands for several types (see
+/// Account_Services.Types).
 /// </summary>
 public enum AccTypes : short
 {
-    TRANSPORT = 6,
+    Agent = 5, AGENT = Agent, Agents = Agent, SALESMAN_AGENT = Agent,
+    TRANSPORT = 6, Transport = TRANSPORT, TRANSPORTER = TRANSPORT,
+    Library = 8, BookLabel = Library, PURCHASE_BOOK = Library,
     DRIVER = 9,
+    GoDown = 10, GODOWN = GoDown, DELIVERY_AT = GoDown, Delivery = GoDown, TRANSPORT_SUPPLIER = GoDown,
+    OrdinaryCreditors = 12, GENERAL = OrdinaryCreditors,
+    Customer = 101, SundryDebtors = Customer,
+    Supplier = 102, SUPPLIER = Supplier, SUNDRY_CREDITOR = Supplier, MerchandiseCreditors = Supplier,
+    SundryCreditors = Supplier, Creditors = Supplier,
+    DebtorsCreditors = 103,
+    Book = 104, BOOK = Book,
 }
 
 public class AccList
@@ -41,6 +53,19 @@ public interface IAccount_Services
 public class Account_Services(ISqlDataAccess db) : IAccount_Services
 {
     /// <summary>
+    /// The account types of a list: customers and suppliers come with the cash and bank accounts
+    /// (the pay types pick among them), a book list takes sales and purchase books.
+    /// </summary>
+    internal static int[] Types(AccTypes accType) => accType switch
+    {
+        AccTypes.Customer => [1, 3, 4],
+        AccTypes.Supplier => [2, 3, 4],
+        AccTypes.DebtorsCreditors => [1, 2],
+        AccTypes.Book => [7, 8],
+        _ => [(int)accType],
+    };
+
+    /// <summary>
     /// The accounts of a type, by name; cWhere adds a condition on M_ACCOUNT A, and WithCode puts
     /// the account code before the name.
     /// </summary>
@@ -50,10 +75,10 @@ public class Account_Services(ISqlDataAccess db) : IAccount_Services
             + (WithCode ? "COALESCE(RTRIM(A.ACC_CODE) || '-', '') || A.ACC_NAME" : "A.ACC_NAME") + " AS ACC_NAME, "
             + "COALESCE(A.ACC_TYPE_IDs, '') AS ACC_TYPE_IDs, AR.AREA_NAME, A.STATE_ID, A.TAX_TYPE "
             + "FROM @YEAR.M_ACCOUNT A LEFT JOIN @YEAR.M_AREA AR ON A.AREA_ID = AR.ID "
-            + "WHERE @type = ANY (string_to_array(A.ACC_TYPE_IDs COLLATE \"C\", ',')::int[])"
+            + "WHERE string_to_array(A.ACC_TYPE_IDs COLLATE \"C\", ',')::int[] && @types"
             + (string.IsNullOrWhiteSpace(cWhere) ? "" : $" AND ({cWhere})")
             + " ORDER BY A.ACC_NAME",
-            new { type = (int)accType });
+            new { types = Types(accType) });
 
     /// <summary>The departments, or the one of the id given.</summary>
     public Task<List<M_DEPARTMENT>> GetDepartmentList(short id = 0)

@@ -12,40 +12,53 @@ namespace valbemexBlazor.Controls;
 public enum AEDVStatus
 {
     None,
-    Add, New = Add,
-    Edit,
-    Delete,
-    View,
+    Add, New = Add, AddNew = Add, Adding = Add, Insert = Add,
+    Edit, Updating = Edit,
+    Delete, Deleting = Delete,
+    View, Print = View,
 }
 
-/// <summary>Which buttons a grid or pager offers.</summary>
+/// <summary>Which buttons a grid or pager offers; View is the pager's button to the search panel.</summary>
 [Flags]
 public enum GridViewStatus
 {
     None = 0, Pagination = 0, canExcel = 0,
-    Add = 1, canAdd = 1,
+    Add = 1, canAdd = 1, AddNew = 1,
     Edit = 2, canUpdate = 2,
     Delete = 4,
     AED = 7, AddEditDelete = 7, single_click_Expedit = 7,
-    View = 8, canView = 8,
+    View = 8, canView = 8, Insert = 8,
     Search = 16,
     Print = 128,
     All = 255,
 }
 
+/// <summary>
+/// How a grid column shows and edits its value. A column left at the default is free text; Text
+/// (set on purpose) and Button columns are cell buttons in a grid that handles CellButtonClick.
+/// </summary>
 public enum inputType
 {
-    Text,
-    Number, Integer = Number, numeric = Number,
-    Date, tdate = Date,
-    combo,
+    Text = 1, TEXT = Text, Label = Text,
+    Number, Integer = Number, numeric = Number, number = Number, NUM = Number,
+    Date, tdate = Date, date = Date, DATE = Date,
+    combo, Combo = combo, COMBO = combo, Combobox = combo, List = combo, LIST = combo,
     CheckBox, Check = CheckBox, Checked = CheckBox, checkbox = CheckBox,
+    Button, BUTTON = Button, ButtonText = Button,
 }
 
-public enum CellAlignment { Left, Center, MiddleCenter = Center }
+public enum CellAlignment
+{
+    Left,
+    Center, MiddleCenter = Center, TopCenter = Center,
+    Right, MiddleRight = Right, TopRight = Right,
+}
 
 /// <summary>How an entry grid edits; every page edits cell by cell.</summary>
-public enum rowEditAt { Cell = 1 }
+public enum rowEditAt { Cell = 1, Row = 2, Bottom = 2 }
+
+/// <summary>A pick grid's rows are chosen with check boxes.</summary>
+public enum rowSelection { Multiple = 2 }
 
 public class DGColumn
 {
@@ -56,7 +69,11 @@ public class DGColumn
     public inputType InputType { get; set; }
     public CellAlignment CellAlignment { get; set; }
     public string? Format { get; set; }
-    /// <summary>"SUM" totals the column; any other text is shown as it is.</summary>
+    public bool Visible { get; set; } = true;
+    public bool AllowEdit { get; set; } = true;
+    /// <summary>Each row must hold a value in the column (Paging.IsValid).</summary>
+    public bool Required { get; set; }
+    /// <summary>"SUM" totals the column and "COUNT" counts its rows; other text shows as it is.</summary>
     public string? FooterText { get; set; }
     public int MaxLength { get; set; }
     /// <summary>A combo column's items: ValueMember is the value, DisplayMember the text shown.</summary>
@@ -83,8 +100,11 @@ public class DGPaging
     public GridViewStatus UserCan { get; set; }
     public bool ReadOnly => PageStatus is not (AEDVStatus.Add or AEDVStatus.Edit);
 
-    /// <summary>The errors given, with one more for each required control left empty.</summary>
-    public Dictionary<string, string> IsValid(Dictionary<string, string> errors)
+    /// <summary>
+    /// The errors given, with one more for each required control left empty and each entry grid
+    /// short of rows or of required cells.
+    /// </summary>
+    public Dictionary<string, string> IsValid(Dictionary<string, string> errors, object? extra = null)
     {
         foreach (var (name, check) in Checks)
             if (check() is string message)
@@ -107,4 +127,6 @@ public class sColumnEventArg
 {
     public DGColumn? Column { get; set; }
     public object? Row { get; set; }
+    /// <summary>The browser event behind it: the click of a cell button.</summary>
+    public EventArgs? RealEventArg { get; set; }
 }
