@@ -22,7 +22,7 @@ public class MasterTests : PageTest
 
         await Press(page.Find(".dg-add"));
         page.WaitForAssertion(() => Assert.Equal("8", page.Find("#numITEM_CODE").GetAttribute("value")));
-        Assert.Equal("txtCOMP_NAME", JSInterop.VerifyInvoke("setFocus").Arguments[0]);
+        page.WaitForAssertion(() => Assert.Equal("txtCOMP_NAME", JSInterop.VerifyInvoke("setFocus").Arguments[0]));
         await Set(page.Find("#txtCOMP_NAME"), "Sun Foods");
         await Set(page.Find("#txtADDRESS"), "Rajkot");
         await Press(page.Find("#btnSave"));

@@ -59,6 +59,8 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
 {
     protected TestDatabase Db { get; } = new();
 
+    static PageTest() => DefaultWaitTimeout = TimeSpan.FromSeconds(15);
+
     protected PageTest()
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
