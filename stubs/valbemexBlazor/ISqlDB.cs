@@ -153,13 +153,16 @@ public class SqlDB(SqlSettings settings) : ISqlDB
         }
     }
 
-    /// <summary>Bit columns are smallint (the SQL compares them with 1/0); an unset date is NULL.</summary>
+    /// <summary>
+    /// Bit columns are smallint (the SQL compares them with 1/0); an unset date is NULL. An unset
+    /// char is a blank: PostgreSQL text holds no '\0', and Dapper reads no NULL into a char.
+    /// </summary>
     private static object? DbValue(object? value) => value switch
     {
         null => null,
         bool b => (short)(b ? 1 : 0),
         byte n => (short)n,
-        char c => c.ToString(),
+        char c => c == '\0' ? " " : c.ToString(),
         DateTime d when d == DateTime.MinValue => null,
         _ => value,
     };

@@ -88,7 +88,16 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
         where T : Microsoft.AspNetCore.Components.IComponent
     {
         foreach (var (name, value) in cells)
-            await Set(page.FindAll($"#{grid} tbody tr")[n - 1].QuerySelector($"[name={name}]")!, value);
+            for (int attempt = 0; ; attempt++)
+                try
+                {
+                    await Set(page.FindAll($"#{grid} tbody tr")[n - 1].QuerySelector($"[name={name}]")!, value);
+                    break;
+                }
+                catch (Bunit.Rendering.UnknownEventHandlerIdException) when (attempt < 5)
+                {
+                    // The page rendered again in the background (a stock figure, say): find the cell anew.
+                }
     }
 
     /// <summary>The toast container of the host's layout, to read the messages pages show.</summary>
