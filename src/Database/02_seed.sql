@@ -32,14 +32,17 @@ CROSS JOIN (VALUES
 ) AS v(f, b, c, t, i, s)
 WHERE NOT EXISTS (SELECT 1 FROM @YEAR.M_TAX_SETUP x WHERE x.MENU_NAME = m.menu AND x.DB_FIELD_NAME = v.f);
 
--- How the purchase documents print (the procedures are in 03_procedures.sql; the purchase
--- challan always prints through PRINT_PURCHASE_CHLN).
+-- How the documents print (the procedures are in 03_procedures.sql; the purchase challan always
+-- prints through PRINT_PURCHASE_CHLN).
 INSERT INTO @YEAR.M_PRINT_SETUP (MENU_NAME, SP_NAME, XLS_FILE_NAME, DIRECT_PRINT, NO_OF_COPY)
 SELECT v.m, v.p, v.x, 0, 1
 FROM (VALUES
     ('purchase', 'PRINT_PURCHASE_BILL', 'PurchaseBill.xlsx'),
     ('purchasechallan', 'PRINT_PURCHASE_CHLN', 'PurchaseChallan.xlsx'),
-    ('purchasereturn', 'PRINT_SALE_BILL', 'PurchaseReturn.xlsx')
+    ('purchasereturn', 'PRINT_SALE_BILL', 'PurchaseReturn.xlsx'),
+    ('sales', 'PRINT_SALE_BILL', 'SalesBill.xlsx'),
+    ('saleschallan', 'PRINT_SALE_CHLN', 'SalesChallan.xlsx'),
+    ('debitnote', 'PRINT_SALE_BILL', 'DebitNote.xlsx')
 ) AS v(m, p, x)
 WHERE NOT EXISTS (SELECT 1 FROM @YEAR.M_PRINT_SETUP x WHERE x.MENU_NAME = v.m);
 

@@ -6,7 +6,7 @@ namespace zenlaFen.Model
         Task<List<M_GST_UQC>> GetUQCList();
         Task<List<M_ITEM_GROUP>> GetItemGroupList(bool WithCode = true, bool lOnlyActive = false);
         Task<List<M_ITEM_COMPANY>> GetItemCompanyList();
-        Task<List<M_ITEM>> GetItemList(short itemGroupId = 0, bool WithCode = true, string cWhere = "");
+        Task<List<M_ITEM>> GetItemList(short itemGroupId = 0, bool WithCode = true, string cWhere = "", bool active = false);
         Task<List<M_TAX>> GetTaxList();
         Task<List<M_VEHICLE>> GetVehicleList();
         Task<List<VItemBatch>> GetItemBatchList(int itemId);

@@ -51,11 +51,13 @@ namespace zenlaFen.Model
             string strSQL = "SELECT * FROM @YEAR.[M_ITEM_COMPANY] ORDER BY [COMP_NAME]";
             return _db.LoadDataAsync<M_ITEM_COMPANY>(strSQL, new { });
         }
-        public Task<List<M_ITEM>> GetItemList(short itemGroupId = 0, bool WithCode = true, string cWhere = "")
+        public Task<List<M_ITEM>> GetItemList(short itemGroupId = 0, bool WithCode = true, string cWhere = "", bool active = false)
         {
             string strWhere = " WHERE 1=1 ";
             if (!AllExtension.isEmpty(cWhere))
                 strWhere += cWhere;
+            if (active)
+                strWhere += " AND i.IS_ACTIVE = 1";
             if (!AllExtension.isEmpty(itemGroupId))
                 strWhere += $" AND i.[GROUP_ID] IN ({itemGroupId})";
             if (strWhere == " WHERE 1=1 ")

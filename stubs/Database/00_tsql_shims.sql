@@ -40,3 +40,7 @@ $$;
 -- MONTH(date): the month of a date.
 CREATE OR REPLACE FUNCTION public.month(date) RETURNS integer
     LANGUAGE sql IMMUTABLE AS 'SELECT EXTRACT(MONTH FROM $1)::integer';
+
+-- OBJECT_ID('schema.name'): an id of the table or other relation named, NULL when there is none.
+CREATE OR REPLACE FUNCTION public.object_id(name text) RETURNS integer
+    LANGUAGE sql STABLE AS 'SELECT (to_regclass(name)::oid::bigint & 2147483647)::integer';

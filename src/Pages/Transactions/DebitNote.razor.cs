@@ -517,6 +517,7 @@ namespace zenlaFen.Pages.Transactions
                     __builder3.AddAttribute(368, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>((bindRow.E_BILL_NO)));
                     __builder3.AddAttribute(369, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => bindRow.E_BILL_NO = __value, bindRow.E_BILL_NO)));
                     __builder3.CloseComponent();
+                    __builder3.CloseElement();
                     __builder3.AddMarkupContent(370, "\r\n                                    ");
                     __builder3.OpenElement(371, "td");
                     __builder3.AddAttribute(372, "class", "px-3");

@@ -10,7 +10,6 @@ using System.Data.Common;
 
 namespace zenlaFen.Pages.Transactions
 {
-    [Route("/sales")]
     public partial class SaleMst : ComponentBase, IDisposable
     {
         /// <summary>

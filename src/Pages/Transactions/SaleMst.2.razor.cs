@@ -2,12 +2,10 @@ using Blazored.Toast;
 using valbemexAccount.Model;
 using valbemexBlazor;
 using valbemexBlazor.Controls;
-using valbemexCommon;
 using valbemexCommon.Model;
 using zenlaFen.Model;
 using Microsoft.AspNetCore.Components;
 using System.Data;
-using zenlaFen.Pages.Item;
 using EPPlus = OfficeOpenXml;
 
 namespace zenlaFen.Pages.Transactions
@@ -222,10 +220,14 @@ namespace zenlaFen.Pages.Transactions
                 if (dataItems.Count>0)
                 {
                     // The pager is given the id count and the last id, so it opens on the final
-                    // entry, which is the query-string bill when one was given.
+                    // entry, which is the query-string bill when one was given. That bill is
+                    // shown, not entered.
+                    paging.PageStatus = AEDVStatus.None;
                     int[] nD = new int[] { dataItems.Count, dataItems[dataItems.Count - 1] };
                     PageChange(nD);
                 }
+                // Otherwise the page opens in Add mode with a new bill started.
+                else AddClick();
                 loading = false;
                 StateHasChanged();
             }

@@ -16,14 +16,6 @@ namespace zenlaFen.Pages.Transactions
 {
     public partial class SaleMst
     {
-        bool print;
-        bool showOrderList;
-        bool showChallanList;
-        bool equalState;
-        short printBookID;
-        int listTop;
-        int nPrintFrom, nPrintTo;
-
         private async void PrintStart(byte nPrintType = 1)
         {
             // The SQL joins every matching bill ID into one comma-separated string. The trailing

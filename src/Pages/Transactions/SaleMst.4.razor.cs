@@ -32,15 +32,6 @@ namespace zenlaFen.Pages.Transactions
         [Inject]
         private IStringLocalizer<Resource> localizer { get; set; }
 
-        private bool lWithMember = false;
-        private bool showOrderList = false;
-        private bool showChallanList = false;
-        private bool fromChlnOrdr = false;
-        private int searchFromNo = 0, searchToNo = 0;
-        private DateTime searchFromDate = DateTime.MinValue;
-        private DateTime searchToDate = DateTime.MinValue;
-        private DateTime fyFromDate = DateTime.MinValue;
-        private Int16 srchBookID = 0;
 
         void IDisposable.Dispose()
         {

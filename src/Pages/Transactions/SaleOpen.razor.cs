@@ -2,7 +2,6 @@ namespace zenlaFen.Pages.Transactions;
 
 using System;
 using System.Threading.Tasks;
-using valbemex_SaveTab;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -22,9 +21,6 @@ using zenlaFen.Model;
 using Microsoft.Extensions.Localization;
 using valbemexCommon.Resources;
 using valbemexAccount;
-using valbemexCommon.Views;
-using valbemexAccount.Views;
-using zenlaFen.Views;
 using Blazored.Toast.Configuration;
 using System.ComponentModel.DataAnnotations;
 

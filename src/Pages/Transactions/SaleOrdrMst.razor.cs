@@ -4,11 +4,11 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using swfAccount.Model;
-using swfBlazor;
-using swfBlazor.Controls;
-using swfCommon.Model;
-using swfCommon.Resources;
+using valbemexAccount.Model;
+using valbemexBlazor;
+using valbemexBlazor.Controls;
+using valbemexCommon.Model;
+using valbemexCommon.Resources;
 using zenlaFen.Model;
 using System.Data;
 

@@ -9,22 +9,30 @@ namespace valbemexAccount.Model;
 /// The account list a page asks for; names of the same list share the value. Below 100 the value
 /// is an account type id, which the accounts of the list carry in M_ACCOUNT.ACC_TYPE_IDs
 /// (1 customer, 2 supplier, 3 cash, 4 bank, 5 agent, 6 transport, 7 sales book, 8 purchase book,
-/// 9 driver, 10 godown, 12 other ledger); from 100 up it stands for several types (see
+/// 9 driver, 10 godown, 11 member, 12 other ledger); any other value (such as 502) lists none; from 100 up it stands for several types (see
 /// Account_Services.Types).
 /// </summary>
 public enum AccTypes : short
 {
-    Agent = 5, AGENT = Agent, Agents = Agent, SALESMAN_AGENT = Agent,
-    TRANSPORT = 6, Transport = TRANSPORT, TRANSPORTER = TRANSPORT,
+    Agent = 5, AGENT = Agent, Agents = Agent, SALESMAN_AGENT = Agent, SalesAgent = Agent, saAgent = Agent,
+    SupplierAgent = Agent,
+    TRANSPORT = 6, Transport = TRANSPORT, TRANSPORTER = TRANSPORT, Transports = TRANSPORT, Transportar = TRANSPORT,
+    Courier = TRANSPORT, stTransport = TRANSPORT,
+    SalesBook = 7, Sale = SalesBook, InvceType = SalesBook, stBook = SalesBook,
     Library = 8, BookLabel = Library, PURCHASE_BOOK = Library,
-    DRIVER = 9,
+    DRIVER = 9, stDriver = DRIVER,
     GoDown = 10, GODOWN = GoDown, DELIVERY_AT = GoDown, Delivery = GoDown, TRANSPORT_SUPPLIER = GoDown,
-    OrdinaryCreditors = 12, GENERAL = OrdinaryCreditors,
-    Customer = 101, SundryDebtors = Customer,
+    Warehouse = GoDown, BranchStock = GoDown, StoreArea = GoDown,
+    MembersNonBilling = 11, MembersTransport = MembersNonBilling,
+    OrdinaryCreditors = 12, GENERAL = OrdinaryCreditors, PartyCustomer = OrdinaryCreditors,
+    CustRatansar = OrdinaryCreditors, stClient = OrdinaryCreditors, Sundry = OrdinaryCreditors,
+    Customer = 101, SundryDebtors = Customer, Customers = Customer, DirectCustomer = Customer, stparty = Customer,
+    Party = Customer,
     Supplier = 102, SUPPLIER = Supplier, SUNDRY_CREDITOR = Supplier, MerchandiseCreditors = Supplier,
-    SundryCreditors = Supplier, Creditors = Supplier,
+    SundryCreditors = Supplier, Creditors = Supplier, Suppliers = Supplier,
     DebtorsCreditors = 103,
-    Book = 104, BOOK = Book,
+    Debitors = 105,
+    Book = 104, BOOK = Book, Principal = Book,
 }
 
 public class AccList
@@ -47,14 +55,15 @@ public class M_DEPARTMENT
 public interface IAccount_Services
 {
     Task<List<AccList>> GetAccList(AccTypes accType, string cWhere = "", bool WithCode = true);
-    Task<List<M_DEPARTMENT>> GetDepartmentList(short id = 0);
+    Task<List<M_DEPARTMENT>> GetDepartmentList(short id = 0, string cWhere = "");
 }
 
 public class Account_Services(ISqlDataAccess db) : IAccount_Services
 {
     /// <summary>
     /// The account types of a list: customers and suppliers come with the cash and bank accounts
-    /// (the pay types pick among them), a book list takes sales and purchase books.
+    /// (the pay types pick among them), the parties of a debit note are both, a book list takes
+    /// sales and purchase books.
     /// </summary>
     internal static int[] Types(AccTypes accType) => accType switch
     {
@@ -62,6 +71,7 @@ public class Account_Services(ISqlDataAccess db) : IAccount_Services
         AccTypes.Supplier => [2, 3, 4],
         AccTypes.DebtorsCreditors => [1, 2],
         AccTypes.Book => [7, 8],
+        AccTypes.Debitors => [1, 2, 3, 4],
         _ => [(int)accType],
     };
 
@@ -80,8 +90,9 @@ public class Account_Services(ISqlDataAccess db) : IAccount_Services
             + " ORDER BY A.ACC_NAME",
             new { types = Types(accType) });
 
-    /// <summary>The departments, or the one of the id given.</summary>
-    public Task<List<M_DEPARTMENT>> GetDepartmentList(short id = 0)
+    /// <summary>The departments, or the one of the id given; cWhere adds a condition.</summary>
+    public Task<List<M_DEPARTMENT>> GetDepartmentList(short id = 0, string cWhere = "")
         => db.LoadDataAsync<M_DEPARTMENT>(
-            "SELECT ID, DEPARTMENT FROM @YEAR.M_DEPARTMENT WHERE @id = 0 OR ID = @id ORDER BY ID", new { id });
+            "SELECT ID, DEPARTMENT FROM @YEAR.M_DEPARTMENT WHERE (@id = 0 OR ID = @id)"
+            + (string.IsNullOrWhiteSpace(cWhere) ? "" : $" AND ({cWhere})") + " ORDER BY ID", new { id });
 }

@@ -11,25 +11,27 @@ namespace valbemexBlazor.Controls;
 /// </summary>
 public enum AEDVStatus
 {
-    None,
-    Add, New = Add, AddNew = Add, Adding = Add, Insert = Add,
+    None, Indifinate = None,
+    Add, New = Add, AddNew = Add, Adding = Add, Insert = Add, NewAdd = Add,
     Edit, Updating = Edit,
     Delete, Deleting = Delete,
-    View, Print = View,
+    View, Print = View, Load = View, Find = View,
 }
 
 /// <summary>Which buttons a grid or pager offers; View is the pager's button to the search panel.</summary>
 [Flags]
 public enum GridViewStatus
 {
-    None = 0, Pagination = 0, canExcel = 0,
-    Add = 1, canAdd = 1, AddNew = 1,
-    Edit = 2, canUpdate = 2,
-    Delete = 4,
+    None = 0, Pagination = 0, canExcel = 0, gvsNone = 0,
+    Add = 1, canAdd = 1, AddNew = 1, gvsAdd = 1,
+    Edit = 2, canUpdate = 2, gvsEdit = 2,
+    Delete = 4, gvsDelete = 4,
     AED = 7, AddEditDelete = 7, single_click_Expedit = 7,
     View = 8, canView = 8, Insert = 8,
-    Search = 16,
-    Print = 128,
+    /// <summary>Save and Cancel stand for the whole entry set: Add, Edit, Delete and View.</summary>
+    Save = 15, Cancel = 15,
+    Search = 16, gvsSearch = 16,
+    Print = 128, gvsPrint = 128,
     All = 255,
 }
 
@@ -40,11 +42,11 @@ public enum GridViewStatus
 public enum inputType
 {
     Text = 1, TEXT = Text, Label = Text,
-    Number, Integer = Number, numeric = Number, number = Number, NUM = Number,
-    Date, tdate = Date, date = Date, DATE = Date,
-    combo, Combo = combo, COMBO = combo, Combobox = combo, List = combo, LIST = combo,
+    Number, Integer = Number, numeric = Number, number = Number, NUM = Number, Numeric = Number, Decimal = Number,
+    Date, tdate = Date, date = Date, DATE = Date, DateTime = Date,
+    combo, Combo = combo, COMBO = combo, Combobox = combo, List = combo, LIST = combo, Lookup = combo, DropDown = combo,
     CheckBox, Check = CheckBox, Checked = CheckBox, checkbox = CheckBox,
-    Button, BUTTON = Button, ButtonText = Button,
+    Button, BUTTON = Button, ButtonText = Button, ButtonOnly = Button,
 }
 
 public enum CellAlignment
@@ -55,7 +57,10 @@ public enum CellAlignment
 }
 
 /// <summary>How an entry grid edits; every page edits cell by cell.</summary>
-public enum rowEditAt { Cell = 1, Row = 2, Bottom = 2 }
+public enum rowEditAt { Cell = 1, cell = 1, Row = 2, Bottom = 2, Inline = 2 }
+
+/// <summary>Footer aggregates, as FooterText takes them by name.</summary>
+public enum e_Aggregate { SUM, COUNT }
 
 /// <summary>A pick grid's rows are chosen with check boxes.</summary>
 public enum rowSelection { Multiple = 2 }
