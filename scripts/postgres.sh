@@ -16,3 +16,5 @@ done
 if ! su postgres -c "psql -tAc \"SELECT 1 FROM pg_roles WHERE rolname = 'zenlafen'\"" | grep -q 1; then
     su postgres -c "psql -qc \"CREATE ROLE zenlafen LOGIN CREATEDB PASSWORD 'zenlafen'\""
 fi
+# The tests drop their databases WITH (FORCE), which must end any background worker still in them.
+su postgres -c "psql -qc 'GRANT pg_signal_backend TO zenlafen'"

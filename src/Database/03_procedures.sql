@@ -203,3 +203,48 @@ CREATE OR REPLACE FUNCTION @YEAR.PRINT_SALE_BILL(bill_ids text) RETURNS SETOF @Y
     LANGUAGE sql AS $$ SELECT * FROM @YEAR.PRINT_DOC('SAL_BILL', 'CUSTOMER_ID', 'SAL_PAY_TYPE', bill_ids) $$;
 CREATE OR REPLACE FUNCTION @YEAR.PRINT_SALE_CHLN(bill_ids text) RETURNS SETOF @YEAR.BILL_PRINT
     LANGUAGE sql AS $$ SELECT * FROM @YEAR.PRINT_DOC('SAL_CHLN', 'CUSTOMER_ID', 'SAL_PAY_TYPE', bill_ids) $$;
+
+-- PARTY_SUM doc, party column, voucher type, dates, view, book ids, item group ids, item ids: the
+-- bill lines of the dates summed by the view (1 party, 2 month, 3 item group, 4 item, 5 party's
+-- area), each row's share of the whole in PER. An empty id list takes all.
+CREATE OR REPLACE FUNCTION @YEAR.PARTY_SUM(p_doc text, p_party text, p_vou_type text, p_from date, p_to date,
+    p_view integer, p_books text, p_grps text, p_items text)
+    RETURNS TABLE (CODE_NO text, ACC_NAME text, AREA_NAME text, QTY1 smallint, QTY2 numeric, NET_AMT numeric,
+                   AVG_RATE numeric, LAST_DATE timestamp, PUR_PER numeric) LANGUAGE plpgsql AS $$
+BEGIN
+    RETURN QUERY EXECUTE format($q$
+        WITH l AS (
+            SELECT CASE $6 WHEN 1 THEN pa.ID::text WHEN 2 THEN to_char(h.TRANS_DATE, 'YYYY-MM')
+                           WHEN 3 THEN i.GROUP_ID::text WHEN 4 THEN i.ID::text ELSE ar.ID::text END AS k,
+                   CASE $6 WHEN 1 THEN COALESCE(mm.CODE_NO, pa.ACC_CODE) WHEN 4 THEN i.ITEM_CODE::text END AS code,
+                   CASE $6 WHEN 1 THEN pa.ACC_NAME::text WHEN 2 THEN to_char(h.TRANS_DATE, 'Mon-YYYY')
+                           WHEN 3 THEN g.ITEM_GROUP::text WHEN 4 THEN i.ITEM_NAME::text END AS name,
+                   CASE WHEN $6 IN (1, 5) THEN ar.AREA_NAME::text END AS area,
+                   h.TRANS_DATE, d.QTY1, d.QTY2, d.AMOUNT, d.NET_AMOUNT
+            FROM @YEAR.T_%1$s h
+            JOIN @YEAR.T_%1$s_DET d ON d.%1$s_ID = h.ID
+            LEFT JOIN @YEAR.M_ITEM i ON i.ID = d.ITEM_ID
+            LEFT JOIN @YEAR.M_ITEM_GROUP g ON g.ID = i.GROUP_ID
+            LEFT JOIN @YEAR.M_ACCOUNT pa ON pa.ID = h.%2$s
+            LEFT JOIN @YEAR.M_MEMBER mm ON mm.ID = pa.ID
+            LEFT JOIN @YEAR.M_AREA ar ON ar.ID = pa.AREA_ID
+            WHERE h.VOU_TYPE = %3$L AND h.TRANS_DATE BETWEEN $1 AND $2
+              AND (COALESCE($3, '') = '' OR h.BOOK_ID = ANY (string_to_array($3, ',')::integer[]))
+              AND (COALESCE($4, '') = '' OR i.GROUP_ID = ANY (string_to_array($4, ',')::integer[]))
+              AND (COALESCE($5, '') = '' OR d.ITEM_ID = ANY (string_to_array($5, ',')::integer[])))
+        SELECT MAX(code)::text, MAX(name)::text, MAX(area)::text, SUM(QTY1)::smallint, SUM(QTY2), SUM(NET_AMOUNT),
+               ROUND(SUM(AMOUNT) / NULLIF(CASE WHEN SUM(QTY2) <> 0 THEN SUM(QTY2) ELSE SUM(QTY1) END, 0), 2),
+               MAX(TRANS_DATE)::timestamp,
+               ROUND(SUM(NET_AMOUNT) * 100 / NULLIF(SUM(SUM(NET_AMOUNT)) OVER (), 0), 2)
+        FROM l GROUP BY k ORDER BY CASE WHEN $6 = 2 THEN k END, MAX(COALESCE(name, area))
+    $q$, p_doc, p_party, p_vou_type) USING p_from, p_to, p_books, p_grps, p_items, p_view;
+END
+$$;
+
+-- GET_PARTY_PUR_SUM: the purchase bills summed by sumOf, with RptPartyPurSummary's parameter names.
+CREATE OR REPLACE FUNCTION @YEAR.GET_PARTY_PUR_SUM(fromDate timestamp, toDate timestamp, sumOf integer,
+    bookIDs text, itemGrpIDs text, itemIDs text)
+    RETURNS TABLE (CODE_NO text, ACC_NAME text, AREA_NAME text, QTY1 smallint, QTY2 numeric, NET_AMT numeric,
+                   AVG_RATE numeric, LAST_DATE timestamp, PUR_PER numeric) LANGUAGE sql AS $$
+    SELECT * FROM @YEAR.PARTY_SUM('PUR_BILL', 'SUPPLIER_ID', 'PRBL', fromDate::date, toDate::date, sumOf, bookIDs, itemGrpIDs, itemIDs)
+$$;

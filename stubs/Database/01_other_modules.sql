@@ -52,7 +52,8 @@ CREATE SEQUENCE IF NOT EXISTS @YEAR.TRANS_ID;
 INSERT INTO @YEAR.M_ACCOUNT (ACC_CODE, ACC_NAME, ACC_TYPE_IDs, STATE_ID, TAX_TYPE)
 SELECT v.c, v.n, v.t, 24, v.x FROM (VALUES
     ('T1', 'City Transport', '6', NULL), ('D1', 'Ramesh Driver', '9', NULL),
-    ('C1', 'Krishna Stores', '1', NULL), ('S1', 'Shree Traders', '2', NULL), ('CA', 'Cash', '3', NULL),
+    ('C1', 'Krishna Stores', '1', NULL), ('S1', 'Shree Traders', '2', NULL), ('S2', 'Ganesh Suppliers', '2', NULL),
+    ('CA', 'Cash', '3', NULL),
     ('BK', 'Bank', '4', NULL), ('A1', 'Mahesh Agent', '5', NULL), ('SB', 'Sales', '7', 1),
     ('PB', 'Purchase', '8', 1), ('G1', 'Main Godown', '10', NULL), ('L1', 'Freight Ledger', '12', NULL)
 ) AS v(c, n, t, x)

@@ -2,6 +2,7 @@
 // browser (financial year, company, state). Here the host hands them over from its settings.
 using Microsoft.Extensions.Configuration;
 using Microsoft.JSInterop;
+using valbemexBlazor.Controls;
 
 namespace valbemexBlazor;
 
@@ -12,4 +13,7 @@ public static class Common
 
     public static Task<string> GetValue(string key, IJSRuntime? js = null, string def = "")
         => Task.FromResult(Session?[key] ?? def);
+
+    /// <summary>The column of the list with the name given.</summary>
+    public static DGColumn GetColumn(List<DGColumn> columns, string name) => columns.GetColumn(name);
 }

@@ -136,16 +136,18 @@ public class SqlDB(SqlSettings settings) : ISqlDB
             args.Add(name, DbValue(value));
             return name;
         }
+        // A reference left unpicked (an _ID of 0) is NULL: the registers read ISNULL(DELIVERY_ID, SUPPLIER_ID).
+        object? Value(PropertyInfo c) => c != key && c.Name.EndsWith("_ID") && Convert.ToInt32(c.GetValue(row)) == 0 ? null : c.GetValue(row);
         string Where() => $" WHERE {key.Name} = {Arg(key.GetValue(row))}";
 
         switch (status)
         {
             case AEDVStatus.Add:
                 return $"INSERT INTO {table} ({string.Join(", ", cols.Select(c => c.Name))}) " +
-                       $"VALUES ({string.Join(", ", cols.Select(c => Arg(c.GetValue(row))))})";
+                       $"VALUES ({string.Join(", ", cols.Select(c => Arg(Value(c))))})";
             case AEDVStatus.Edit:
                 return $"UPDATE {table} SET " +
-                       string.Join(", ", cols.Where(c => c != key).Select(c => $"{c.Name} = {Arg(c.GetValue(row))}")) + Where();
+                       string.Join(", ", cols.Where(c => c != key).Select(c => $"{c.Name} = {Arg(Value(c))}")) + Where();
             case AEDVStatus.Delete:
                 return $"DELETE FROM {table}" + Where();
             default:

@@ -1,6 +1,7 @@
 // Part of the SQL Server stand-in (valbemexBlazor.ISqlDB, DataAccessLib.ISqlDataAccess): runs the
-// module's T-SQL on PostgreSQL. What PostgreSQL can't express is rewritten here; the rest is left to
-// the shims of stubs/Database (text +, RTRIM of numbers, IDENT_CURRENT, MONTH).
+// module's T-SQL on PostgreSQL. What PostgreSQL can't express is rewritten here (@YEAR, brackets,
+// ISNULL, TOP, OUTER APPLY, PIVOT, EXEC, the DECLARE @X … SELECT @X print-id scripts); the rest is
+// left to the shims of stubs/Database (text +, RTRIM of numbers, IDENT_CURRENT, MONTH, OBJECT_ID).
 using System.Data;
 using System.Text.RegularExpressions;
 using Dapper;
@@ -32,14 +33,48 @@ internal static partial class TSql
                     RegexOptions.IgnoreCase | RegexOptions.Singleline)]
     private static partial Regex Concat();
 
+    // SELECT PT.a, … FROM (rows) ER PIVOT (SUM(v) FOR k IN (a, …)) AS PT: one column a row of k.
+    [GeneratedRegex(@"SELECT\s+(?:\w+\.\w+\s*,?\s*)+FROM\s*\((.*?)\)\s*(\w+)\s+PIVOT\s*\(\s*SUM\((\w+)\)\s+FOR\s+(\w+)\s+IN\s*\(([^)]*)\)\s*\)\s*AS\s+\w+",
+                    RegexOptions.IgnoreCase | RegexOptions.Singleline)]
+    private static partial Regex Pivot();
+
+    [GeneratedRegex(@"OUTER\s+APPLY\s*\(", RegexOptions.IgnoreCase)]
+    private static partial Regex OuterApply();
+
+    [GeneratedRegex(@"^\s*SELECT\s+TOP\s+(\d+)\s+", RegexOptions.IgnoreCase)]
+    private static partial Regex InnerTop();
+
     public static string Translate(string sql, string year)
     {
         sql = sql.Replace("@YEAR", year);
         sql = Brackets().Replace(sql, "$1");
         sql = Concat().Replace(sql, "SELECT COALESCE(string_agg($2, ''), '') FROM $3");
         sql = Top().Replace(sql, "SELECT $2 LIMIT $1");
+        sql = Pivot().Replace(sql, m => "SELECT " + string.Join(", ", m.Groups[5].Value.Split(',').Select(c => c.Trim())
+            .Select(c => $"SUM({m.Groups[2].Value}.{m.Groups[3].Value}) FILTER (WHERE {m.Groups[2].Value}.{m.Groups[4].Value} = '{c}') AS {c}"))
+            + $" FROM ({m.Groups[1].Value}) {m.Groups[2].Value}");
+        sql = LateralJoins(sql);
         sql = Exec().Replace(sql, "SELECT $1($2)");
         return IsNull().Replace(sql, "COALESCE(");
+    }
+
+    // OUTER APPLY (subquery) X is LEFT JOIN LATERAL (subquery) X ON TRUE; a TOP n of the subquery
+    // becomes its LIMIT n.
+    private static string LateralJoins(string sql)
+    {
+        for (var m = OuterApply().Match(sql); m.Success; m = OuterApply().Match(sql))
+        {
+            int depth = 1, end = m.Index + m.Length;
+            for (; depth > 0; end++)
+                depth += sql[end] == '(' ? 1 : sql[end] == ')' ? -1 : 0;
+            string inner = sql[(m.Index + m.Length)..(end - 1)];
+            var top = InnerTop().Match(inner);
+            if (top.Success)
+                inner = "SELECT " + inner[top.Length..] + " LIMIT " + top.Groups[1].Value;
+            var alias = Regex.Match(sql[end..], @"^\s*(\w+)");
+            sql = sql[..m.Index] + "LEFT JOIN LATERAL (" + inner + ") " + alias.Groups[1].Value + " ON TRUE" + sql[(end + alias.Length)..];
+        }
+        return sql;
     }
 
     /// <summary>A stored procedure called by name with the parameters of an object: the rows of its function.</summary>

@@ -29,7 +29,7 @@ public class PurchaseBillTests : PageTest
         var toasts = RenderToasts();
         var page = Open();
         await StartOnCredit(page);
-        Assert.Equal(["", "S1-Shree Traders"], page.FindAll("#cmbSUPPLIER_ID option").Select(o => o.TextContent));
+        Assert.Equal(["", "S2-Ganesh Suppliers", "S1-Shree Traders"], page.FindAll("#cmbSUPPLIER_ID option").Select(o => o.TextContent));
         await Press(page.Find("#detGrid .dg-add-row"));
         await Press(page.Find("#detGrid .dg-add-row"));
         await Line(page, "detGrid", 1, ("ITEM_ID", "1"), ("QTY2", "12.5"));
@@ -85,7 +85,7 @@ public class PurchaseBillTests : PageTest
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("at least 1 line", toasts.Markup));
 
-        await page.FindAll("#radBaseType input")[2].ChangeAsync(new() { Value = "3" });
+        await Anew(() => page.FindAll("#radBaseType input")[2].ChangeAsync(new() { Value = "3" }));
         await Press(page.Find("#detGrid .dg-add-row"));
         await Press(page.Find("#detGrid .dg-cell-btn[name=PUR_CHLN_NO]"));
         page.WaitForState(() => page.FindAll("#chlnDetGrid .dg-pick").Count == 1);

@@ -30,7 +30,7 @@ public class PurchaseChallanTests : PageTest
         var page = Open();
         await Press(page.Find(".pg-add"));
         await Set(page.Find("#cmbSUPPLIER_ID"), Account("S1").ToString());
-        await page.FindAll("#radBaseType input")[1].ChangeAsync(new() { Value = "2" });
+        await Anew(() => page.FindAll("#radBaseType input")[1].ChangeAsync(new() { Value = "2" }));
         await Press(page.Find("#detGrid .dg-cell-btn[name=PUR_ORDR_NO]"));
         page.WaitForState(() => page.FindAll(".dg-pick").Count == 2);
         Assert.Equal(["1 (1)", "1 (2)"], page.FindAll("#ordDetGrid tbody tr").Select(tr => tr.Children[1].TextContent));

@@ -144,7 +144,7 @@ public class SalesTests : PageTest
         var page = Open<SaleMst>(".pg-save");
         page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
         await Set(page.Find("#cmbSupId"), Account("C1").ToString());
-        await page.FindAll("#radBaseType input")[2].ChangeAsync(new() { Value = "3" });
+        await Anew(() => page.FindAll("#radBaseType input")[2].ChangeAsync(new() { Value = "3" }));
         await Press(page.Find("#detGrid .dg-add-row"));
         await Press(page.Find("#detGrid .dg-cell-btn[name=SAL_CHLN_NO]"));
         page.WaitForState(() => page.FindAll("#chlnDetGrid .dg-pick").Count == 1);

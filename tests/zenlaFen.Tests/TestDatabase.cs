@@ -88,16 +88,44 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
         where T : Microsoft.AspNetCore.Components.IComponent
     {
         foreach (var (name, value) in cells)
-            for (int attempt = 0; ; attempt++)
-                try
-                {
-                    await Set(page.FindAll($"#{grid} tbody tr")[n - 1].QuerySelector($"[name={name}]")!, value);
-                    break;
-                }
-                catch (Bunit.Rendering.UnknownEventHandlerIdException) when (attempt < 5)
-                {
-                    // The page rendered again in the background (a stock figure, say): find the cell anew.
-                }
+            await Anew(() => Set(page.FindAll($"#{grid} tbody tr")[n - 1].QuerySelector($"[name={name}]")!, value));
+    }
+
+    /// <summary>Acts again on the element found anew when the page rendered in the background (a stock figure, say) in between.</summary>
+    protected static async Task Anew(Func<Task> act)
+    {
+        for (int attempt = 0; ; attempt++)
+            try
+            {
+                await act();
+                return;
+            }
+            catch (Bunit.Rendering.UnknownEventHandlerIdException) when (attempt < 5)
+            {
+            }
+    }
+
+    /// <summary>
+    /// Adds a document on page T as a user would: on credit where the page asks a pay type, for the
+    /// party of the code given in the party box, with lines of item id and a quantity box's value.
+    /// </summary>
+    protected async Task SaveDocument<T>(string partyBox, string party, params (int item, string qty, object value)[] lines)
+        where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        var toasts = RenderToasts();
+        var page = Render<T>();
+        page.WaitForState(() => page.Find(".pg-add").GetAttribute("disabled") == null);
+        await Press(page.Find(".pg-add"));
+        if (page.FindAll("#cmbPAY_TYPE").Count > 0)
+            await Set(page.Find("#cmbPAY_TYPE"), "3");
+        await Set(page.Find(partyBox), Account(party).ToString());
+        for (int n = 1; n <= lines.Length; n++)
+        {
+            await Press(page.Find("#detGrid .dg-add-row"));
+            await Line(page, "detGrid", n, ("ITEM_ID", lines[n - 1].item), (lines[n - 1].qty, lines[n - 1].value));
+        }
+        await Press(page.Find(".pg-save"));
+        toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
     }
 
     /// <summary>The toast container of the host's layout, to read the messages pages show.</summary>

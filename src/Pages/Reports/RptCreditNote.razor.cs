@@ -95,6 +95,7 @@ namespace zenlaFen.Pages.Reports
                     new () { Name="TRANS_NO", Caption=$"{localizer["Bill"]} {localizer["No."]}", Width="80px", InputType = inputType.Link, ValueMember = "REF_NO_LINK",
                         CellAlignment = CellAlignment.CENTER, SuppressOn="BILL_ID" },
                     new () { Name="SUPPLIER", Caption=$"{localizer["Supplier"]}", Width="250px", SuppressOn="BILL_ID" },
+                    new () { Name="SUPPLIER_AREA", Caption=$"{localizer["Area"]}", Width="100px", SuppressOn="BILL_ID" },
                     new () { Name="ITEM_CODE", Caption=$"{localizer["Code"]}", Width="60px", InputType = inputType.Numeric, Format = "N0" },
                     new () { Name="ITEM_NAME", Caption=$"{localizer["Item Name"]}", Width="230px" },
                     new () { Name="QTY1", Caption=$"{localizer["Piece"]}", Width="80px", CellAlignment = CellAlignment.RIGHT, InputType = inputType.Numeric, Format = "N0",

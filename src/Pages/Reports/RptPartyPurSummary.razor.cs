@@ -5,11 +5,11 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using swfAccount.Model;
-using swfBlazor;
-using swfBlazor.Controls;
-using swfCommon.Model;
-using swfCommon.Resources;
+using valbemexAccount.Model;
+using valbemexBlazor;
+using valbemexBlazor.Controls;
+using valbemexCommon.Model;
+using valbemexCommon.Resources;
 using zenlaFen.Model;
 
 namespace zenlaFen.Pages.Reports
@@ -46,7 +46,7 @@ namespace zenlaFen.Pages.Reports
         /// </summary>
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
-            __builder.OpenComponent<SwfReport>(0);
+            __builder.OpenComponent<ValbemexReport>(0);
             __builder.AddComponentParameter(1, "ReportTitle", reportTitle);
             __builder.AddComponentParameter(2, "PageTitle", pageTitle);
             __builder.AddComponentParameter(3, "Loading", loading);
@@ -56,7 +56,7 @@ namespace zenlaFen.Pages.Reports
                 __builder2.OpenElement(6, "table");
                 __builder2.OpenElement(7, "tr");
                 __builder2.OpenElement(8, "td");
-                __builder2.OpenComponent<SwfCombo<short, AccList>>(9);
+                __builder2.OpenComponent<ValbemexCombo<short, AccList>>(9);
                 __builder2.AddComponentParameter(10, "Values", aBookIds);
                 __builder2.AddComponentParameter(11, "Name", "cmbBOOK_IDs");
                 __builder2.AddComponentParameter(12, "DataSource", bookList);
@@ -67,7 +67,7 @@ namespace zenlaFen.Pages.Reports
                 __builder2.AddComponentParameter(17, "Multiselection", true);
                 __builder2.CloseComponent();
                 __builder2.AddMarkupContent(18, "\r\n                    ");
-                __builder2.OpenComponent<SwfDate_From_To>(19);
+                __builder2.OpenComponent<ValbemexDate_From_To>(19);
                 __builder2.AddComponentParameter(20, "Type", inputType.Date);
                 __builder2.AddComponentParameter(21, "Name", "txtInftDate");
                 __builder2.AddComponentParameter(22, "Caption", (string)localizer["Date"]);
@@ -83,7 +83,7 @@ namespace zenlaFen.Pages.Reports
                 __builder2.CloseElement();
                 __builder2.AddMarkupContent(29, "\r\n                ");
                 __builder2.OpenElement(30, "td");
-                __builder2.OpenComponent<SwfCombo<int, M_ITEM_GROUP>>(31);
+                __builder2.OpenComponent<ValbemexCombo<int, M_ITEM_GROUP>>(31);
                 __builder2.AddComponentParameter(32, "Values", aItemGrpIds);
                 __builder2.AddComponentParameter(33, "Name", "cmbITEM_GRP_IDs");
                 __builder2.AddComponentParameter(34, "DataSource", itemGrpList);
@@ -97,7 +97,7 @@ namespace zenlaFen.Pages.Reports
                 __builder2.AddComponentParameter(40, "Multiselection", true);
                 __builder2.CloseComponent();
                 __builder2.AddMarkupContent(41, "\r\n                    ");
-                __builder2.OpenComponent<SwfCombo<int, M_ITEM>>(42);
+                __builder2.OpenComponent<ValbemexCombo<int, M_ITEM>>(42);
                 __builder2.AddComponentParameter(43, "Values", aItemIds);
                 __builder2.AddComponentParameter(44, "Name", "cmbITEM_IDs");
                 __builder2.AddComponentParameter(45, "DataSource", itemList);
@@ -110,7 +110,7 @@ namespace zenlaFen.Pages.Reports
                 __builder2.CloseElement();
                 __builder2.AddMarkupContent(51, "\r\n                ");
                 __builder2.OpenElement(52, "td");
-                __builder2.OpenComponent<SwfRadioB>(53);
+                __builder2.OpenComponent<ValbemexRadioB>(53);
                 __builder2.AddComponentParameter(54, "Name", "redSUM_OF");
                 __builder2.AddComponentParameter(55, "Caption", (string)localizer["View"]);
                 __builder2.AddComponentParameter(56, "Values", reportViewAs);

@@ -4,20 +4,12 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using valbemexAccount.Model;
-using valbemexAccount.Resources;
 using valbemexBlazor;
 using valbemexBlazor.Controls;
-using valbemexCommon;
 using valbemexCommon.Model;
 using valbemexCommon.Resources;
-using valbemexDataAccessLib.Library.Account;
-using valbemexDataAccessLib.Library.Inventory;
-using valbemexDataAccessLib.Library.Meta;
-using valbemexDataAccessLib.Library.ValbemexSqlHelper;
 using zenlaFen.Model;
-using zenlaFen.Resources;
 using static valbemexBlazor.Common;
-using static valbemexDataAccessLib.Library.Meta.MetaData;
 
 namespace zenlaFen.Pages.Reports {
 	[Route("/purordrregister")]

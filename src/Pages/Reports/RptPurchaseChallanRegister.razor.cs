@@ -69,7 +69,7 @@ namespace zenlaFen.Pages.Reports
                             __builder2.AddComponentParameter(12, "DataSource", bookList);
                             __builder2.AddComponentParameter(13, "FieldValue", "ID");
                             __builder2.AddComponentParameter(14, "FieldText", "ACC_NAME");
-                            __builder2.AddComponentParameter(15, "Caption", localizer["Book"]);
+                            __builder2.AddComponentParameter(15, "Caption", localizer["Book"].Value);
                             __builder2.AddComponentParameter(16, "Style", "width:110px|width:400px");
                             __builder2.AddComponentParameter(17, "Multiselection", true);
                             __builder2.CloseComponent();
@@ -80,7 +80,7 @@ namespace zenlaFen.Pages.Reports
                             __builder2.AddComponentParameter(22, "DataSource", accList);
                             __builder2.AddComponentParameter(23, "FieldValue", "ID");
                             __builder2.AddComponentParameter(24, "FieldText", "ACC_NAME");
-                            __builder2.AddComponentParameter(25, "Caption", localizer["Supplier"]);
+                            __builder2.AddComponentParameter(25, "Caption", localizer["Supplier"].Value);
                             __builder2.AddComponentParameter(26, "Style", "width:110px|width:400px");
                             __builder2.AddComponentParameter(27, "Multiselection", true);
                             __builder2.CloseComponent();
@@ -91,8 +91,8 @@ namespace zenlaFen.Pages.Reports
                             __builder2.OpenComponent<ValbemexDate_From_To>(30);
                             __builder2.AddComponentParameter(31, "Type", inputType.Date);
                             __builder2.AddComponentParameter(32, "Name", "txtInftDate");
-                            __builder2.AddComponentParameter(33, "Caption", localizer["Date"]);
-                            __builder2.AddComponentParameter(34, "ToCaption", localizer["To"]);
+                            __builder2.AddComponentParameter(33, "Caption", localizer["Date"].Value);
+                            __builder2.AddComponentParameter(34, "ToCaption", localizer["To"].Value);
                             __builder2.AddComponentParameter(35, "Style", "width:70px|width:120px|width:40px|width:120px");
                             __builder2.AddComponentParameter(36, "Value", fromDate);
                             __builder2.AddComponentParameter(37, "ValueChanged", EventCallback.Factory.Create(this, (DateTime __value) => fromDate = __value));
@@ -102,7 +102,7 @@ namespace zenlaFen.Pages.Reports
                             __builder2.AddMarkupContent(40, "\r\n                    ");
                             __builder2.OpenComponent<ValbemexRadioB>(41);
                             __builder2.AddComponentParameter(42, "Name", "rptView");
-                            __builder2.AddComponentParameter(43, "Caption", localizer["View"]);
+                            __builder2.AddComponentParameter(43, "Caption", localizer["View"].Value);
                             __builder2.AddComponentParameter(44, "Values", reportViewAs);
                             __builder2.AddComponentParameter(45, "ItemChanged", EventCallback.Factory.Create<byte>(this, RptViewChanged));
                             __builder2.AddComponentParameter(46, "Style", "width:70px|width:280px");
@@ -119,7 +119,7 @@ namespace zenlaFen.Pages.Reports
                             __builder2.AddComponentParameter(54, "DataSource", itemGrpList);
                             __builder2.AddComponentParameter(55, "FieldValue", "ID");
                             __builder2.AddComponentParameter(56, "FieldText", "ITEM_GROUP");
-                            __builder2.AddComponentParameter(57, "Caption", localizer["Item Category"]);
+                            __builder2.AddComponentParameter(57, "Caption", localizer["Item Category"].Value);
                             __builder2.AddComponentParameter(58, "Style", "width:120px|width:260px");
                             __builder2.AddComponentParameter(59, "Multiselection", true);
                             __builder2.CloseComponent();
@@ -130,7 +130,7 @@ namespace zenlaFen.Pages.Reports
                             __builder2.AddComponentParameter(64, "DataSource", itemList);
                             __builder2.AddComponentParameter(65, "FieldValue", "ID");
                             __builder2.AddComponentParameter(66, "FieldText", "ITEM_NAME");
-                            __builder2.AddComponentParameter(67, "Caption", localizer["Item"]);
+                            __builder2.AddComponentParameter(67, "Caption", localizer["Item"].Value);
                             __builder2.AddComponentParameter(68, "Style", "width:70px|width:310px");
                             __builder2.AddComponentParameter(69, "Multiselection", true);
                             __builder2.CloseComponent();

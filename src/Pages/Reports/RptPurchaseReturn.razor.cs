@@ -2,11 +2,11 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using swfAccount.Model;
-using swfBlazor;
-using swfBlazor.Controls;
-using swfCommon.Model;
-using swfCommon.Resources;
+using valbemexAccount.Model;
+using valbemexBlazor;
+using valbemexBlazor.Controls;
+using valbemexCommon.Model;
+using valbemexCommon.Resources;
 using zenlaFen.Model;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
@@ -116,11 +116,11 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
     private List<string> reportViewAs = new List<string>() { "Summary", "Details" };
     /// <summary>
     /// The page hands its title, loading state, load action and the two render fragments to
-    /// SwfReport, which lays out the filter and report areas.
+    /// ValbemexReport, which lays out the filter and report areas.
     /// </summary>
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        builder.OpenComponent<SwfReport>(0);
+        builder.OpenComponent<ValbemexReport>(0);
         builder.AddComponentParameter(1, "ReportTitle", reportTitle);
         builder.AddComponentParameter(2, "PageTitle", pageTitle);
         builder.AddComponentParameter(3, "Loading", loading);
@@ -136,7 +136,7 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
 
         // BOOK AND CUSTOMER
         builder.OpenElement(2, "td");
-        builder.OpenComponent<SwfCombo<short, AccList>>(3);
+        builder.OpenComponent<ValbemexCombo<short, AccList>>(3);
         builder.AddComponentParameter(4, "Values", aBookIds);
         builder.AddComponentParameter(5, "Name", "cmbBOOK_IDs");
         builder.AddComponentParameter(6, "DataSource", bookList);
@@ -146,7 +146,7 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
         builder.AddComponentParameter(10, "Style", "width:90px|width:380px");
         builder.AddComponentParameter(11, "Multiselection", true);
         builder.CloseComponent();
-        builder.OpenComponent<SwfCombo<short, AccList>>(12);
+        builder.OpenComponent<ValbemexCombo<short, AccList>>(12);
         builder.AddComponentParameter(13, "Values", aAccIds);
         builder.AddComponentParameter(14, "Name", "cmbACC_IDs");
         builder.AddComponentParameter(15, "DataSource", accList);
@@ -160,7 +160,7 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
 
         // DATE AND VIEW
         builder.OpenElement(21, "td");
-        builder.OpenComponent<SwfDate_From_To>(22);
+        builder.OpenComponent<ValbemexDate_From_To>(22);
         builder.AddComponentParameter(23, "Type", inputType.textDate);
         builder.AddComponentParameter(24, "Name", "txtInftDate");
         builder.AddComponentParameter(25, "Caption", (string)localizer["Date"]);
@@ -173,7 +173,7 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
         builder.AddComponentParameter(30, "ToValue", toDate);
         builder.AddComponentParameter(31, "ToValueChanged", EventCallback.Factory.Create<DateTime>(this, value => { toDate = value; }));
         builder.CloseComponent();
-        builder.OpenComponent<SwfRadioB>(32);
+        builder.OpenComponent<ValbemexRadioB>(32);
         builder.AddComponentParameter(33, "Name", "rptView");
         builder.AddComponentParameter(34, "Caption", (string)localizer["View"]);
         builder.AddComponentParameter(35, "Values", reportViewAs);
@@ -188,7 +188,7 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
 
         // ITEM GROUP AND ITEM
         builder.OpenElement(40, "td");
-        builder.OpenComponent<SwfCombo<int, M_ITEM_GROUP>>(41);
+        builder.OpenComponent<ValbemexCombo<int, M_ITEM_GROUP>>(41);
         builder.AddComponentParameter(42, "Values", aItemGrpIds);
         builder.AddComponentParameter(43, "Name", "cmbITEM_GRP_IDs");
         builder.AddComponentParameter(44, "DataSource", itemGrpList);
@@ -198,7 +198,7 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
         builder.AddComponentParameter(48, "Style", "width:100px|width:260px");
         builder.AddComponentParameter(49, "Multiselection", true);
         builder.CloseComponent();
-        builder.OpenComponent<SwfCombo<int, M_ITEM>>(50);
+        builder.OpenComponent<ValbemexCombo<int, M_ITEM>>(50);
         builder.AddComponentParameter(51, "Values", aItemIds);
         builder.AddComponentParameter(52, "Name", "cmbITEM_IDs");
         builder.AddComponentParameter(53, "DataSource", itemList);

@@ -289,7 +289,7 @@ namespace zenlaFen.Pages.Transactions
             // from 1.
             foreach (var da in taxAddLess)
             {
-                alRows.Add(new() { SR_NO = srno++, AL_ACC_ID = da.AL_ACC_ID, AL_CAPTION = da.AL_CAPTION, AL_PER = da.AL_PER, AL_AMT = da.AL_AMT });
+                alRows.Add(new() { SR_NO = srno++, AL_ACC_ID = da.AL_ACC_ID, AL_CAPTION = da.AL_CAPTION, AL_PER = da.AL_PER, AL_AMT = da.AL_AMT, AL_TYPE = da.AL_TYPE.toString().ToCharArray()[0] });
             }
 
             loading = false;

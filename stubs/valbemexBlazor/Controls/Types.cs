@@ -22,7 +22,7 @@ public enum AEDVStatus
 [Flags]
 public enum GridViewStatus
 {
-    None = 0, Pagination = 0, canExcel = 0, gvsNone = 0,
+    None = 0, Pagination = 0, canExcel = 0, gvsNone = 0, ReadOnly = 0,
     Add = 1, canAdd = 1, AddNew = 1, gvsAdd = 1,
     Edit = 2, canUpdate = 2, gvsEdit = 2,
     Delete = 4, gvsDelete = 4,
@@ -43,17 +43,20 @@ public enum inputType
 {
     Text = 1, TEXT = Text, Label = Text,
     Number, Integer = Number, numeric = Number, number = Number, NUM = Number, Numeric = Number, Decimal = Number,
-    Date, tdate = Date, date = Date, DATE = Date, DateTime = Date,
+    DECIMAL = Number, integer = Number,
+    Date, tdate = Date, date = Date, DATE = Date, DateTime = Date, textDate = Date,
     combo, Combo = combo, COMBO = combo, Combobox = combo, List = combo, LIST = combo, Lookup = combo, DropDown = combo,
-    CheckBox, Check = CheckBox, Checked = CheckBox, checkbox = CheckBox,
+    CheckBox, Check = CheckBox, Checked = CheckBox, checkbox = CheckBox, SWITCH = CheckBox,
     Button, BUTTON = Button, ButtonText = Button, ButtonOnly = Button,
+    /// <summary>A link to the address the row holds in the column's ValueMember.</summary>
+    Link, link = Link, HyperLink = Link, Hyperlink = Link, Href = Link, LinkLabel = Link, LINKBUTTON = Link, GRID_BUTTON = Link,
 }
 
 public enum CellAlignment
 {
-    Left,
-    Center, MiddleCenter = Center, TopCenter = Center,
-    Right, MiddleRight = Right, TopRight = Right,
+    Left, CenterLeft = Left,
+    Center, MiddleCenter = Center, TopCenter = Center, CENTER = Center,
+    Right, MiddleRight = Right, TopRight = Right, RIGHT = Right, CenterRight = Right,
 }
 
 /// <summary>How an entry grid edits; every page edits cell by cell.</summary>
@@ -85,6 +88,8 @@ public class DGColumn
     public IEnumerable? DataSource { get; set; }
     public string? ValueMember { get; set; }
     public string? DisplayMember { get; set; }
+    /// <summary>A row shows the value only when this field differs from the row before (one document's rows).</summary>
+    public string? SuppressOn { get; set; }
 }
 
 /// <summary>
