@@ -248,3 +248,46 @@ CREATE OR REPLACE FUNCTION @YEAR.GET_PARTY_PUR_SUM(fromDate timestamp, toDate ti
                    AVG_RATE numeric, LAST_DATE timestamp, PUR_PER numeric) LANGUAGE sql AS $$
     SELECT * FROM @YEAR.PARTY_SUM('PUR_BILL', 'SUPPLIER_ID', 'PRBL', fromDate::date, toDate::date, sumOf, bookIDs, itemGrpIDs, itemIDs)
 $$;
+
+-- GET_PARTY_SAL_SUM: the sales bills summed by VIEW_BY, with RptPartySalSummary's parameter names.
+CREATE OR REPLACE FUNCTION @YEAR.GET_PARTY_SAL_SUM(FROM_DATE timestamp, TO_DATE timestamp, VIEW_BY integer,
+    BOOK_IDs text, ITEM_GRP_IDs text, ITEM_IDs text)
+    RETURNS TABLE (CODE_NO text, ACC_NAME text, AREA_NAME text, QTY1 smallint, QTY2 numeric, NET_AMT numeric,
+                   AVG_RATE numeric, LAST_DATE timestamp, PUR_PER numeric) LANGUAGE sql AS $$
+    SELECT * FROM @YEAR.PARTY_SUM('SAL_BILL', 'CUSTOMER_ID', 'SLBL', $1::date, $2::date, $3, $4, $5, $6)
+$$;
+
+-- RPT_ITEM_SALES pay type, book ids, customer ids, item group ids, item ids, summary: the lines
+-- of the sales bills (0 or an empty list takes all), each with its bill, or with summary 1 one row
+-- a book and customer. A bill's amount comes on its first line.
+CREATE OR REPLACE FUNCTION @YEAR.RPT_ITEM_SALES(p_pay_type integer, p_books text, p_accs text, p_grps text,
+    p_items text, p_summary integer)
+    RETURNS TABLE (ID integer, BOOK text, CUSTOMER text, AREA_NAME text, ITEM_NAME text, ITEM_GROUP text,
+                   DET_QTY1 numeric, DET_QTY2 numeric, DET_AMOUNT numeric, DET_NET_AMOUNT numeric, TRANS_CHR text,
+                   TRANS_NO integer, TRANS_DATE timestamp, TOT_BILL_AMT numeric, REF_NO_LINK text) LANGUAGE sql AS $$
+    WITH l AS (
+        SELECT h.ID AS bill, bk.ACC_NAME::text AS book, cu.ACC_NAME::text AS customer, ar.AREA_NAME::text AS area,
+               i.ITEM_NAME::text AS item, g.ITEM_GROUP::text AS grp, d.QTY1 AS q1, d.QTY2 AS q2, d.AMOUNT AS amt,
+               d.NET_AMOUNT AS net, h.TRANS_CHR::text AS chr, h.TRANS_NO AS no, h.TRANS_DATE AS dt,
+               CASE WHEN row_number() OVER (PARTITION BY h.ID ORDER BY d.SR_NO) = 1 THEN h.TOT_NET_AMT ELSE 0 END AS bill_amt
+        FROM @YEAR.T_SAL_BILL h
+        JOIN @YEAR.T_SAL_BILL_DET d ON d.SAL_BILL_ID = h.ID
+        LEFT JOIN @YEAR.M_ACCOUNT bk ON bk.ID = h.BOOK_ID
+        LEFT JOIN @YEAR.M_ACCOUNT cu ON cu.ID = h.CUSTOMER_ID
+        LEFT JOIN @YEAR.M_AREA ar ON ar.ID = cu.AREA_ID
+        LEFT JOIN @YEAR.M_ITEM i ON i.ID = d.ITEM_ID
+        LEFT JOIN @YEAR.M_ITEM_GROUP g ON g.ID = i.GROUP_ID
+        WHERE h.VOU_TYPE = 'SLBL' AND COALESCE(h.IS_OPEN, 0) = 0
+          AND (COALESCE(p_pay_type, 0) = 0 OR h.PAY_TYPE = p_pay_type)
+          AND (COALESCE(p_books, '') = '' OR h.BOOK_ID = ANY (string_to_array(p_books, ',')::integer[]))
+          AND (COALESCE(p_accs, '') = '' OR h.CUSTOMER_ID = ANY (string_to_array(p_accs, ',')::integer[]))
+          AND (COALESCE(p_grps, '') = '' OR i.GROUP_ID = ANY (string_to_array(p_grps, ',')::integer[]))
+          AND (COALESCE(p_items, '') = '' OR d.ITEM_ID = ANY (string_to_array(p_items, ',')::integer[])))
+    SELECT bill, book, customer, area, item, grp, q1, q2, amt, net, chr, no, dt::timestamp, bill_amt,
+           'sales?entryid=' || bill
+    FROM l WHERE p_summary = 0
+    UNION ALL
+    SELECT 0, book, customer, MAX(area), NULL, NULL, SUM(q1), SUM(q2), SUM(amt), SUM(net), NULL, 0, NULL, NULL, NULL
+    FROM l WHERE p_summary = 1 GROUP BY book, customer
+    ORDER BY 2, 3, 13, 12
+$$;

@@ -49,13 +49,14 @@ CREATE SEQUENCE IF NOT EXISTS @YEAR.TRANS_ID;
 -- The few accounts the pages' lists need, one of each type as valbemexAccount.Model.AccTypes numbers
 -- them (1 customer, 2 supplier, 3 cash, 4 bank, 5 agent, 6 transport, 7 sales book, 8 purchase
 -- book, 9 driver, 10 godown, 12 other ledger), in the company's state (24), and a stock department.
+-- Account codes are numbers (RptSalesPriceReg reads them as int).
 INSERT INTO @YEAR.M_ACCOUNT (ACC_CODE, ACC_NAME, ACC_TYPE_IDs, STATE_ID, TAX_TYPE)
 SELECT v.c, v.n, v.t, 24, v.x FROM (VALUES
-    ('T1', 'City Transport', '6', NULL), ('D1', 'Ramesh Driver', '9', NULL),
-    ('C1', 'Krishna Stores', '1', NULL), ('S1', 'Shree Traders', '2', NULL), ('S2', 'Ganesh Suppliers', '2', NULL),
-    ('CA', 'Cash', '3', NULL),
-    ('BK', 'Bank', '4', NULL), ('A1', 'Mahesh Agent', '5', NULL), ('SB', 'Sales', '7', 1),
-    ('PB', 'Purchase', '8', 1), ('G1', 'Main Godown', '10', NULL), ('L1', 'Freight Ledger', '12', NULL)
+    ('101', 'City Transport', '6', NULL), ('102', 'Ramesh Driver', '9', NULL),
+    ('201', 'Krishna Stores', '1', NULL), ('301', 'Shree Traders', '2', NULL), ('302', 'Ganesh Suppliers', '2', NULL),
+    ('401', 'Cash', '3', NULL), ('402', 'Bank', '4', NULL), ('501', 'Mahesh Agent', '5', NULL),
+    ('601', 'Sales', '7', 1), ('602', 'Purchase', '8', 1), ('701', 'Main Godown', '10', NULL),
+    ('801', 'Freight Ledger', '12', NULL)
 ) AS v(c, n, t, x)
 WHERE NOT EXISTS (SELECT 1 FROM @YEAR.M_ACCOUNT a WHERE a.ACC_CODE = v.c);
 

@@ -20,7 +20,7 @@ internal static partial class TSql
     [GeneratedRegex(@"\bISNULL\s*\(", RegexOptions.IgnoreCase)]
     private static partial Regex IsNull();
 
-    // EXEC proc a, b, c (a statement of its own) calls the function of that name.
+    // EXEC proc a, b, c (a statement of its own) calls the function of that name, for its rows.
     [GeneratedRegex(@"\bEXEC\s+([\w.]+)[ \t]*([^;\r\n]*)", RegexOptions.IgnoreCase)]
     private static partial Regex Exec();
 
@@ -54,7 +54,7 @@ internal static partial class TSql
             .Select(c => $"SUM({m.Groups[2].Value}.{m.Groups[3].Value}) FILTER (WHERE {m.Groups[2].Value}.{m.Groups[4].Value} = '{c}') AS {c}"))
             + $" FROM ({m.Groups[1].Value}) {m.Groups[2].Value}");
         sql = LateralJoins(sql);
-        sql = Exec().Replace(sql, "SELECT $1($2)");
+        sql = Exec().Replace(sql, "SELECT * FROM $1($2)");
         return IsNull().Replace(sql, "COALESCE(");
     }
 

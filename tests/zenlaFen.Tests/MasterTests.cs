@@ -122,7 +122,7 @@ public class MasterTests : PageTest
     [Fact]
     public async Task A_vehicle_just_added_with_its_transport_and_driver_can_be_edited_and_deleted()
     {
-        var accounts = Db.Query<(short, string)>("SELECT ID, ACC_CODE FROM @YEAR.M_ACCOUNT").ToDictionary(a => a.Item2, a => a.Item1);
+        var accounts = Db.Query<(short, string)>("SELECT ID, ACC_NAME FROM @YEAR.M_ACCOUNT").ToDictionary(a => a.Item2, a => a.Item1);
         var toasts = RenderToasts();
         var page = Open<VehicleMst>();
 
@@ -131,8 +131,8 @@ public class MasterTests : PageTest
         await Set(page.Find("#txtVEHICLE_NAME"), "Tata 407");
         await Set(page.Find("#txtVEHICLE_NO"), "GJ03AB1234");
         await Set(page.Find("#cmbVEHICLE_TYPE"), "2");
-        await Set(page.Find("#cmbTRANSPORT_ID"), accounts["T1"].ToString());
-        await Set(page.Find("#cmbDRIVER_ID"), accounts["D1"].ToString());
+        await Set(page.Find("#cmbTRANSPORT_ID"), accounts["City Transport"].ToString());
+        await Set(page.Find("#cmbDRIVER_ID"), accounts["Ramesh Driver"].ToString());
         await Press(page.Find("#btnSave"));
         toasts.WaitForAssertion(() => Assert.Contains("Vehicle Add Successfully...", toasts.Markup));
 
@@ -140,7 +140,7 @@ public class MasterTests : PageTest
         await Set(page.Find("#txtVEHICLE_NO"), "GJ03AB9999");
         await Press(page.Find("#btnSave"));
         toasts.WaitForAssertion(() => Assert.Contains("Vehicle Edit Successfully...", toasts.Markup));
-        Assert.Equal([("GJ03AB9999", (short)2, accounts["T1"], accounts["D1"])],
+        Assert.Equal([("GJ03AB9999", (short)2, accounts["City Transport"], accounts["Ramesh Driver"])],
             Db.Query<(string, short, short, short)>("SELECT VEHICLE_NO, VEHICLE_TYPE, TRANSPORT_ID, DRIVER_ID FROM @YEAR.M_VEHICLE"));
 
         page = Open<VehicleMst>();

@@ -19,7 +19,7 @@ public class PurchaseBillTests : PageTest
     {
         await Press(page.Find(".pg-add"));
         await Set(page.Find("#cmbPAY_TYPE"), "3");
-        await Set(page.Find("#cmbSUPPLIER_ID"), Account("S1").ToString());
+        await Set(page.Find("#cmbSUPPLIER_ID"), Account("Shree Traders").ToString());
     }
 
     [Fact]
@@ -29,7 +29,7 @@ public class PurchaseBillTests : PageTest
         var toasts = RenderToasts();
         var page = Open();
         await StartOnCredit(page);
-        Assert.Equal(["", "S2-Ganesh Suppliers", "S1-Shree Traders"], page.FindAll("#cmbSUPPLIER_ID option").Select(o => o.TextContent));
+        Assert.Equal(["", "302-Ganesh Suppliers", "301-Shree Traders"], page.FindAll("#cmbSUPPLIER_ID option").Select(o => o.TextContent));
         await Press(page.Find("#detGrid .dg-add-row"));
         await Press(page.Find("#detGrid .dg-add-row"));
         await Line(page, "detGrid", 1, ("ITEM_ID", "1"), ("QTY2", "12.5"));
@@ -42,7 +42,7 @@ public class PurchaseBillTests : PageTest
         Assert.Equal(("PRBL", 560m, 17.90m, 17.90m, 606m), (bill.VOU_TYPE, bill.TOT_AMT, bill.TOT_TAX1, bill.TOT_TAX2, bill.TOT_NET_AMT));
         Assert.Equal([("Round Off", "+", 0.20m), ("Freight", "+", 10m), ("Discount", "-", 0m)],
             Db.Query<(string, string, decimal)>("SELECT AL_CAPTION, AL_TYPE, AL_AMT FROM @YEAR.T_PUR_BILL_DET_AL ORDER BY SR_NO"));
-        Assert.Equal([(Account("PB"), 606m), (Account("S1"), -606m)],
+        Assert.Equal([(Account("Purchase"), 606m), (Account("Shree Traders"), -606m)],
             Db.Query<(short, decimal)>("SELECT ACC_ID, AMOUNT FROM @YEAR.T_ACC_JRNL ORDER BY AMOUNT DESC"));
         Assert.Equal([(1, (decimal?)null, 12.5m), (2, 3m, 0m)],
             Db.Query<(int, decimal?, decimal)>("SELECT ITEM_ID, BAL_QTY1, BAL_QTY2 FROM @YEAR.M_ITEM_STK_DET ORDER BY ITEM_ID"));
@@ -78,7 +78,7 @@ public class PurchaseBillTests : PageTest
             INSERT INTO @YEAR.T_PUR_CHLN_DET (ID, PUR_CHLN_ID, SR_NO, ITEM_ID, QTY1, RATE, RATE_ON, AMOUNT, TAX1_PER, TAX2_PER, NET_AMOUNT, IS_ACTIVE)
                 VALUES (801, 800, 1, 2, 6, 20, 1, 120, 9, 9, 141.60, 1);
             SELECT @YEAR.UPDATE_ITEM_STK_BAL(NULL, NULL, NULL);
-            """, new { book = Account("PB"), supplier = Account("S1") });
+            """, new { book = Account("Purchase"), supplier = Account("Shree Traders") });
         var toasts = RenderToasts();
         var page = Open();
         await StartOnCredit(page);

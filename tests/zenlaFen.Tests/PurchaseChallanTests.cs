@@ -19,7 +19,7 @@ public class PurchaseChallanTests : PageTest
         INSERT INTO @YEAR.T_PUR_ORDR (ID, TRANS_NO, TRANS_DATE, BOOK_ID, SUPPLIER_ID, IS_OPEN) VALUES (900, 1, CURRENT_DATE, @book, @supplier, 0);
         INSERT INTO @YEAR.T_PUR_ORDR_DET (ID, PUR_ORDR_ID, SR_NO, ITEM_GRP_ID, ITEM_ID, QTY1, QTY2, RATE, RATE_ON, AMOUNT, IS_ACTIVE)
             VALUES (901, 900, 1, 1, 1, 0, 10, 40, 2, 400, 1), (902, 900, 2, 1, 2, 5, 0, 20, 1, 100, 1);
-        """, new { book = Account("PB"), supplier = Account("S1") });
+        """, new { book = Account("Purchase"), supplier = Account("Shree Traders") });
 
     [Fact]
     public async Task A_challan_takes_order_lines_moves_stock_prints_and_is_deleted()
@@ -29,7 +29,7 @@ public class PurchaseChallanTests : PageTest
         var toasts = RenderToasts();
         var page = Open();
         await Press(page.Find(".pg-add"));
-        await Set(page.Find("#cmbSUPPLIER_ID"), Account("S1").ToString());
+        await Set(page.Find("#cmbSUPPLIER_ID"), Account("Shree Traders").ToString());
         await Anew(() => page.FindAll("#radBaseType input")[1].ChangeAsync(new() { Value = "2" }));
         await Press(page.Find("#detGrid .dg-cell-btn[name=PUR_ORDR_NO]"));
         page.WaitForState(() => page.FindAll(".dg-pick").Count == 2);

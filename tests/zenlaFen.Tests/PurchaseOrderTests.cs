@@ -17,7 +17,7 @@ public class PurchaseOrderTests : PageTest
     {
         await Press(page.Find(".pg-add"));
         page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
-        await Set(page.Find("#cmbSupId"), Account("S1").ToString());
+        await Set(page.Find("#cmbSupId"), Account("Shree Traders").ToString());
         await Press(page.Find("#detGrid .dg-add-row"));
         await Press(page.Find("#detGrid .dg-add-row"));
         await Line(page, "detGrid", 1, ("ITEM_ID", "1"), ("QTY2", "10"));
@@ -35,7 +35,7 @@ public class PurchaseOrderTests : PageTest
         toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
 
         var order = Db.Query<T_PUR_ORDR>("SELECT * FROM @YEAR.T_PUR_ORDR").Single();
-        Assert.Equal((1, Account("PB"), Account("S1")), (order.TRANS_NO, order.BOOK_ID, order.SUPPLIER_ID));
+        Assert.Equal((1, Account("Purchase"), Account("Shree Traders")), (order.TRANS_NO, order.BOOK_ID, order.SUPPLIER_ID));
         Assert.Equal((500m, 19m, 19m, 538m), (order.TOT_AMT, order.TOT_TAX1, order.TOT_TAX2, order.TOT_NET_AMT));
         var lines = Db.Query<T_PUR_ORDR_DET>("SELECT * FROM @YEAR.T_PUR_ORDR_DET ORDER BY SR_NO");
         Assert.Equal([(1, 400m, 420m, true), (2, 100m, 118m, true)], lines.Select(l => ((int)l.SR_NO, l.AMOUNT, l.NET_AMOUNT, l.IS_ACTIVE)));
@@ -72,7 +72,7 @@ public class PurchaseOrderTests : PageTest
 
         await Press(page.WaitForElement(".pg-add"));
         page.WaitForAssertion(() => Assert.Equal("2", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
-        await Set(page.Find("#cmbSupId"), Account("S1").ToString());
+        await Set(page.Find("#cmbSupId"), Account("Shree Traders").ToString());
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("at least 1 line", toasts.Markup));
 

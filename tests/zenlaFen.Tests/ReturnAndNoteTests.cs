@@ -22,16 +22,16 @@ public class ReturnAndNoteTests : PageTest
         var page = Open<PurReturn>();
         await Press(page.Find(".pg-add"));
         await Set(page.Find("#cmbPAY_TYPE"), "3");
-        await Set(page.Find("#cmbSupId"), Account("S1").ToString());
+        await Set(page.Find("#cmbSupId"), Account("Shree Traders").ToString());
         await Press(page.Find("#detGrid .dg-add-row"));
         await Line(page, "detGrid", 1, ("ITEM_ID", "2"), ("QTY1", "4"));
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
 
         var bill = Db.Query<T_SAL_BILL>("SELECT * FROM @YEAR.T_SAL_BILL").Single();
-        Assert.Equal(("PRBLR", Account("S1"), 80m, 94m), (bill.VOU_TYPE, bill.CUSTOMER_ID, bill.TOT_AMT, bill.TOT_NET_AMT));
+        Assert.Equal(("PRBLR", Account("Shree Traders"), 80m, 94m), (bill.VOU_TYPE, bill.CUSTOMER_ID, bill.TOT_AMT, bill.TOT_NET_AMT));
         Assert.Equal([6m], Db.Query<decimal>("SELECT SUM(BAL_QTY1) FROM @YEAR.M_ITEM_STK_DET"));
-        Assert.Equal([(Account("S1"), 94m), (Account("PB"), -94m)], Db.Query<(short, decimal)>("SELECT ACC_ID, AMOUNT FROM @YEAR.T_ACC_JRNL ORDER BY AMOUNT DESC"));
+        Assert.Equal([(Account("Shree Traders"), 94m), (Account("Purchase"), -94m)], Db.Query<(short, decimal)>("SELECT ACC_ID, AMOUNT FROM @YEAR.T_ACC_JRNL ORDER BY AMOUNT DESC"));
 
         // The page starts the next return at once: Cancel shows the one saved.
         page.WaitForAssertion(() => Assert.Equal("2", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
@@ -57,13 +57,13 @@ public class ReturnAndNoteTests : PageTest
         var page = Open<CreditNote>();
         await Press(page.Find(".pg-add"));
         await Set(page.Find("#cmbPAY_TYPE"), "3");
-        await Set(page.Find("#cmbSUPPLIER_ID"), Account("C1").ToString());
+        await Set(page.Find("#cmbSUPPLIER_ID"), Account("Krishna Stores").ToString());
         await Press(page.Find("#detGrid .dg-add-row"));
         await Line(page, "detGrid", 1, ("ITEM_ID", "2"), ("QTY1", "2"));
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
         var note = Db.Query<T_PUR_BILL>("SELECT * FROM @YEAR.T_PUR_BILL").Single();
-        Assert.Equal(("CRNT", Account("C1"), 1, 47m), (note.VOU_TYPE, note.SUPPLIER_ID, note.TRANS_NO, note.TOT_NET_AMT));
+        Assert.Equal(("CRNT", Account("Krishna Stores"), 1, 47m), (note.VOU_TYPE, note.SUPPLIER_ID, note.TRANS_NO, note.TOT_NET_AMT));
         Assert.Equal([2m], Db.Query<decimal>("SELECT BAL_QTY1 FROM @YEAR.M_ITEM_STK_DET"));
 
         // The page stays in Add mode after an add: Cancel shows the note saved.
@@ -75,7 +75,7 @@ public class ReturnAndNoteTests : PageTest
 
         await Press(page.WaitForElement(".pg-add"));
         await Set(page.Find("#cmbPAY_TYPE"), "3");
-        await Set(page.Find("#cmbSUPPLIER_ID"), Account("C1").ToString());
+        await Set(page.Find("#cmbSUPPLIER_ID"), Account("Krishna Stores").ToString());
         await Press(page.Find("#detGrid .dg-add-row"));
         await Line(page, "detGrid", 1, ("ITEM_ID", "2"), ("QTY1", "1"));
         await Set(page.Find("#txtTRANS_CHR_no"), "1");

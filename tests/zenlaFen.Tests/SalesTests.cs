@@ -29,7 +29,7 @@ public class SalesTests : PageTest
         var toasts = RenderToasts();
         var page = Open<SaleOrdrMst>();
         await Press(page.Find(".pg-add"));
-        await Set(page.Find("#cmbSupId"), Account("C1").ToString());
+        await Set(page.Find("#cmbSupId"), Account("Krishna Stores").ToString());
         await Press(page.Find("#detGrid .dg-add-row"));
         await Press(page.Find("#detGrid .dg-add-row"));
         await Line(page, "detGrid", 1, ("ITEM_ID", "1"), ("QTY2", "10"));
@@ -37,7 +37,7 @@ public class SalesTests : PageTest
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
         var order = Db.Query<T_SAL_ORDR>("SELECT * FROM @YEAR.T_SAL_ORDR").Single();
-        Assert.Equal((Account("C1"), 550m, 590.50m), (order.CUSTOMER_ID, order.TOT_AMT, order.TOT_NET_AMT));
+        Assert.Equal((Account("Krishna Stores"), 550m, 590.50m), (order.CUSTOMER_ID, order.TOT_AMT, order.TOT_NET_AMT));
         Assert.Equal(2, Db.Query<int>("SELECT ID FROM @YEAR.T_SAL_ORDR_DET WHERE IS_ACTIVE = 1").Count);
 
         await Press(page.WaitForElement(".pg-edit"));
@@ -65,7 +65,7 @@ public class SalesTests : PageTest
         var toasts = RenderToasts();
         var page = Open<SalChlnMst>();
         await Press(page.Find(".pg-add"));
-        await Set(page.Find("#cmbSupId"), Account("C1").ToString());
+        await Set(page.Find("#cmbSupId"), Account("Krishna Stores").ToString());
         page.WaitForState(() => page.FindAll("#detGrid tbody tr").Count == 1);
         await Line(page, "detGrid", 1, ("ITEM2_ID", "3"), ("ITEM_ID", "1"), ("QTY1", "4"));
         Assert.Equal("200.000", page.Find("#detGrid [name=QTY2]").GetAttribute("value"));
@@ -91,12 +91,12 @@ public class SalesTests : PageTest
     {
         SeedItems();
         SeedStock();
-        Db.Execute("INSERT INTO @YEAR.M_ACCOUNT (ACC_CODE, ACC_NAME, ACC_TYPE_IDs, STATE_ID) VALUES ('C2', 'Mumbai Mart', '1', 27)");
+        Db.Execute("INSERT INTO @YEAR.M_ACCOUNT (ACC_CODE, ACC_NAME, ACC_TYPE_IDs, STATE_ID) VALUES ('202', 'Mumbai Mart', '1', 27)");
         var toasts = RenderToasts();
         var page = Open<SaleMst>(".pg-save");
         page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
         await Set(page.Find("#cmbPAY_TYPE"), "3");
-        await Set(page.Find("#cmbSupId"), Account("C2").ToString());
+        await Set(page.Find("#cmbSupId"), Account("Mumbai Mart").ToString());
         await Press(page.Find("#detGrid .dg-add-row"));
         await Press(page.Find("#detGrid .dg-add-row"));
         await Line(page, "detGrid", 1, ("ITEM_ID", "1"), ("QTY2", "10"));
@@ -105,7 +105,7 @@ public class SalesTests : PageTest
         toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
 
         var bill = Db.Query<T_SAL_BILL>("SELECT * FROM @YEAR.T_SAL_BILL").Single();
-        Assert.Equal(("SLBL", Account("C2"), 525m, 0m, 36m, 561m), (bill.VOU_TYPE, bill.CUSTOMER_ID, bill.TOT_AMT, bill.TOT_TAX1, bill.TOT_TAX3, bill.TOT_NET_AMT));
+        Assert.Equal(("SLBL", Account("Mumbai Mart"), 525m, 0m, 36m, 561m), (bill.VOU_TYPE, bill.CUSTOMER_ID, bill.TOT_AMT, bill.TOT_TAX1, bill.TOT_TAX3, bill.TOT_NET_AMT));
         Assert.Equal((90m, 17m), (Stock(1, "BAL_QTY2"), Stock(2, "BAL_QTY1")));
 
         // A new bill goes straight to its print.
@@ -139,11 +139,11 @@ public class SalesTests : PageTest
             INSERT INTO @YEAR.T_SAL_CHLN_DET (ID, SAL_CHLN_ID, SR_NO, ITEM_ID, QTY1, RATE, RATE_ON, AMOUNT, NET_AMOUNT, IS_ACTIVE)
                 VALUES (701, 700, 1, 2, 5, 25, 1, 125, 125, 1);
             SELECT @YEAR.UPDATE_ITEM_STK_BAL(NULL, NULL, NULL);
-            """, new { book = Account("SB"), customer = Account("C1") });
+            """, new { book = Account("Sales"), customer = Account("Krishna Stores") });
         var toasts = RenderToasts();
         var page = Open<SaleMst>(".pg-save");
         page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
-        await Set(page.Find("#cmbSupId"), Account("C1").ToString());
+        await Set(page.Find("#cmbSupId"), Account("Krishna Stores").ToString());
         await Anew(() => page.FindAll("#radBaseType input")[2].ChangeAsync(new() { Value = "3" }));
         await Press(page.Find("#detGrid .dg-add-row"));
         await Press(page.Find("#detGrid .dg-cell-btn[name=SAL_CHLN_NO]"));
@@ -173,13 +173,13 @@ public class SalesTests : PageTest
         var page = Open<SaleReturn>();
         await Press(page.Find(".pg-add"));
         await Set(page.Find("#cmbPAY_TYPE"), "3");
-        await Set(page.Find("#cmbSUPPLIER_ID"), Account("C1").ToString());
+        await Set(page.Find("#cmbSUPPLIER_ID"), Account("Krishna Stores").ToString());
         await Press(page.Find("#detGrid .dg-add-row"));
         await Line(page, "detGrid", 1, ("ITEM_ID", "2"), ("QTY1", "2"));
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
         var ret = Db.Query<T_PUR_BILL>("SELECT * FROM @YEAR.T_PUR_BILL").Single();
-        Assert.Equal(("SLBLR", Account("C1"), 47m), (ret.VOU_TYPE, ret.SUPPLIER_ID, ret.TOT_NET_AMT));
+        Assert.Equal(("SLBLR", Account("Krishna Stores"), 47m), (ret.VOU_TYPE, ret.SUPPLIER_ID, ret.TOT_NET_AMT));
         Assert.Equal(22m, Stock(2, "BAL_QTY1"));
 
         // The page starts the next return at once: Cancel shows the one saved.
@@ -201,14 +201,14 @@ public class SalesTests : PageTest
         var page = Open<DebitNote>();
         await Press(page.Find(".pg-add"));
         await Set(page.Find("#cmbPAY_TYPE"), "3");
-        await Set(page.Find("#cmbSupId"), Account("S1").ToString());
+        await Set(page.Find("#cmbSupId"), Account("Shree Traders").ToString());
         await Press(page.Find("#detGrid .dg-add-row"));
         await Line(page, "detGrid", 1, ("ITEM_ID", "2"), ("QTY1", "1"));
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
         var note = Db.Query<T_SAL_BILL>("SELECT * FROM @YEAR.T_SAL_BILL").Single();
-        Assert.Equal(("DRNT", Account("S1"), 24m), (note.VOU_TYPE, note.CUSTOMER_ID, note.TOT_NET_AMT));
-        Assert.Equal([(Account("S1"), 24m), (Account("PB"), -24m)], Db.Query<(short, decimal)>("SELECT ACC_ID, AMOUNT FROM @YEAR.T_ACC_JRNL ORDER BY AMOUNT DESC"));
+        Assert.Equal(("DRNT", Account("Shree Traders"), 24m), (note.VOU_TYPE, note.CUSTOMER_ID, note.TOT_NET_AMT));
+        Assert.Equal([(Account("Shree Traders"), 24m), (Account("Purchase"), -24m)], Db.Query<(short, decimal)>("SELECT ACC_ID, AMOUNT FROM @YEAR.T_ACC_JRNL ORDER BY AMOUNT DESC"));
         Assert.Equal(19m, Stock(2, "BAL_QTY1"));
 
         // The page stays in Add mode after an add: Cancel shows the note saved.
@@ -231,17 +231,17 @@ public class SalesTests : PageTest
         var toasts = RenderToasts();
         var page = Open<SaleOpen>();
         await Press(page.Find(".pg-add"));
-        await Set(page.Find("#cmbSupId"), Account("C1").ToString());
+        await Set(page.Find("#cmbSupId"), Account("Krishna Stores").ToString());
         await Set(page.Find("#txtTRANS_CHR_no"), "1");
         await Set(page.Find("#txtTOT_NET_AMT"), "1500");
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
         var bill = Db.Query<T_SAL_BILL>("SELECT * FROM @YEAR.T_SAL_BILL").Single();
-        Assert.Equal((true, Account("C1"), 1500m), (bill.IS_OPEN, bill.CUSTOMER_ID, bill.TOT_NET_AMT));
+        Assert.Equal((true, Account("Krishna Stores"), 1500m), (bill.IS_OPEN, bill.CUSTOMER_ID, bill.TOT_NET_AMT));
 
         // The page starts the next opening bill at once.
         page.WaitForAssertion(() => Assert.Equal("0", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
-        await Set(page.Find("#cmbSupId"), Account("C1").ToString());
+        await Set(page.Find("#cmbSupId"), Account("Krishna Stores").ToString());
         await Set(page.Find("#txtTRANS_CHR_no"), "1");
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("already exist!", toasts.Markup));

@@ -80,8 +80,8 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
             VALUES (1, 1, 'Sugar', 1, 2, 40, 45, 2.5, 2.5, 5, 1), (2, 2, 'Soap', 1, 1, 20, 25, 9, 9, 18, 1);
         """);
 
-    /// <summary>The id of the seeded account with the code given (stubs/Database).</summary>
-    protected short Account(string code) => Db.Query<short>("SELECT ID FROM @YEAR.M_ACCOUNT WHERE ACC_CODE = @code", new { code }).Single();
+    /// <summary>The id of the seeded account with the name given (stubs/Database).</summary>
+    protected short Account(string name) => Db.Query<short>("SELECT ID FROM @YEAR.M_ACCOUNT WHERE ACC_NAME = @name", new { name }).Single();
 
     /// <summary>Sets the cells of line n (from 1) of a grid, as name/value pairs, each as a user would.</summary>
     protected static async Task Line<T>(IRenderedComponent<T> page, string grid, int n, params (string name, object value)[] cells)
@@ -107,7 +107,7 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
 
     /// <summary>
     /// Adds a document on page T as a user would: on credit where the page asks a pay type, for the
-    /// party of the code given in the party box, with lines of item id and a quantity box's value.
+    /// party of the name given in the party box, with lines of item id and a quantity box's value.
     /// </summary>
     protected async Task SaveDocument<T>(string partyBox, string party, params (int item, string qty, object value)[] lines)
         where T : Microsoft.AspNetCore.Components.IComponent

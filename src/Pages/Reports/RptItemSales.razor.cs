@@ -247,9 +247,8 @@ namespace zenlaFen.Pages.Reports
             // A grouping change is ignored while another load or the first-render setup is
             // running.
             if (loading) return;
-            loading = true;
+            // LoadData keeps its own loading flag (and skips while it is set).
             LoadData();
-            loading = false;
             StateHasChanged();
 
         }
@@ -269,9 +268,7 @@ namespace zenlaFen.Pages.Reports
             detColumns.GetColumn("TRANS_CHR").Visible = bIsTransaction;
             detColumns.GetColumn("TRANS_NO").Visible = bIsTransaction;
             detColumns.GetColumn("TOT_BILL_AMT").Visible = bIsTransaction;
-            loading = true;
             LoadData();
-            loading = false;
             StateHasChanged();
         }
         /// <summary>

@@ -1,13 +1,11 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using swfAccount;
-using swfAccount.Model;
-using swfBlazor;
-using swfBlazor.Controls;
-using swfCommon;
-using swfCommon.Model;
-using swfCommon.Resources;
+using valbemexAccount.Model;
+using valbemexBlazor;
+using valbemexBlazor.Controls;
+using valbemexCommon.Model;
+using valbemexCommon.Resources;
 using zenlaFen.Model;
 using System.Data;
 
@@ -220,7 +218,7 @@ public partial class RptSaleOrdRegister : ComponentBase, IDisposable
                 " SL.REMARKS, SL.TOT_AMT, SL.TOT_ADD, SL.TOT_LESS, SL.TOT_TAX1, SL.TOT_TAX2, SL.TOT_TAX3, SL.TOT_TAX4, SL.TOT_TAX5, SL.TOT_NET_AMT, " +
                 " ITG.ITEM_GROUP, IT.ITEM_NAME, SLD.QTY1, SLD.QTY2, SLD.QTY3, SLD.RATE, UOM.U_NAME AS RATE_ON, SLD.AMOUNT, " +
                 " SLD.ADD_AMT, SLD.LESS_AMT, SLD.TAX1_AMT, SLD.TAX2_AMT, SLD.TAX3_AMT, SLD.TAX4_AMT, SLD.TAX5_AMT, SLD.NET_AMOUNT, " +
-                " SLD.IS_ACTIVE, SL.ID AS BILL_ID, 'saleschallan?entryid=' + RTRIM(SL.ID) AS REF_NO_LINK " +
+                " SLD.IS_ACTIVE, SL.ID AS BILL_ID, 'salesorder?entryid=' + RTRIM(SL.ID) AS REF_NO_LINK " +
                 " FROM @YEAR.T_SAL_ORDR SL " + $" LEFT JOIN @YEAR.T_SAL_ORDR_DET SLD ON SL.ID = SLD.SAL_ORDR_ID AND {rptView} = 2 " +
                 " LEFT JOIN @YEAR.M_ACCOUNT BK ON SL.BOOK_ID = BK.ID " +
                 " LEFT JOIN @YEAR.M_ACCOUNT CS ON SL.CUSTOMER_ID = CS.ID " +

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
 using Microsoft.Extensions.Localization;
-using valbemexDataAccessLib;
 using valbemexBlazor;
 using valbemexBlazor.Controls;
 using valbemexCommon.Model;
@@ -214,6 +213,7 @@ public class RptSalesReturn : ComponentBase, IDisposable
                                          new DGColumn { Name = "TRANS_CHR", Width = "50px", Caption = ".", CellAlignment = CellAlignment.MidCenter, SuppressOn = "BILL_ID" },
                                          new DGColumn { Name = "TRANS_NO", Width = "80px", Caption = localizer["Bill"] + " " + localizer["No."], InputType = inputType.Link, ValueMember = "REF_NO_LINK", CellAlignment = CellAlignment.MidCenter, SuppressOn = "BILL_ID" },
                                          new DGColumn { Name = "SUPPLIER", Width = "250px", Caption = localizer["Supplier"], SuppressOn = "BILL_ID" },
+                                         new DGColumn { Name = "SUPPLIER_AREA", Width = "100px", Caption = localizer["Area"], SuppressOn = "BILL_ID" },
                                          new DGColumn { Name = "ITEM_CODE", Width = "60px", Caption = localizer["Code"], InputType = inputType.Number, Format = "N0" },
                                          new DGColumn { Name = "ITEM_NAME", Width = "230px", Caption = localizer["Item Name"] },
                                          new DGColumn { Name = "QTY1", Width = "80px", Caption = localizer["Piece"], CellAlignment = CellAlignment.MidRight, InputType = inputType.Number, Format = "N0", FooterText = "SUM" },

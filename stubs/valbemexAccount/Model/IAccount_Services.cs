@@ -18,22 +18,24 @@ public enum AccTypes : short
     SupplierAgent = Agent,
     TRANSPORT = 6, Transport = TRANSPORT, TRANSPORTER = TRANSPORT, Transports = TRANSPORT, Transportar = TRANSPORT,
     Courier = TRANSPORT, stTransport = TRANSPORT,
-    SalesBook = 7, Sale = SalesBook, InvceType = SalesBook, stBook = SalesBook,
+    SalesBook = 7, Sale = SalesBook, InvceType = SalesBook, stBook = SalesBook, Branch = SalesBook, LedgerBook = SalesBook,
+    ChequeInHand = SalesBook, Borrower = SalesBook, Invoice = SalesBook,
     Library = 8, BookLabel = Library, PURCHASE_BOOK = Library, Cash_Bank = Library,
     DRIVER = 9, stDriver = DRIVER,
     GoDown = 10, GODOWN = GoDown, DELIVERY_AT = GoDown, Delivery = GoDown, TRANSPORT_SUPPLIER = GoDown,
     Warehouse = GoDown, BranchStock = GoDown, StoreArea = GoDown,
-    MembersNonBilling = 11, MembersTransport = MembersNonBilling,
+    MembersNonBilling = 11, MembersTransport = MembersNonBilling, MemberAc = MembersNonBilling,
     OrdinaryCreditors = 12, GENERAL = OrdinaryCreditors, PartyCustomer = OrdinaryCreditors,
     CustRatansar = OrdinaryCreditors, stClient = OrdinaryCreditors, Sundry = OrdinaryCreditors,
     Expense = OrdinaryCreditors, Ledgers = OrdinaryCreditors,
     Customer = 101, SundryDebtors = Customer, Customers = Customer, DirectCustomer = Customer, stparty = Customer,
-    Party = Customer, Debtors = Customer,
+    Debtors = Customer, Receivables = Customer, CashParty = Customer, Both = Customer, CUSTOMER = Customer,
     Supplier = 102, SUPPLIER = Supplier, SUNDRY_CREDITOR = Supplier, MerchandiseCreditors = Supplier,
     SundryCreditors = Supplier, Creditors = Supplier, Suppliers = Supplier,
     DebtorsCreditors = 103,
     Debitors = 105,
     CashBank = 106,
+    Party = 107,
     Book = 104, BOOK = Book, Principal = Book, Books = Book, CashOrBank = Book,
 }
 
@@ -66,7 +68,8 @@ public class Account_Services(ISqlDataAccess db) : IAccount_Services
     /// The account types of a list: customers and suppliers come with the cash and bank accounts
     /// (the pay types pick among them), the parties of a debit note are both, a book list takes
     /// sales and purchase books, and CashBank (a book list in one register, a party list in
-    /// another) the cash and bank accounts and the books.
+    /// another) the cash and bank accounts and the books; Party (the parties of the sales challans,
+    /// the book list of the customer summary) the customers and the sales books.
     /// </summary>
     internal static int[] Types(AccTypes accType) => accType switch
     {
@@ -76,6 +79,7 @@ public class Account_Services(ISqlDataAccess db) : IAccount_Services
         AccTypes.Book => [7, 8],
         AccTypes.Debitors => [1, 2, 3, 4],
         AccTypes.CashBank => [3, 4, 7, 8],
+        AccTypes.Party => [1, 3, 4, 7],
         _ => [(int)accType],
     };
 

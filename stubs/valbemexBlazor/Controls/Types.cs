@@ -22,7 +22,7 @@ public enum AEDVStatus
 [Flags]
 public enum GridViewStatus
 {
-    None = 0, Pagination = 0, canExcel = 0, gvsNone = 0, ReadOnly = 0,
+    None = 0, Pagination = 0, canExcel = 0, gvsNone = 0, ReadOnly = 0, GVS_VISIBLE = 0,
     Add = 1, canAdd = 1, AddNew = 1, gvsAdd = 1,
     Edit = 2, canUpdate = 2, gvsEdit = 2,
     Delete = 4, gvsDelete = 4,
@@ -43,7 +43,7 @@ public enum inputType
 {
     Text = 1, TEXT = Text, Label = Text,
     Number, Integer = Number, numeric = Number, number = Number, NUM = Number, Numeric = Number, Decimal = Number,
-    DECIMAL = Number, integer = Number,
+    DECIMAL = Number, integer = Number, NUMBER = Number,
     Date, tdate = Date, date = Date, DATE = Date, DateTime = Date, textDate = Date,
     combo, Combo = combo, COMBO = combo, Combobox = combo, List = combo, LIST = combo, Lookup = combo, DropDown = combo,
     CheckBox, Check = CheckBox, Checked = CheckBox, checkbox = CheckBox, SWITCH = CheckBox,
@@ -55,8 +55,10 @@ public enum inputType
 public enum CellAlignment
 {
     Left, CenterLeft = Left,
-    Center, MiddleCenter = Center, TopCenter = Center, CENTER = Center,
-    Right, MiddleRight = Right, TopRight = Right, RIGHT = Right, CenterRight = Right,
+    Center, MiddleCenter = Center, TopCenter = Center, CENTER = Center, Middle = Center, MidCenter = Center,
+    CenterAlign = Center, HorizontalCenter = Center,
+    Right, MiddleRight = Right, TopRight = Right, RIGHT = Right, CenterRight = Right, MidRight = Right,
+    RightAlign = Right, HorizontalRight = Right,
 }
 
 /// <summary>How an entry grid edits; every page edits cell by cell.</summary>
