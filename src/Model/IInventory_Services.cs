@@ -15,5 +15,7 @@ namespace zenlaFen.Model
         Task<List<T_CHLN_DET_VIEW>> GetPurChallanDet(short bookID, short partyID);
         Task<List<T_ORDR_DET_VIEW>> GetSalOrderDet(short bookID, short partyID);
         Task<List<T_CHLN_DET_VIEW>> GetSalChallanDet(short bookID, short partyID);
+        /// <summary>The connection string of the database the lists come from.</summary>
+        string GetDBConStr();
     }
 }

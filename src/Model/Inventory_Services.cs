@@ -192,6 +192,8 @@ namespace zenlaFen.Model
             return _db.LoadDataAsync<T_CHLN_DET_VIEW>(strSQL, new { });
         }
 
+        public string GetDBConStr() => _db.ConnectionString;
+
 
     }
 }

@@ -7,6 +7,7 @@ namespace DataAccessLib;
 public interface ISqlDataAccess
 {
     Task<List<T>> LoadDataAsync<T>(string sql, object param);
+    string ConnectionString { get; }
 }
 
 public class SqlDataAccess(SqlSettings settings) : ISqlDataAccess
@@ -14,4 +15,6 @@ public class SqlDataAccess(SqlSettings settings) : ISqlDataAccess
     private readonly PgDb db = new(settings);
 
     public Task<List<T>> LoadDataAsync<T>(string sql, object param) => db.QueryAsync<T>(sql, param);
+
+    public string ConnectionString => settings.ConnectionString;
 }

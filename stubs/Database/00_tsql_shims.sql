@@ -44,3 +44,11 @@ CREATE OR REPLACE FUNCTION public.month(date) RETURNS integer
 -- OBJECT_ID('schema.name'): an id of the table or other relation named, NULL when there is none.
 CREATE OR REPLACE FUNCTION public.object_id(name text) RETURNS integer
     LANGUAGE sql STABLE AS 'SELECT (to_regclass(name)::oid::bigint & 2147483647)::integer';
+
+-- DATEADD('day', n, date) (the stand-in quotes the unit): the date moved by n units.
+CREATE OR REPLACE FUNCTION public.dateadd(unit text, n integer, d timestamp) RETURNS timestamp
+    LANGUAGE sql IMMUTABLE AS 'SELECT d + n * (''1 '' || unit)::interval';
+
+-- GETDATE(): now, without a time zone.
+CREATE OR REPLACE FUNCTION public.getdate() RETURNS timestamp
+    LANGUAGE sql STABLE AS 'SELECT LOCALTIMESTAMP';

@@ -14,6 +14,12 @@ public static class Common
     public static Task<string> GetValue(string key, IJSRuntime? js = null, string def = "")
         => Task.FromResult(Session?[key] ?? def);
 
+    /// <summary>
+    /// A company-level table (the company's settings CO_SETT, its tax table M_TAX), which lives
+    /// beside the year schemas in the schema COMPANY.
+    /// </summary>
+    public static string IncludeCompId(string table) => "COMPANY." + table;
+
     /// <summary>The column of the list with the name given.</summary>
     public static DGColumn GetColumn(List<DGColumn> columns, string name) => columns.GetColumn(name);
 }

@@ -12,6 +12,13 @@ namespace valbemexBlazor;
 public interface ISqlDB
 {
     Task<List<T>> GetDataAsync<T>(string sql, object? param = null, CommandType commandType = CommandType.Text);
+    /// <summary>The same, as the GST register names the command type.</summary>
+    Task<List<T>> GetDataAsync<T>(string sql, object? param, CommandType? aType) => GetDataAsync<T>(sql, param, aType ?? CommandType.Text);
+    Task UpdateSqlAsync(string sql, object? param, CommandType commandType = CommandType.Text);
+    /// <summary>The first value of a query on the database of the connection string given, as text.</summary>
+    string getString(string sql, string connStr);
+    Task<List<M_XL_SETTING>> GetXL_Settings(string xlName);
+    Task<List<M_XL_SETTING_DET>> GetXL_SettingDet(int xlId);
     Task<T> ExecScalerAsync<T>(string sql, object? param = null, CommandType commandType = CommandType.Text);
     T ExecScaler<T>(string sql, object? param = null, CommandType commandType = CommandType.Text);
     Task<int> GetNewIDAsync(string table, string column, int step = 1);
@@ -41,6 +48,19 @@ public class SqlDB(SqlSettings settings) : ISqlDB
 
     public T ExecScaler<T>(string sql, object? param = null, CommandType commandType = CommandType.Text)
         => db.Scalar<T>(sql, param);
+
+    public Task UpdateSqlAsync(string sql, object? param, CommandType commandType = CommandType.Text)
+        => db.ExecuteAsync(sql, param);
+
+    public string getString(string sql, string connStr) => new PgDb(settings with { ConnectionString = connStr }).Scalar<string>(sql, null) ?? "";
+
+    /// <summary>The sheets an Excel export fills (M_XL_SETTING), in order.</summary>
+    public Task<List<M_XL_SETTING>> GetXL_Settings(string xlName)
+        => db.QueryAsync<M_XL_SETTING>("SELECT * FROM @YEAR.M_XL_SETTING WHERE XL_NAME = @xlName ORDER BY ID", new { xlName });
+
+    /// <summary>Which sheet column takes which report field (M_XL_SETTING_DET).</summary>
+    public Task<List<M_XL_SETTING_DET>> GetXL_SettingDet(int xlId)
+        => db.QueryAsync<M_XL_SETTING_DET>("SELECT * FROM @YEAR.M_XL_SETTING_DET WHERE XL_ID = @xlId", new { xlId });
 
     /// <summary>
     /// A new key: with no table, the next of the counter shared by every document row (the
@@ -168,4 +188,23 @@ public class SqlDB(SqlSettings settings) : ISqlDB
         DateTime d when d == DateTime.MinValue => null,
         _ => value,
     };
+}
+
+/// <summary>A sheet of an Excel export: its name and the first row and column the rows go to.</summary>
+public class M_XL_SETTING
+{
+    public int ID { get; set; }
+    public string? XL_NAME { get; set; }
+    public string XL_SHEET_NAME { get; set; } = "";
+    public int ROW_START { get; set; }
+    public int COL_START { get; set; }
+}
+
+/// <summary>The sheet column (1-based, as text) that takes a report field.</summary>
+public class M_XL_SETTING_DET
+{
+    public int ID { get; set; }
+    public int XL_ID { get; set; }
+    public string COL_NAME { get; set; } = "";
+    public string? XL_COL_INDEX { get; set; }
 }

@@ -1,7 +1,8 @@
 // Part of the SQL Server stand-in (valbemexBlazor.ISqlDB, DataAccessLib.ISqlDataAccess): runs the
 // module's T-SQL on PostgreSQL. What PostgreSQL can't express is rewritten here (@YEAR, brackets,
-// ISNULL, TOP, OUTER APPLY, PIVOT, EXEC, the DECLARE @X … SELECT @X print-id scripts); the rest is
-// left to the shims of stubs/Database (text +, RTRIM of numbers, IDENT_CURRENT, MONTH, OBJECT_ID).
+// ISNULL, TOP, OUTER APPLY, PIVOT, EXEC, the DECLARE @X … SELECT @X print-id scripts and variables,
+// DATEADD's unit); the rest is left to the shims of stubs/Database (text +, RTRIM of numbers,
+// IDENT_CURRENT, MONTH, OBJECT_ID, DATEADD, GETDATE).
 using System.Data;
 using System.Text.RegularExpressions;
 using Dapper;
@@ -38,6 +39,18 @@ internal static partial class TSql
                     RegexOptions.IgnoreCase | RegexOptions.Singleline)]
     private static partial Regex Pivot();
 
+    // DECLARE @X type on its own declares a variable that the next pattern does without.
+    [GeneratedRegex(@"\bDECLARE\s+@\w+\s+\w+(\([\d,\s]*\))?\s*(;\s*|$)", RegexOptions.IgnoreCase)]
+    private static partial Regex Declare();
+
+    // SELECT @X = expr FROM …; statement: the statement with @X the value of that query.
+    [GeneratedRegex(@"\bSELECT\s+@(\w+)\s*=\s*(.+?)\s+FROM\s+([^;]+);\s*([^;]*)", RegexOptions.IgnoreCase)]
+    private static partial Regex Assign();
+
+    // DATEADD(DAY, n, date) names its unit bare; the shim dateadd takes it as text.
+    [GeneratedRegex(@"\bDATEADD\s*\(\s*(\w+)\s*,", RegexOptions.IgnoreCase)]
+    private static partial Regex DateAdd();
+
     [GeneratedRegex(@"OUTER\s+APPLY\s*\(", RegexOptions.IgnoreCase)]
     private static partial Regex OuterApply();
 
@@ -50,6 +63,9 @@ internal static partial class TSql
         sql = Brackets().Replace(sql, "$1");
         sql = Concat().Replace(sql, "SELECT COALESCE(string_agg($2, ''), '') FROM $3");
         sql = Top().Replace(sql, "SELECT $2 LIMIT $1");
+        sql = Declare().Replace(sql, "");
+        sql = Assign().Replace(sql, m => m.Groups[4].Value.Replace("@" + m.Groups[1].Value, $"(SELECT {m.Groups[2].Value} FROM {m.Groups[3].Value})"));
+        sql = DateAdd().Replace(sql, "dateadd('$1',");
         sql = Pivot().Replace(sql, m => "SELECT " + string.Join(", ", m.Groups[5].Value.Split(',').Select(c => c.Trim())
             .Select(c => $"SUM({m.Groups[2].Value}.{m.Groups[3].Value}) FILTER (WHERE {m.Groups[2].Value}.{m.Groups[4].Value} = '{c}') AS {c}"))
             + $" FROM ({m.Groups[1].Value}) {m.Groups[2].Value}");

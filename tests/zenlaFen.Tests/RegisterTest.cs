@@ -3,10 +3,11 @@ namespace zenlaFen.Tests;
 /// <summary>Report pages read as a user sees them: filters picked, loaded, the grid's rows, groups and footer.</summary>
 public abstract class RegisterTest : PageTest
 {
-    protected IRenderedComponent<T> OpenReport<T>() where T : Microsoft.AspNetCore.Components.IComponent
+    /// <summary>The report once its lists are loaded (the ready element shows) and it loads no more.</summary>
+    protected IRenderedComponent<T> OpenReport<T>(string ready = "#cmbBOOK_IDs option") where T : Microsoft.AspNetCore.Components.IComponent
     {
         var page = Render<T>();
-        page.WaitForState(() => page.FindAll("#cmbBOOK_IDs option").Count > 0 && page.Find(".rpt-load").GetAttribute("disabled") == null);
+        page.WaitForState(() => page.FindAll(ready).Count > 0 && page.Find(".rpt-load").GetAttribute("disabled") == null);
         return page;
     }
 
@@ -21,19 +22,19 @@ public abstract class RegisterTest : PageTest
     }
 
     /// <summary>The report's rows, each cell by the caption of its column.</summary>
-    protected static List<Dictionary<string, string>> Shown<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent
-        => page.FindAll("#rptGrid tbody tr:not(.dg-group)").Select(tr => Cells(page, tr)).ToList();
+    protected static List<Dictionary<string, string>> Shown<T>(IRenderedComponent<T> page, string grid = "rptGrid") where T : Microsoft.AspNetCore.Components.IComponent
+        => page.FindAll($"#{grid} tbody tr:not(.dg-group):not(.dg-loading)").Select(tr => Cells(page, tr, grid)).ToList();
 
     protected static Dictionary<string, string> Footer<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent
-        => Cells(page, page.Find("#rptGrid tfoot tr"));
+        => Cells(page, page.Find("#rptGrid tfoot tr"), "rptGrid");
 
     protected static List<string> Groups<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent
         => page.FindAll("#rptGrid tr.dg-group").Select(tr => tr.TextContent.Trim()).ToList();
 
-    private static Dictionary<string, string> Cells<T>(IRenderedComponent<T> page, AngleSharp.Dom.IElement tr) where T : Microsoft.AspNetCore.Components.IComponent
+    private static Dictionary<string, string> Cells<T>(IRenderedComponent<T> page, AngleSharp.Dom.IElement tr, string grid) where T : Microsoft.AspNetCore.Components.IComponent
     {
         var cells = new Dictionary<string, string>();
-        foreach (var (head, td) in page.FindAll("#rptGrid thead th").Zip(tr.Children))
+        foreach (var (head, td) in page.FindAll($"#{grid} thead th").Zip(tr.Children))
             cells[head.TextContent] = td.TextContent.Trim();
         return cells;
     }

@@ -57,8 +57,8 @@ namespace zenlaFen.Pages.Reports
     //___________________
     string reportTitle { get; set; } = "";
     /// <summary>
-    /// 1 is the first option in the view radio. LoadData sends show_detail = true only when this is
-    /// 1.
+    /// 1 is the first option in the view radio (Summary). LoadData sends show_detail = true only
+    /// when this is 2 (Details).
     /// </summary>
     byte rptView = 1;
     int screenHeight = 450;
@@ -288,7 +288,7 @@ namespace zenlaFen.Pages.Reports
             item_grp_ids = string.Join(",", aItemGrpId),
             item_compIds = string.Join(",", aItemCmpIds),
             dept_ids = sDeptIDs,
-            show_detail = (rptView == 1 ? true : false),
+            show_detail = (rptView == 2 ? true : false),
           }, CommandType.StoredProcedure);
 
         string sItemName = "";

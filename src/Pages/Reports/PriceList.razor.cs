@@ -225,6 +225,15 @@ public class RptGstSum : ComponentBase
             sl = new() { STD_ID = 7, STD_VALUE = "PYR Sales Return" };
             gstTypes.Add(sl);
         }
+        // One column a field of GST_RPT, amounts summed; the number opens the document.
+        foreach (PropertyInfo prop in typeof(GST_RPT).GetProperties())
+        {
+            bool amount = prop.PropertyType == typeof(decimal);
+            detColumns.Add(new DGColumn { Name = prop.Name, Caption = localizer[prop.Name], Width = "120px", Visible = prop.Name != "REF_LINK",
+                InputType = prop.Name == "TRANS_NO" ? inputType.Link : amount ? inputType.Number : inputType.Text, ValueMember = "REF_LINK",
+                Format = amount ? "N2" : null, FooterText = amount ? "SUM" : null, CellAlignment = amount ? CellAlignment.Right : CellAlignment.Left });
+        }
+        StateHasChanged();
     }
     private void typeChanged()
     {

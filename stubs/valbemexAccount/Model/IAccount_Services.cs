@@ -19,8 +19,8 @@ public enum AccTypes : short
     TRANSPORT = 6, Transport = TRANSPORT, TRANSPORTER = TRANSPORT, Transports = TRANSPORT, Transportar = TRANSPORT,
     Courier = TRANSPORT, stTransport = TRANSPORT,
     SalesBook = 7, Sale = SalesBook, InvceType = SalesBook, stBook = SalesBook, Branch = SalesBook, LedgerBook = SalesBook,
-    ChequeInHand = SalesBook, Borrower = SalesBook, Invoice = SalesBook,
-    Library = 8, BookLabel = Library, PURCHASE_BOOK = Library, Cash_Bank = Library,
+    ChequeInHand = SalesBook, Borrower = SalesBook, Invoice = SalesBook, SALE = SalesBook,
+    Library = 8, BookLabel = Library, PURCHASE_BOOK = Library, Cash_Bank = Library, PURCHASE = Library,
     DRIVER = 9, stDriver = DRIVER,
     GoDown = 10, GODOWN = GoDown, DELIVERY_AT = GoDown, Delivery = GoDown, TRANSPORT_SUPPLIER = GoDown,
     Warehouse = GoDown, BranchStock = GoDown, StoreArea = GoDown,
@@ -60,6 +60,7 @@ public interface IAccount_Services
 {
     Task<List<AccList>> GetAccList(AccTypes accType, string cWhere = "", bool WithCode = true);
     Task<List<M_DEPARTMENT>> GetDepartmentList(short id = 0, string cWhere = "");
+    Task<List<AccList>> QryBookList(DateTime date);
 }
 
 public class Account_Services(ISqlDataAccess db) : IAccount_Services
@@ -88,6 +89,15 @@ public class Account_Services(ISqlDataAccess db) : IAccount_Services
     /// the account code before the name.
     /// </summary>
     public Task<List<AccList>> GetAccList(AccTypes accType, string cWhere = "", bool WithCode = true)
+        => Accounts(Types(accType), cWhere, WithCode);
+
+    /// <summary>
+    /// The books of the GST register: sales (type 7, or 16) and purchase (8, or 17). The books here
+    /// hold no dates, so the date given keeps them all.
+    /// </summary>
+    public Task<List<AccList>> QryBookList(DateTime date) => Accounts([7, 8, 16, 17], "", false);
+
+    private Task<List<AccList>> Accounts(int[] types, string cWhere, bool WithCode)
         => db.LoadDataAsync<AccList>(
             "SELECT A.ID, A.ACC_CODE, "
             + (WithCode ? "COALESCE(RTRIM(A.ACC_CODE) || '-', '') || A.ACC_NAME" : "A.ACC_NAME") + " AS ACC_NAME, "
@@ -96,7 +106,7 @@ public class Account_Services(ISqlDataAccess db) : IAccount_Services
             + "WHERE string_to_array(A.ACC_TYPE_IDs COLLATE \"C\", ',')::int[] && @types"
             + (string.IsNullOrWhiteSpace(cWhere) ? "" : $" AND ({cWhere})")
             + " ORDER BY A.ACC_NAME",
-            new { types = Types(accType) });
+            new { types });
 
     /// <summary>The departments, or the one of the id given; cWhere adds a condition.</summary>
     public Task<List<M_DEPARTMENT>> GetDepartmentList(short id = 0, string cWhere = "")

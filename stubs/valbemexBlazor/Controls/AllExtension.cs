@@ -20,9 +20,17 @@ public static class AllExtension
 
     public static decimal toDecimal(this decimal value) => value;
 
+    public static decimal toDecimal(this string? value)
+        => decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal n) ? n : 0;
+
+    /// <summary>"True" (in any case) is true; anything else false.</summary>
+    public static bool ToBool(this string? value) => bool.TryParse(value?.Trim(), out bool b) && b;
+
     /// <summary>A date such as "2026/04/01"; text that is no date gives DateTime.MinValue.</summary>
     public static DateTime toDateTime(this string? value)
         => DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? date : DateTime.MinValue;
+
+    public static DateTime toDateTime(this DateTime value) => value;
 
     /// <summary>An amount formatted with thousands groups, regrouped the Indian way: 12,34,567.00.</summary>
     public static string toLungNum(this string value)

@@ -12,7 +12,7 @@ namespace valbemexBlazor.Controls;
 public enum AEDVStatus
 {
     None, Indifinate = None,
-    Add, New = Add, AddNew = Add, Adding = Add, Insert = Add, NewAdd = Add,
+    Add, New = Add, AddNew = Add, Adding = Add, Insert = Add, NewAdd = Add, ADD = Add,
     Edit, Updating = Edit,
     Delete, Deleting = Delete,
     View, Print = View, Load = View, Find = View,
@@ -41,7 +41,7 @@ public enum GridViewStatus
 /// </summary>
 public enum inputType
 {
-    Text = 1, TEXT = Text, Label = Text,
+    Text = 1, TEXT = Text, Label = Text, text = Text,
     Number, Integer = Number, numeric = Number, number = Number, NUM = Number, Numeric = Number, Decimal = Number,
     DECIMAL = Number, integer = Number, NUMBER = Number,
     Date, tdate = Date, date = Date, DATE = Date, DateTime = Date, textDate = Date,
@@ -56,9 +56,9 @@ public enum CellAlignment
 {
     Left, CenterLeft = Left,
     Center, MiddleCenter = Center, TopCenter = Center, CENTER = Center, Middle = Center, MidCenter = Center,
-    CenterAlign = Center, HorizontalCenter = Center,
+    CenterAlign = Center, HorizontalCenter = Center, caCenter = Center,
     Right, MiddleRight = Right, TopRight = Right, RIGHT = Right, CenterRight = Right, MidRight = Right,
-    RightAlign = Right, HorizontalRight = Right,
+    RightAlign = Right, HorizontalRight = Right, right = Right,
 }
 
 /// <summary>How an entry grid edits; every page edits cell by cell.</summary>

@@ -36,6 +36,7 @@ public interface ICommon_Service
 {
     Task<List<M_STD_LIST>> GetStdList(string lCardName, string cWhere = "", string cOrderBy = "");
     Task<List<M_APP_SETTINGS>> GetDefValues(string pageName);
+    List<M_STD_LIST> QryMonthList();
 }
 
 public class Common_Service(ISqlDataAccess db) : ICommon_Service
@@ -53,4 +54,9 @@ public class Common_Service(ISqlDataAccess db) : ICommon_Service
         => db.LoadDataAsync<M_APP_SETTINGS>(
             "SELECT NAME, VALUE, FROM_VAL, TO_VAL FROM @YEAR.M_APP_SETTINGS WHERE MENU_NAME = @pageName ORDER BY ID",
             new { pageName });
+
+    /// <summary>The months, numbered 1 (January) to 12.</summary>
+    public List<M_STD_LIST> QryMonthList()
+        => Enumerable.Range(1, 12).Select(m => new M_STD_LIST
+            { STD_ID = (byte)m, STD_VALUE = System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat.GetMonthName(m) }).ToList();
 }
