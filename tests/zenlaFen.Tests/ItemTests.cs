@@ -17,19 +17,12 @@ public class ItemTests : PageTest
                 Db.Query<short>("SELECT ID FROM @YEAR.M_TAX").Single(), Db.Query<short>("SELECT ID FROM @YEAR.M_DEPARTMENT").First());
     }
 
-    private IRenderedComponent<ItemMst> Open()
-    {
-        var page = Render<ItemMst>();
-        page.WaitForState(() => page.Find(".pg-add").GetAttribute("disabled") == null);
-        return page;
-    }
-
     [Fact]
     public async Task An_item_is_added_with_its_rates_and_opening_stock_and_edited()
     {
         var (unit, group, tax, dept) = Seed();
         var toasts = RenderToasts();
-        var page = Open();
+        var page = Open<ItemMst>();
         Assert.Equal(["", "G-Grocery"], page.FindAll("#cmbGrpId option").Select(o => o.TextContent));
 
         await Press(page.Find(".pg-add"));
@@ -74,7 +67,7 @@ public class ItemTests : PageTest
         Db.Execute("INSERT INTO @YEAR.M_ITEM (ID, ITEM_CODE, ITEM_NAME, GROUP_ID, UNIT_ID, IS_ACTIVE) VALUES (1, 1, 'Sugar', @group, @unit, 1), (2, 2, 'Salt', @group, @unit, 1)",
                    new { group, unit });
         var toasts = RenderToasts();
-        var page = Open();
+        var page = Open<ItemMst>();
         page.WaitForAssertion(() => Assert.Equal("Salt", page.Find("#txtITEM_NAME").GetAttribute("value")));
 
         await Press(page.Find(".pg-search"));

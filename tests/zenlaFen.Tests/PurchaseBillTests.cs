@@ -8,13 +8,6 @@ namespace zenlaFen.Tests;
 /// <summary>Purchase bills (/purchase): direct or by challan, with taxes, add/less and round-off.</summary>
 public class PurchaseBillTests : PageTest
 {
-    private IRenderedComponent<PurMst> Open()
-    {
-        var page = Render<PurMst>();
-        page.WaitForState(() => page.Find(".pg-add").GetAttribute("disabled") == null);
-        return page;
-    }
-
     private async Task StartOnCredit(IRenderedComponent<PurMst> page)
     {
         await Press(page.Find(".pg-add"));
@@ -27,7 +20,7 @@ public class PurchaseBillTests : PageTest
     {
         SeedItems();
         var toasts = RenderToasts();
-        var page = Open();
+        var page = Open<PurMst>();
         await StartOnCredit(page);
         Assert.Equal(["", "302-Ganesh Suppliers", "301-Shree Traders"], page.FindAll("#cmbSUPPLIER_ID option").Select(o => o.TextContent));
         await Press(page.Find("#detGrid .dg-add-row"));
@@ -80,7 +73,7 @@ public class PurchaseBillTests : PageTest
             SELECT @YEAR.UPDATE_ITEM_STK_BAL(NULL, NULL, NULL);
             """, new { book = Account("Purchase"), supplier = Account("Shree Traders") });
         var toasts = RenderToasts();
-        var page = Open();
+        var page = Open<PurMst>();
         await StartOnCredit(page);
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("at least 1 line", toasts.Markup));

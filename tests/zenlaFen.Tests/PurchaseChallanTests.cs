@@ -7,13 +7,6 @@ namespace zenlaFen.Tests;
 /// <summary>Purchase challans (/purchasechallan): goods received by hand or from order lines.</summary>
 public class PurchaseChallanTests : PageTest
 {
-    private IRenderedComponent<PurChlnMst> Open()
-    {
-        var page = Render<PurChlnMst>();
-        page.WaitForState(() => page.Find(".pg-add").GetAttribute("disabled") == null);
-        return page;
-    }
-
     /// <summary>Order 1 of the supplier: 10 kg of sugar at 40 and 5 soaps at 20.</summary>
     private void SeedOrder() => Db.Execute("""
         INSERT INTO @YEAR.T_PUR_ORDR (ID, TRANS_NO, TRANS_DATE, BOOK_ID, SUPPLIER_ID, IS_OPEN) VALUES (900, 1, CURRENT_DATE, @book, @supplier, 0);
@@ -27,7 +20,7 @@ public class PurchaseChallanTests : PageTest
         SeedItems();
         SeedOrder();
         var toasts = RenderToasts();
-        var page = Open();
+        var page = Open<PurChlnMst>();
         await Press(page.Find(".pg-add"));
         await Set(page.Find("#cmbSUPPLIER_ID"), Account("Shree Traders").ToString());
         await Anew(() => page.FindAll("#radBaseType input")[1].ChangeAsync(new() { Value = "2" }));

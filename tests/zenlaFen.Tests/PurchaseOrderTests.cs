@@ -6,13 +6,6 @@ namespace zenlaFen.Tests;
 /// <summary>Purchase orders (/purchaseorder).</summary>
 public class PurchaseOrderTests : PageTest
 {
-    private IRenderedComponent<PurOrdrMst> Open()
-    {
-        var page = Render<PurOrdrMst>();
-        page.WaitForState(() => page.Find(".pg-add").GetAttribute("disabled") == null);
-        return page;
-    }
-
     private async Task AddOrder(IRenderedComponent<PurOrdrMst> page)
     {
         await Press(page.Find(".pg-add"));
@@ -29,7 +22,7 @@ public class PurchaseOrderTests : PageTest
     {
         SeedItems();
         var toasts = RenderToasts();
-        var page = Open();
+        var page = Open<PurOrdrMst>();
         await AddOrder(page);
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
@@ -47,7 +40,7 @@ public class PurchaseOrderTests : PageTest
         toasts.WaitForAssertion(() => Assert.Contains("Entry Update Successfully.", toasts.Markup));
         Assert.Equal(656m, Db.Query<decimal>("SELECT TOT_NET_AMT FROM @YEAR.T_PUR_ORDR").Single());
 
-        page = Open();
+        page = Open<PurOrdrMst>();
         await Press(page.Find(".pg-search"));
         await Press(page.FindAll(".vx-search button").First(b => b.TextContent == DateTime.Now.Month.ToString()));
         page.WaitForState(() => page.FindAll(".vx-search .vx-grid tbody tr").Count == 1);
@@ -65,7 +58,7 @@ public class PurchaseOrderTests : PageTest
     {
         SeedItems();
         var toasts = RenderToasts();
-        var page = Open();
+        var page = Open<PurOrdrMst>();
         await AddOrder(page);
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));

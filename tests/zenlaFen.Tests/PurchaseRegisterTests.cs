@@ -11,8 +11,7 @@ public class PurchaseRegisterTests : RegisterTest
     {
         SeedItems();
         var toasts = RenderToasts();
-        var bill = Render<PurMst>();
-        bill.WaitForState(() => bill.Find(".pg-add").GetAttribute("disabled") == null);
+        var bill = Open<PurMst>();
         await Press(bill.Find(".pg-add"));
         await Set(bill.Find("#cmbPAY_TYPE"), "3");
         await Set(bill.Find("#cmbSUPPLIER_ID"), Account("Shree Traders").ToString());

@@ -6,13 +6,6 @@ namespace zenlaFen.Tests;
 /// <summary>Purchase returns (/purchasereturn, kept in T_SAL_BILL) and credit notes (/creditnote, in T_PUR_BILL).</summary>
 public class ReturnAndNoteTests : PageTest
 {
-    private IRenderedComponent<T> Open<T>() where T : Microsoft.AspNetCore.Components.IComponent
-    {
-        var page = Render<T>();
-        page.WaitForState(() => page.Find(".pg-add").GetAttribute("disabled") == null);
-        return page;
-    }
-
     [Fact]
     public async Task A_purchase_return_takes_goods_out_of_stock_posts_prints_and_is_deleted()
     {

@@ -10,8 +10,7 @@ public class SalesRegisterTests : RegisterTest
     private async Task<int> SaveBill()
     {
         var toasts = RenderToasts();
-        var bill = Render<SaleMst>();
-        bill.WaitForState(() => bill.Find(".pg-save").GetAttribute("disabled") == null);
+        var bill = Open<SaleMst>(".pg-save");
         bill.WaitForAssertion(() => Assert.Equal("1", bill.Find("#txtTRANS_CHR_no").GetAttribute("value")));
         await Set(bill.Find("#cmbPAY_TYPE"), "3");
         await Set(bill.Find("#cmbSupId"), Account("Krishna Stores").ToString());

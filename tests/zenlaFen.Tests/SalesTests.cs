@@ -7,13 +7,6 @@ namespace zenlaFen.Tests;
 /// <summary>The sales documents: orders, challans, bills, returns, debit notes and opening bills.</summary>
 public class SalesTests : PageTest
 {
-    private IRenderedComponent<T> Open<T>(string ready = ".pg-add") where T : Microsoft.AspNetCore.Components.IComponent
-    {
-        var page = Render<T>();
-        page.WaitForState(() => page.FindAll(ready).Any(b => b.GetAttribute("disabled") == null));
-        return page;
-    }
-
     /// <summary>Opening stock in department 1: 100 kg of sugar and 20 soaps.</summary>
     private void SeedStock() => Db.Execute("""
         INSERT INTO @YEAR.M_ITEM_OPEN_STOCK (DEPT_ID, ITEM_ID, OPEN_QTY1, OPEN_QTY2) VALUES (1, 1, 0, 100), (1, 2, 20, 0);

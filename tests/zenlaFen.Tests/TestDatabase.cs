@@ -105,6 +105,14 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
             }
     }
 
+    /// <summary>Page T once its lists are loaded: the element given (the Add button) is there and enabled.</summary>
+    protected IRenderedComponent<T> Open<T>(string ready = ".pg-add") where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        var page = Render<T>();
+        page.WaitForState(() => page.FindAll(ready).Any(b => b.GetAttribute("disabled") == null));
+        return page;
+    }
+
     /// <summary>
     /// Adds a document on page T as a user would: on credit where the page asks a pay type, for the
     /// party of the name given in the party box, with lines of item id and a quantity box's value.
@@ -113,8 +121,7 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
         where T : Microsoft.AspNetCore.Components.IComponent
     {
         var toasts = RenderToasts();
-        var page = Render<T>();
-        page.WaitForState(() => page.Find(".pg-add").GetAttribute("disabled") == null);
+        var page = Open<T>();
         await Press(page.Find(".pg-add"));
         if (page.FindAll("#cmbPAY_TYPE").Count > 0)
             await Set(page.Find("#cmbPAY_TYPE"), "3");
