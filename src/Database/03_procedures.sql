@@ -7,6 +7,8 @@
 -- Out: sales challans, and sales bills, purchase returns and debit notes (T_SAL_BILL).
 -- A bill line made from a challan line moved its stock with the challan. A sales line with a
 -- second item (ITEM2_ID) takes its pieces (QTY1) from that item and the rest from ITEM_ID.
+-- A bill, return or note without a department (the return and note pages set none) moves the stock
+-- of the first department, the one the document pages start with.
 CREATE OR REPLACE VIEW @YEAR.V_STOCK_MOVE AS
     SELECT NULL AS DOC, NULL::integer AS DOC_ID, NULL AS VOU_TYPE, NULL AS VOU_NO,
            NULL::date AS TRANS_DATE, NULL::smallint AS PARTY_ID, o.DEPT_ID, o.ITEM_ID,
@@ -22,7 +24,8 @@ CREATE OR REPLACE VIEW @YEAR.V_STOCK_MOVE AS
     UNION ALL
     SELECT CASE h.VOU_TYPE WHEN 'PRBL' THEN 'purchase' WHEN 'SLBLR' THEN 'salesreturn' ELSE 'creditnote' END, h.ID,
            h.VOU_TYPE, trim(COALESCE(h.TRANS_CHR, '') || ' ' || h.TRANS_NO), h.TRANS_DATE, h.SUPPLIER_ID,
-           h.DEPARTMENT_ID, d.ITEM_ID, COALESCE(d.ITEM_COMP_ID, 0), COALESCE(d.ITEM_BATCH_NO, ''),
+           COALESCE(NULLIF(h.DEPARTMENT_ID, 0), (SELECT MIN(ID) FROM @YEAR.M_DEPARTMENT)),
+           d.ITEM_ID, COALESCE(d.ITEM_COMP_ID, 0), COALESCE(d.ITEM_BATCH_NO, ''),
            d.ITEM_SERIAL_NO, d.MFG_DATE, d.EXP_DATE, COALESCE(d.QTY1, 0), COALESCE(d.QTY2, 0), COALESCE(d.QTY3, 0)
     FROM @YEAR.T_PUR_BILL_DET d JOIN @YEAR.T_PUR_BILL h ON h.ID = d.PUR_BILL_ID
     WHERE h.VOU_TYPE IN ('PRBL', 'SLBLR', 'CRNT') AND COALESCE(d.PUR_CHLN_DET_ID, 0) = 0
@@ -40,7 +43,8 @@ CREATE OR REPLACE VIEW @YEAR.V_STOCK_MOVE AS
     UNION ALL
     SELECT CASE h.VOU_TYPE WHEN 'SLBL' THEN 'sales' WHEN 'PRBLR' THEN 'purchasereturn' ELSE 'debitnote' END, h.ID,
            h.VOU_TYPE, trim(COALESCE(h.TRANS_CHR, '') || ' ' || h.TRANS_NO), h.TRANS_DATE, h.CUSTOMER_ID,
-           h.DEPARTMENT_ID, x.ITEM_ID, x.COMP, x.BATCH, NULL, NULL, NULL, x.Q1, x.Q2, x.Q3
+           COALESCE(NULLIF(h.DEPARTMENT_ID, 0), (SELECT MIN(ID) FROM @YEAR.M_DEPARTMENT)),
+           x.ITEM_ID, x.COMP, x.BATCH, NULL, NULL, NULL, x.Q1, x.Q2, x.Q3
     FROM @YEAR.T_SAL_BILL_DET d JOIN @YEAR.T_SAL_BILL h ON h.ID = d.SAL_BILL_ID
     CROSS JOIN LATERAL (VALUES
         (d.ITEM_ID, COALESCE(d.ITEM_COMP_ID, 0), COALESCE(d.ITEM_BATCH_NO, ''),
@@ -49,13 +53,18 @@ CREATE OR REPLACE VIEW @YEAR.V_STOCK_MOVE AS
     WHERE h.VOU_TYPE IN ('SLBL', 'PRBLR', 'DRNT') AND COALESCE(d.SAL_CHLN_DET_ID, 0) = 0 AND x.ITEM_ID > 0;
 
 -- UPDATE_ITEM_STK_BAL item, company, batch: recomputes the stock balances of M_ITEM_STK_DET, one
--- row per department, item, company and batch, from every stock movement (V_STOCK_MOVE). NULL
--- means every item, company or batch; item 0 means none.
+-- row per department, item, company and batch, from every stock movement (V_STOCK_MOVE). A named
+-- item has every row of it recomputed, so no row it no longer holds stays; NULL means every item,
+-- company or batch; item 0 means none.
 CREATE OR REPLACE FUNCTION @YEAR.UPDATE_ITEM_STK_BAL(p_item_id integer, p_comp_id integer, p_batch text)
     RETURNS void LANGUAGE plpgsql AS $$
 BEGIN
     IF p_item_id = 0 THEN
         RETURN;
+    END IF;
+    IF p_item_id IS NOT NULL THEN
+        p_comp_id := NULL;
+        p_batch := NULL;
     END IF;
 
     DELETE FROM @YEAR.M_ITEM_STK_DET s
@@ -161,15 +170,15 @@ $$;
 
 -- PRINT_DOC doc, party column, pay list, ids: the print rows of the documents whose ids are
 -- listed (comma-separated), in id and line order. The add/less rows come as the first three, a
--- '-' row with a minus amount. Addresses, GST numbers and the company's own details live outside
--- this module and stay empty.
+-- '-' row with a minus amount. The party's GST number comes from its account; addresses and the
+-- company's own details live outside this module and stay empty.
 CREATE OR REPLACE FUNCTION @YEAR.PRINT_DOC(p_doc text, p_party text, p_pay_list text, p_ids text)
     RETURNS SETOF @YEAR.BILL_PRINT LANGUAGE plpgsql AS $$
 BEGIN
     RETURN QUERY EXECUTE format($q$
         SELECT h.ID, to_char(h.TRANS_DATE, 'DD-MM-YYYY'), h.TRANS_CHR::text, h.TRANS_NO::text, h.DUE_DAYS::integer,
                ag.ACC_NAME::text, pt.STD_VALUE::text,
-               pa.ACC_NAME::text, NULL, NULL, par.AREA_NAME::text, NULL, NULL, NULL, NULL, NULL,
+               pa.ACC_NAME::text, NULL, NULL, par.AREA_NAME::text, NULL, NULL, NULL, pa.GST_NO::text, NULL,
                dl.ACC_NAME::text, NULL, NULL, dla.AREA_NAME::text, NULL, NULL, NULL,
                d.SR_NO::integer, i.ITEM_NAME::text, i.HSN_CODE::text, d.QTY1::smallint, d.QTY2, d.QTY3, d.RATE,
                u.U_NAME::text, d.AMOUNT, d.ADD_AMT, d.LESS_AMT, d.TAX1_AMT, d.TAX2_AMT, d.TAX3_AMT, d.TAX4_AMT,

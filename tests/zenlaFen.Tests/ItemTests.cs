@@ -85,6 +85,26 @@ public class ItemTests : PageTest
     }
 
     [Fact]
+    public async Task An_opening_row_removed_by_an_edit_leaves_no_balance()
+    {
+        var (unit, group, _, dept) = Seed();
+        Db.Execute("""
+            INSERT INTO @YEAR.M_ITEM_COMPANY (ID, COMP_CODE, COMP_NAME, IS_ACTIVE) VALUES (3, 1, 'Acme', 1);
+            INSERT INTO @YEAR.M_ITEM (ID, ITEM_CODE, ITEM_NAME, GROUP_ID, UNIT_ID, ITEM_COMP_ID, IS_ACTIVE) VALUES (1, 1, 'Soap', @group, @unit, 3, 1);
+            INSERT INTO @YEAR.M_ITEM_OPEN_STOCK (DEPT_ID, ITEM_ID, ITEM_COMP_ID, ITEM_BATCH_NO, OPEN_QTY1) VALUES (@dept, 1, 3, 'B1', 35), (@dept, 1, 3, 'B2', 12);
+            SELECT @YEAR.UPDATE_ITEM_STK_BAL(1, NULL, NULL);
+            """, new { group, unit, dept });
+        var toasts = RenderToasts();
+        var page = Open<ItemMst>();
+        page.WaitForState(() => page.FindAll("#detGrid tbody tr").Count == 2);
+        await Press(page.Find(".pg-edit"));
+        await Press(page.FindAll("#detGrid .dg-remove-row")[1]);
+        await Press(page.Find(".pg-save"));
+        toasts.WaitForAssertion(() => Assert.Contains("Item Edit Successfully...", toasts.Markup));
+        Assert.Equal([("B1", 35m)], Db.Query<(string, decimal)>("SELECT ITEM_BATCH_NO, BAL_QTY1 FROM @YEAR.M_ITEM_STK_DET"));
+    }
+
+    [Fact]
     public void UPDATE_ITEM_STK_BAL_sums_opening_stock_and_document_lines_per_department_company_and_batch()
     {
         Db.Execute("""
@@ -104,8 +124,8 @@ public class ItemTests : PageTest
         Assert.Empty(Db.Query<int>("SELECT ID FROM @YEAR.M_ITEM_STK_DET"));
 
         Db.Execute("SELECT @YEAR.UPDATE_ITEM_STK_BAL(5, 3, 'B1')");
-        Assert.Equal([(1, 5, "B1", 15m, new DateTime(2027, 1, 31)), (20, 5, "B1", 4m, DateTime.MinValue)],
-            Db.Query<(int, int, string, decimal, DateTime)>("SELECT DEPT_ID, ITEM_ID, ITEM_BATCH_NO, BAL_QTY1, COALESCE(EXP_DATE, '0001-01-01') FROM @YEAR.M_ITEM_STK_DET ORDER BY DEPT_ID"));
+        Assert.Equal([(1, 5, "B1", 15m, new DateTime(2027, 1, 31)), (1, 5, "", -3m, DateTime.MinValue), (20, 5, "B1", 4m, DateTime.MinValue)],
+            Db.Query<(int, int, string, decimal, DateTime)>("SELECT DEPT_ID, ITEM_ID, COALESCE(ITEM_BATCH_NO, ''), BAL_QTY1, COALESCE(EXP_DATE, '0001-01-01') FROM @YEAR.M_ITEM_STK_DET ORDER BY DEPT_ID, BAL_QTY1 DESC"));
 
         Db.Execute("SELECT @YEAR.UPDATE_ITEM_STK_BAL(NULL, NULL, NULL)");
         Assert.Equal([(1, 5, 15m, 0m), (1, 5, -3m, 0m), (1, 6, 50m, -7.5m), (20, 5, 4m, 0m)],

@@ -16,6 +16,24 @@ public class PurchaseBillTests : PageTest
     }
 
     [Fact]
+    public async Task The_stock_footer_reads_a_whole_number_of_pieces()
+    {
+        SeedItems();
+        Db.Execute("INSERT INTO @YEAR.M_ITEM_OPEN_STOCK (DEPT_ID, ITEM_ID, OPEN_QTY1) VALUES (1, 2, 10); SELECT @YEAR.UPDATE_ITEM_STK_BAL(2, NULL, NULL);");
+        var page = Open<PurMst>();
+        await StartOnCredit(page);
+        await Press(page.Find("#detGrid .dg-add-row"));
+        await Line(page, "detGrid", 1, ("ITEM_ID", "2"));
+        // The figure is read in the background and shows at the page's next render, a quantity typed.
+        for (int n = 1; n < 100 && !page.Find("#detGrid tfoot").TextContent.Contains("Stock"); n++)
+        {
+            await Task.Delay(100);
+            await Line(page, "detGrid", 1, ("QTY1", n));
+        }
+        Assert.Contains("Stock : 10.", page.Find("#detGrid tfoot").TextContent);
+    }
+
+    [Fact]
     public async Task A_bill_with_taxes_and_add_less_rows_rounds_off_posts_moves_stock_prints_and_is_deleted()
     {
         SeedItems();

@@ -43,6 +43,15 @@ public class ReturnAndNoteTests : PageTest
     }
 
     [Fact]
+    public async Task A_return_moves_the_stock_of_the_department_the_pages_start_with()
+    {
+        SeedItems();
+        Db.Execute("INSERT INTO @YEAR.M_ITEM_OPEN_STOCK (DEPT_ID, ITEM_ID, OPEN_QTY1) VALUES (1, 2, 20); SELECT @YEAR.UPDATE_ITEM_STK_BAL(2, NULL, NULL);");
+        await SaveDocument<SaleReturn>("#cmbSUPPLIER_ID", "Krishna Stores", (2, "QTY1", "3"));
+        Assert.Equal([((short)1, 23m)], Db.Query<(short, decimal)>("SELECT DEPT_ID, BAL_QTY1 FROM @YEAR.M_ITEM_STK_DET"));
+    }
+
+    [Fact]
     public async Task A_credit_note_is_added_edited_refused_a_used_number_and_deleted()
     {
         SeedItems();
@@ -61,6 +70,7 @@ public class ReturnAndNoteTests : PageTest
 
         // The page stays in Add mode after an add: Cancel shows the note saved.
         await Press(page.WaitForElement(".pg-cancel"));
+        page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
         await Press(page.WaitForElement(".pg-edit"));
         await Line(page, "detGrid", 1, ("QTY1", "3"));
         await Press(page.Find(".pg-save"));

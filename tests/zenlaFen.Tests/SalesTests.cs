@@ -206,6 +206,7 @@ public class SalesTests : PageTest
 
         // The page stays in Add mode after an add: Cancel shows the note saved.
         await Press(page.WaitForElement(".pg-cancel"));
+        page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
         await Press(page.WaitForElement(".pg-edit"));
         await Line(page, "detGrid", 1, ("QTY1", "2"));
         await Press(page.Find(".pg-save"));

@@ -54,8 +54,8 @@ public class StockAndGstTests : RegisterTest
     {
         await SaveMoves();
         var page = OpenReport<RptStockRegister>("#cmbDEPT_IDs option");
-        page.WaitForState(() => Shown(page).Count == 2);
-        Assert.Equal([("Main Store", "10", "5", "2", "13", "260"), ("", "0", "0", "1", "-1", "-20")],
+        page.WaitForState(() => Shown(page).Count == 1);
+        Assert.Equal([("Main Store", "10", "5", "3", "12", "240")],
             Shown(page).Select(r => (r["Department"], r["Opening"], r["Receive"], r["Issue"], r["Closing"], r["Purchase Amount"])));
         Assert.Equal("12", Footer(page)["Closing"]);
     }

@@ -4,6 +4,10 @@ using Microsoft.Extensions.Configuration;
 using Npgsql;
 using valbemexBlazor;
 
+// The pages load and save in the background (async void); tests run one at a time so that no
+// other test's load delays them past a wait.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace zenlaFen.Tests;
 
 /// <summary>

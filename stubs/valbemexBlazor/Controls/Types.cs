@@ -28,10 +28,10 @@ public enum GridViewStatus
     Delete = 4, gvsDelete = 4,
     AED = 7, AddEditDelete = 7, single_click_Expedit = 7,
     View = 8, canView = 8, Insert = 8,
-    /// <summary>Save and Cancel stand for the whole entry set: Add, Edit, Delete and View.</summary>
-    Save = 15, Cancel = 15,
     Search = 16, gvsSearch = 16,
     Print = 128, gvsPrint = 128,
+    /// <summary>Save and Cancel stand for the whole entry set: Add, Edit, Delete, View and Print.</summary>
+    Save = 143, Cancel = 143,
     All = 255,
 }
 
