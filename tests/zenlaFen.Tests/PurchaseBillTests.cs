@@ -34,6 +34,30 @@ public class PurchaseBillTests : PageTest
     }
 
     [Fact]
+    public async Task A_bill_print_leaves_out_a_credit_note_of_the_same_book_and_number()
+    {
+        SeedItems();
+        Db.Execute("""
+            INSERT INTO @YEAR.T_PUR_BILL (ID, VOU_TYPE, TRANS_NO, TRANS_DATE, BOOK_ID, SUPPLIER_ID, IS_OPEN) VALUES (900, 'CRNT', 1, CURRENT_DATE, @book, @party, 0);
+            INSERT INTO @YEAR.T_PUR_BILL_DET (ID, PUR_BILL_ID, SR_NO, ITEM_ID, QTY1) VALUES (901, 900, 1, 1, 1);
+            """, new { book = Account("Purchase"), party = Account("Krishna Stores") });
+        var toasts = RenderToasts();
+        var page = Open<PurMst>();
+        await StartOnCredit(page);
+        await Press(page.Find("#detGrid .dg-add-row"));
+        await Line(page, "detGrid", 1, ("ITEM_ID", "2"), ("QTY1", "3"));
+        await Press(page.Find(".pg-save"));
+        toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
+        await Press(page.WaitForElement(".pg-print"));
+        await Press(page.Find("#btnSave"));
+        toasts.WaitForAssertion(() => Assert.Contains("Entry Print Successfully.", toasts.Markup));
+        using var book = new ExcelPackage(new MemoryStream(Convert.FromBase64String((string)JSInterop.VerifyInvoke("excelForPrint").Arguments[1]!)));
+        var sheet = book.Workbook.Worksheets.Single();
+        int party = Enumerable.Range(1, sheet.Dimension.Columns).First(c => sheet.Cells[1, c].Text == "PARTY_NAME");
+        Assert.Equal(["Shree Traders"], Enumerable.Range(2, sheet.Dimension.Rows - 1).Select(r => sheet.Cells[r, party].Text));
+    }
+
+    [Fact]
     public async Task A_bill_with_taxes_and_add_less_rows_rounds_off_posts_moves_stock_prints_and_is_deleted()
     {
         SeedItems();

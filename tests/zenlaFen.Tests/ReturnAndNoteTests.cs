@@ -52,6 +52,16 @@ public class ReturnAndNoteTests : PageTest
     }
 
     [Fact]
+    public async Task A_return_from_the_company_state_takes_cgst_and_sgst_and_one_from_another_state_igst()
+    {
+        SeedItems();
+        Db.Execute("INSERT INTO @YEAR.M_ACCOUNT (ACC_CODE, ACC_NAME, ACC_TYPE_IDs, STATE_ID) VALUES ('202', 'Mumbai Mart', '1', 27)");
+        await SaveDocument<SaleReturn>("#cmbSUPPLIER_ID", "Krishna Stores", (2, "QTY1", "2"));
+        await SaveDocument<SaleReturn>("#cmbSUPPLIER_ID", "Mumbai Mart", (2, "QTY1", "2"));
+        Assert.Equal([(3.6m, 3.6m, 0m), (0m, 0m, 7.2m)], Db.Query<(decimal, decimal, decimal)>("SELECT TOT_TAX1, TOT_TAX2, TOT_TAX3 FROM @YEAR.T_PUR_BILL ORDER BY ID"));
+    }
+
+    [Fact]
     public async Task A_credit_note_is_added_edited_refused_a_used_number_and_deleted()
     {
         SeedItems();

@@ -158,6 +158,31 @@ public class SalesTests : PageTest
     }
 
     [Fact]
+    public async Task A_bill_by_order_keeps_the_rate_of_the_order_line()
+    {
+        SeedItems();
+        SeedStock();
+        Db.Execute("""
+            INSERT INTO @YEAR.T_SAL_ORDR (ID, TRANS_NO, TRANS_DATE, BOOK_ID, CUSTOMER_ID) VALUES (600, 6, CURRENT_DATE, @book, @customer);
+            INSERT INTO @YEAR.T_SAL_ORDR_DET (ID, SAL_ORDR_ID, SR_NO, ITEM_ID, QTY1, RATE, RATE_ON, AMOUNT, NET_AMOUNT, IS_ACTIVE)
+                VALUES (601, 600, 1, 2, 2, 24, 1, 48, 48, 1);
+            """, new { book = Account("Sales"), customer = Account("Krishna Stores") });
+        var toasts = RenderToasts();
+        var page = Open<SaleMst>(".pg-save");
+        page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
+        await Set(page.Find("#cmbSupId"), Account("Krishna Stores").ToString());
+        await Anew(() => page.FindAll("#radBaseType input")[1].ChangeAsync(new() { Value = "2" }));
+        await Press(page.Find("#detGrid .dg-add-row"));
+        await Press(page.Find("#detGrid .dg-cell-btn[name=SAL_ORDR_NO]"));
+        page.WaitForState(() => page.FindAll("#ordDetGrid .dg-pick").Count == 1);
+        await page.Find("#ordDetGrid .dg-pick").ChangeAsync(new() { Value = true });
+        await Press(page.Find(".dlg-ok"));
+        await Press(page.Find(".pg-save"));
+        toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
+        Assert.Equal([(601, 24m, 48m)], Db.Query<(int, decimal, decimal)>("SELECT SAL_ORDR_DET_ID, RATE, AMOUNT FROM @YEAR.T_SAL_BILL_DET"));
+    }
+
+    [Fact]
     public async Task A_sales_return_brings_goods_back_into_stock_and_is_deleted()
     {
         SeedItems();

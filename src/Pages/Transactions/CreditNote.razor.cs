@@ -856,6 +856,9 @@ public class CreditNote : ComponentBase, IDisposable
     }
     private void partyChanged(object? row)
     {
+        if (row == null) return;
+        // cellValidated takes TAX3 only for a party from another state.
+        equalState = nCmpStateId == ((AccList)row).STATE_ID;
     }
 
     private void deliveryChanged(object ? row)
@@ -882,7 +885,7 @@ public class CreditNote : ComponentBase, IDisposable
         // SQL Server builds a comma-separated list of matching IDs in one variable. The trailing
         // comma is trimmed before the list is used.
         var IDs = "DECLARE @X VARCHAR(MAX) = ''; SELECT @X += RTRIM(S.ID) + ',' FROM @YEAR.T_PUR_BILL S  WHERE ISNULL(S.TRANS_CHR,'') = " + cPrintChr.toSql("C", false) + " "
-                        + $" AND S.BOOK_ID = {printBookID} "
+                        + $" AND S.BOOK_ID = {printBookID} AND S.VOU_TYPE = {cVouType.toSql()} "
                         + $" AND S.TRANS_NO BETWEEN {nPrintFrom} AND {nPrintTo};"
                         + " SELECT @X;";
         var cId = _db.ExecScaler<string>(IDs).TrimEnd(',');
@@ -984,8 +987,8 @@ public class CreditNote : ComponentBase, IDisposable
                     row.RATE_ON = aItem.UNIT_ID;
 
                     // With BASE_BY 3 all item tax percents are copied as they are. Otherwise TAX3
-                    // and TAX1/TAX2 are used as alternatives: a positive TAX3 replaces TAX1 and
-                    // TAX2.
+                    // and TAX1/TAX2 are used as alternatives: for a party from another state a
+                    // positive TAX3 replaces TAX1 and TAX2.
                     if (bindRow.BASE_BY == 3)
                     {
                         row.TAX1_PER = aItem.TAX1_PER;
@@ -1001,13 +1004,12 @@ public class CreditNote : ComponentBase, IDisposable
                         row.TAX1_PER = 0;
                         row.TAX2_PER = 0;
                         row.TAX3_PER = 0;
-                        if (aItem.TAX3_PER > 0)
+                        if (!equalState && aItem.TAX3_PER > 0)
                         {
                             tSrv.ShowInfo("Client from other state.");
                             row.TAX3_PER = aItem.TAX3_PER;
                         }else
                         {
-                            tSrv.ShowInfo("Client from other state.");
                             row.TAX1_PER = aItem.TAX1_PER;
                             row.TAX2_PER = aItem.TAX2_PER;
                         }
@@ -1679,6 +1681,7 @@ public class CreditNote : ComponentBase, IDisposable
     private int nPrintTo;
     private short printBookID;
     private int nCmpStateId;
+    private bool equalState;
     private DateTime dueDate;
     private int searchFromNo;
     private int searchToNo;

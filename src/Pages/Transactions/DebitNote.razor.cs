@@ -976,7 +976,7 @@ namespace zenlaFen.Pages.Transactions
 			// SaleBillPrint takes. The trailing comma is trimmed below.
 			string cSql = "DECLARE @X VARCHAR(MAX) = ''; SELECT @X += RTRIM(S.ID) + ',' FROM @YEAR.T_SAL_BILL S " +
 				"WHERE ISNULL(S.TRANS_CHR,'') = " + cPrintChr.toSql("C", false) + " " +
-				$" AND S.BOOK_ID = {printBookID} " +
+				$" AND S.BOOK_ID = {printBookID} AND S.VOU_TYPE = {cVouType.toSql("S", true)} " +
 				$" AND S.TRANS_NO BETWEEN {nPrintFrom} AND {nPrintTo};" +
 				" SELECT @X;";
 			string ID = _db.ExecScaler<string>(cSql).TrimEnd(',');

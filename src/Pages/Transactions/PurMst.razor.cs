@@ -1043,7 +1043,7 @@ public class PurMst : ComponentBase, IDisposable
         // trimmed before it is passed to the print.
         string sql = $"DECLARE @X VARCHAR(MAX) = ''; SELECT @X += RTRIM(S.ID) + ',' FROM @YEAR.T_PUR_BILL S " +
             $" WHERE ISNULL(S.TRANS_CHR,'') = {cPrintChr.toSql("C", false)} " +
-            $" AND S.BOOK_ID = {printBookID} " +
+            $" AND S.BOOK_ID = {printBookID} AND S.VOU_TYPE = {cVouType.toSql("S")} " +
             $" AND S.TRANS_NO BETWEEN {nPrintFrom} AND {nPrintTo};" +
             $" SELECT @X;";
         string sIDs = _db.ExecScaler<string>(sql).TrimEnd(',');

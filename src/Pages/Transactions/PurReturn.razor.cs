@@ -77,6 +77,7 @@ namespace zenlaFen.Pages.Transactions
         short printBookID = 0;
 
         private int nCmpStateId = 0;
+        private bool equalState = false;
         private DateTime dueDate;
         private int searchFromNo = 0;
         private int searchToNo = 0;
@@ -393,6 +394,9 @@ namespace zenlaFen.Pages.Transactions
 
         void partyChanged(object row)
         {
+            if (row == null) return;
+            // cellValidated takes TAX3 only for a party from another state.
+            equalState = nCmpStateId == ((AccList)row).STATE_ID;
         }
 
         void deliveryChanged(object row)
@@ -419,7 +423,7 @@ namespace zenlaFen.Pages.Transactions
             // matched.
             string cSql = $"DECLARE @X VARCHAR(MAX) = ''; SELECT @X += RTRIM(S.ID) + ',' FROM @YEAR.T_SAL_BILL S " +
                         $" WHERE ISNULL(S.TRANS_CHR,'') = {cPrintChr.toSql("C", false)} " +
-                        $" AND S.BOOK_ID = {printBookID} " +
+                        $" AND S.BOOK_ID = {printBookID} AND S.VOU_TYPE = {cVouType.toSql()} " +
                         $" AND S.TRANS_NO BETWEEN {nPrintFrom} AND {nPrintTo};" +
                          " SELECT @X;";
 
@@ -551,8 +555,8 @@ namespace zenlaFen.Pages.Transactions
                         if (row.RATE != item.BUY_RATE) row.RATE = item.BUY_RATE;
                         row.RATE_ON = item.UNIT_ID;
                         // With BASE_BY 3, all of the item's tax rates are copied. Otherwise TAX3
-                        // is used in place of TAX1 and TAX2 whenever it is above zero, so the two
-                        // kinds never both apply.
+                        // is used in place of TAX1 and TAX2 for a party from another state when it
+                        // is above zero, so the two kinds never both apply.
                         if (bindRow.BASE_BY == 3)
                         {
                             row.TAX1_PER = item.TAX1_PER;
@@ -568,7 +572,7 @@ namespace zenlaFen.Pages.Transactions
                             row.TAX1_PER = 0;
                             row.TAX2_PER = 0;
                             row.TAX3_PER = 0;
-                            if (item.TAX3_PER > 0)
+                            if (!equalState && item.TAX3_PER > 0)
                             {
                                 row.TAX3_PER = item.TAX3_PER;
                             }

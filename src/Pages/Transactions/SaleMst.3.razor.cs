@@ -24,7 +24,7 @@ namespace zenlaFen.Pages.Transactions
                 "SELECT @X += RTRIM(S.ID) + ',' " +
                 $" FROM @YEAR.{nameof(T_SAL_BILL)} S " +
                 " WHERE ISNULL(S.TRANS_CHR,'') = " + cPrintChr.toSql("C", false) + " " +
-                $" AND S.BOOK_ID = {printBookID} ";
+                $" AND S.BOOK_ID = {printBookID} AND S.VOU_TYPE = {cVouType.toSql("S")} ";
 
             if (cPrintTrans.Length > 0)
             {
@@ -171,7 +171,8 @@ namespace zenlaFen.Pages.Transactions
                     if (pItem != null)
                     {
                         if (row.ITEM_GRP_ID < 1) row.ITEM_GRP_ID = pItem.GROUP_ID;
-                        if (row.RATE != pItem.SALE_RATE) row.RATE = pItem.SALE_RATE;
+                        // A line picked from an order or a challan keeps its rate.
+                        if (!fromChlnOrdr && row.RATE != pItem.SALE_RATE) row.RATE = pItem.SALE_RATE;
                         row.RATE_ON = pItem.UNIT_ID;
                         // Bills against a challan copy every tax from the item. Other bills take
                         // either TAX3 alone, used when the state is not equal and the item has

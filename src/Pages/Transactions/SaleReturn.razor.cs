@@ -37,7 +37,7 @@ namespace zenlaFen.Pages.Transactions
         /// Entry Table's Screen View AND BindRow Class
         /// </summary>
         string cVouType = "SLBLR", cPrintChr = "";
-        private bool print = false;
+        private bool print = false, equalState = false;
         private int nPrintFrom, nPrintTo, nCmpStateId;
         private short printBookID;
         private DateTime dueDate;
@@ -307,6 +307,9 @@ namespace zenlaFen.Pages.Transactions
         }
         private void partyChanged(object row)
         {
+            if (row == null) return;
+            // cellValidated takes TAX3 only for a party from another state.
+            equalState = nCmpStateId == ((AccList)row).STATE_ID;
         }
         private void deliveryChanged(object row) { }
         private void PrintClick()
@@ -324,7 +327,7 @@ namespace zenlaFen.Pages.Transactions
         {
             var cSql = "DECLARE @X VARCHAR(MAX) = ''; SELECT @X += RTRIM(S.ID) + ',' FROM @YEAR.T_PUR_BILL S " +
                 " WHERE ISNULL(S.TRANS_CHR,'') = " + cPrintChr.toSql("C", false) + " " +
-                $" AND S.BOOK_ID = {printBookID} " +
+                $" AND S.BOOK_ID = {printBookID} AND S.VOU_TYPE = {cVouType.toSql("S", true)} " +
                 $" AND S.TRANS_NO BETWEEN {nPrintFrom} AND {nPrintTo};" +
                 " SELECT @X;";
             var result = _db.ExecScaler<string>(cSql).TrimEnd(',');
@@ -426,14 +429,13 @@ namespace zenlaFen.Pages.Transactions
                             row.TAX1_PER = 0;
                             row.TAX2_PER = 0;
                             row.TAX3_PER = 0;
-                            if (item.TAX3_PER > 0)
+                            if (!equalState && item.TAX3_PER > 0)
                             {
                                 tSrv.ShowInfo("Client from other state.");
                                 row.TAX3_PER = item.TAX3_PER;
                             }
                             else
                             {
-                                tSrv.ShowInfo("Client from other state.");
                                 row.TAX1_PER = item.TAX1_PER;
                                 row.TAX2_PER = item.TAX2_PER;
                             }
