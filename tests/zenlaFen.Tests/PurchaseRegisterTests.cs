@@ -54,6 +54,56 @@ public class PurchaseRegisterTests : RegisterTest
     }
 
     [Fact]
+    public async Task The_bill_register_groups_the_details_by_the_supplier_area()
+    {
+        SeedItems();
+        Db.Execute("""
+            INSERT INTO @YEAR.M_AREA (ID, AREA_NAME) VALUES (1, 'North');
+            UPDATE @YEAR.M_ACCOUNT SET AREA_ID = 1 WHERE ACC_NAME = 'Shree Traders';
+            INSERT INTO @YEAR.T_PUR_BILL (ID, VOU_TYPE, TRANS_NO, TRANS_DATE, BOOK_ID, SUPPLIER_ID, IS_OPEN) VALUES (1, 'PRBL', 1, CURRENT_DATE, @book, @party, 0);
+            INSERT INTO @YEAR.T_PUR_BILL_DET (ID, PUR_BILL_ID, SR_NO, ITEM_ID, QTY1, AMOUNT, NET_AMOUNT) VALUES (1, 1, 1, 2, 5, 100, 118);
+            """, new { book = Account("Purchase"), party = Account("Shree Traders") });
+        var page = OpenReport<RptPurBillRegister>();
+        await page.FindAll("#rptView input")[1].ChangeAsync(new());
+        page.WaitForState(() => Shown(page).Count == 1 && page.Find(".rpt-load").GetAttribute("disabled") == null);
+        await Anew(() => page.FindAll("#rptGroup input")[3].ChangeAsync(new()));
+        page.WaitForState(() => Groups(page).SequenceEqual(["North"]) && Shown(page).Count == 1);
+    }
+
+    [Fact]
+    public async Task The_challan_register_filters_by_the_category_of_the_item()
+    {
+        SeedItems();
+        Db.Execute("""
+            INSERT INTO @YEAR.M_ITEM_GROUP (ID, GROUP_CODE, ITEM_GROUP, IS_ACTIVE) VALUES (2, 'T', 'Toiletry', 1);
+            UPDATE @YEAR.M_ITEM SET GROUP_ID = 2 WHERE ID = 2;
+            INSERT INTO @YEAR.T_PUR_CHLN (ID, TRANS_NO, TRANS_DATE, BOOK_ID, SUPPLIER_ID, IS_OPEN) VALUES (1, 1, CURRENT_DATE, @book, @party, 0), (2, 2, CURRENT_DATE, @book, @party, 0);
+            INSERT INTO @YEAR.T_PUR_CHLN_DET (ID, PUR_CHLN_ID, SR_NO, ITEM_ID, QTY1, QTY2) VALUES (1, 1, 1, 1, 0, 10), (2, 2, 1, 2, 5, 0);
+            """, new { book = Account("Purchase"), party = Account("Shree Traders") });
+        var page = OpenReport<RptPurChlnRegister>("#cmbITEM_GRP_IDs option");
+        page.WaitForState(() => Shown(page).Count == 2);
+        await Pick(page, "#cmbITEM_GRP_IDs", 2);
+        await Load(page, 1);
+        Assert.Equal("Soap", Shown(page)[0]["Item Name"]);
+    }
+
+    [Fact]
+    public async Task The_return_register_takes_the_totals_of_each_return_once_in_details()
+    {
+        SeedItems();
+        Db.Execute("""
+            INSERT INTO @YEAR.T_SAL_BILL (ID, VOU_TYPE, TRANS_NO, TRANS_DATE, BOOK_ID, CUSTOMER_ID, TOT_NET_AMT, IS_OPEN) VALUES
+                (1, 'PRBLR', 1, CURRENT_DATE, @book, @party, 236, 0), (2, 'PRBLR', 2, CURRENT_DATE, @book, @party, 60, 0);
+            INSERT INTO @YEAR.T_SAL_BILL_DET (ID, SAL_BILL_ID, SR_NO, ITEM_ID, QTY1, AMOUNT, NET_AMOUNT) VALUES (1, 1, 1, 2, 4, 80, 94.40), (2, 1, 2, 2, 6, 120, 141.60), (3, 2, 1, 2, 2, 50, 60);
+            INSERT INTO @YEAR.T_SAL_BILL_DET_AL (ID, SAL_BILL_ID, SR_NO, AL_TYPE, AL_AMT) VALUES (1, 1, 1, '-', 0.40);
+            """, new { book = Account("Purchase"), party = Account("Shree Traders") });
+        var page = OpenReport<RptPurchaseReturn>();
+        await page.FindAll("#rptView input")[1].ChangeAsync(new());
+        await Load(page, 3);
+        Assert.Equal(("24.67", "-0.40"), (Footer(page)["Rate"], Footer(page)["Round"]));
+    }
+
+    [Fact]
     public async Task The_order_register_counts_each_order_once_in_its_footer_and_shows_the_average_rate()
     {
         SeedItems();
@@ -76,16 +126,15 @@ public class PurchaseRegisterTests : RegisterTest
         SeedItems();
         await SaveDocument<PurChlnMst>("#cmbSUPPLIER_ID", "Shree Traders", (2, "QTY1", "5"));
 
+        // The register loads as it opens, in its starting view, Details.
         var page = OpenReport<RptPurChlnRegister>();
-        await Load(page, 1);
-        Assert.Equal(("Shree Traders", "118"), (Shown(page)[0]["Supplier"], Shown(page)[0]["Net Amount"]));
-        await page.FindAll("#rptView input")[1].ChangeAsync(new());
-        page.WaitForState(() => Groups(page).Count == 2);
+        page.WaitForState(() => Groups(page).Count == 2 && Shown(page).Count == 1);
         Assert.Equal("Purchase", Groups(page)[0]);
         Assert.StartsWith("Shree Traders - ", Groups(page)[1]);
         Assert.Equal(("Soap", "118.00"), (Shown(page)[0]["Item Name"], Shown(page)[0]["Net Amount"]));
-        await page.FindAll("#rptView input")[0].ChangeAsync(new());
-        page.WaitForState(() => Groups(page).SequenceEqual(["Purchase"]));
+        await Anew(() => page.FindAll("#rptView input")[0].ChangeAsync(new()));
+        page.WaitForState(() => Groups(page).SequenceEqual(["Purchase"]) && Shown(page).Count == 1);
+        Assert.Equal(("Shree Traders", "118", "5"), (Shown(page)[0]["Supplier"], Shown(page)[0]["Net Amount"], Footer(page)["Total Piece"]));
     }
 
     [Fact]
@@ -109,10 +158,11 @@ public class PurchaseRegisterTests : RegisterTest
         SeedItems();
         await SaveDocument<CreditNote>("#cmbSUPPLIER_ID", "Krishna Stores", (2, "QTY1", "2"));
 
+        // The register loads as it opens.
         var page = OpenReport<RptCreditNote>();
-        await Load(page, 1);
+        page.WaitForState(() => Shown(page).Count == 1);
         Assert.Equal("Krishna Stores", Shown(page)[0]["Supplier"]);
-        await page.FindAll("#rptView input")[1].ChangeAsync(new());
+        await Anew(() => page.FindAll("#rptView input")[1].ChangeAsync(new()));
         page.WaitForState(() => Shown(page).Any(r => r.ContainsValue("Soap")));
         await page.FindAll("#rptView input")[0].ChangeAsync(new());
         page.WaitForState(() => Shown(page).Count == 1 && !Shown(page)[0].ContainsValue("Soap"));

@@ -68,7 +68,7 @@ public class SalesRegisterTests : RegisterTest
         var page = OpenReport<RptSaleChlnRegister>();
         await Load(page, 1);
         Assert.Equal("Krishna Stores", Shown(page)[0]["Customer"]);
-        await page.FindAll("#rptView input")[1].ChangeAsync(new());
+        await Anew(() => page.FindAll("#rptView input")[1].ChangeAsync(new()));
         page.WaitForState(() => Shown(page).Any(r => r.ContainsValue("Soap")));
     }
 
@@ -109,6 +109,12 @@ public class SalesRegisterTests : RegisterTest
     {
         SeedItems();
         await SaveBill();
+        // A debit note and an opening bill in the same table are no sales.
+        Db.Execute("""
+            INSERT INTO @YEAR.T_SAL_BILL (ID, VOU_TYPE, TRANS_NO, TRANS_DATE, BOOK_ID, CUSTOMER_ID, IS_OPEN) VALUES
+                (900, 'DRNT', 1, CURRENT_DATE, @book, @party, 0), (901, 'SLBL', 9, CURRENT_DATE, @book, @party, 1);
+            INSERT INTO @YEAR.T_SAL_BILL_DET (ID, SAL_BILL_ID, SR_NO, ITEM_ID, QTY2, RATE, AMOUNT) VALUES (900, 900, 1, 1, 3, 44, 132);
+            """, new { book = Account("Sales"), party = Account("Krishna Stores") });
 
         var page = OpenReport<RptSalesPriceReg>();
         await Load(page, 2);

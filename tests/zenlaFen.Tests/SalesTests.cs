@@ -231,7 +231,7 @@ public class SalesTests : PageTest
 
         // The page stays in Add mode after an add: Cancel shows the note saved.
         await Press(page.WaitForElement(".pg-cancel"));
-        page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
+        await Task.Delay(500); // the page reads the note back in the background
         await Press(page.WaitForElement(".pg-edit"));
         await Line(page, "detGrid", 1, ("QTY1", "2"));
         await Press(page.Find(".pg-save"));

@@ -135,6 +135,8 @@ public class StockAndGstTests : RegisterTest
             page.WaitForAssertion(() => Assert.Equal("46.00", page.Find("#numAVG_RATE").GetAttribute("value")));
             await Press(page.Find("button.btn-primary"));
             toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
+            // The page then starts the next range in the background.
+            page.WaitForState(() => page.Find("#txtftDate").GetAttribute("value") is { Length: > 0 });
         }
         await Apply();
         Assert.Equal([(46m, 920m, 0)], Db.Query<(decimal, decimal, int)>("SELECT RATE, AMOUNT, IS_ACTIVE FROM @YEAR.T_PUR_CHLN_DET"));

@@ -153,6 +153,7 @@ namespace zenlaFen.Pages.Reports
                     new () { Name="E_BILL_DATE", Caption=$"e-{localizer["Bill"]}{localizer["Date"]}", Width="120px", InputType = inputType.Date, Format = "dd-MM-yyyy" }
                     });
 
+                RptViewChanged();
                 loading = false;
                 this.StateHasChanged();
             }
@@ -226,6 +227,7 @@ namespace zenlaFen.Pages.Reports
             // data is fetched.
             loading = true;
             detailRows.Clear();
+            pageTitle = await Common.GetValue("CMP_NAME", js, "") + "|" + reportTitle + $" - ({fromDate.ToString("dd-MM-yyyy")} - {toDate.ToString("dd-MM-yyyy")})";
             this.StateHasChanged();
 
             // Only vouchers of type CRNT are read from the purchase bill tables; this is what
@@ -255,7 +257,7 @@ namespace zenlaFen.Pages.Reports
             // gives -0.40. A bill with no such row gets a null ROUND_AMT. Rows are ordered by
             // book, then date, then number, to match the book grouping.
             string sql = "SELECT PR.TRANS_DATE, PR.TRANS_CHR, PR.TRANS_NO, PR.PUR_REF_NO, BK.ACC_NAME AS BOOK, CS.ACC_NAME AS SUPPLIER, CAR.AREA_NAME SUPPLIER_AREA, PR.DUE_DAYS, " +
-                " PR.TOT_QTY1, PR.TOT_QTY2, PR.TOT_QTY3, PR.AVG_RATE, PR.TOT_AMT, PR.TOT_ADD, PR.TOT_LESS, PR.TOT_TAX1, PR.TOT_TAX2, PR.TOT_TAX3, PR.TOT_TAX4, PR.TOT_TAX5, PR.TOT_NET_AMT, " +
+                " PR.TOT_QTY1, PR.TOT_QTY2, PR.TOT_QTY3, PR.AVG_RATE, PR.TOT_AMT, PR.TOT_ADD, PR.TOT_LESS, PR.TOT_TAX1, PR.TOT_TAX2, PR.TOT_TAX3, PR.TOT_TAX4, PR.TOT_TAX5, PR.TOT_NET_AMT, PR.RCVD_AMOUNT AS PAID_AMOUNT, " +
                 " ITG.ITEM_GROUP, IT.ITEM_CODE, IT.ITEM_NAME, PRD.QTY1, PRD.QTY2, PRD.QTY3, PRD.RATE, UOM.U_NAME AS RATE_ON, PRD.AMOUNT, " +
                 " PRD.ADD_AMT, PRD.LESS_AMT, PRD.TAX1_AMT, PRD.TAX2_AMT, PRD.TAX3_AMT, PRD.TAX4_AMT, PRD.TAX5_AMT, PRD.NET_AMOUNT, RO.ROUND_AMT, " +
                 " PRD.ITEM_BATCH_NO, PRD.ITEM_SERIAL_NO, PRD.MFG_DATE, PRD.EXP_DATE, PRD.PUR_ORDR_NO, PRD.PUR_CHLN_NO, " +
@@ -276,6 +278,16 @@ namespace zenlaFen.Pages.Reports
                 " WHERE PR.IS_OPEN = 0 " + sWhere +
                 " ORDER BY BK.ACC_NAME, PR.TRANS_DATE, PR.TRANS_NO";
             detailRows = await _db.GetDataAsync<R_PUR_REG>(sql);
+
+            // A document's totals repeat on each of its lines in Details: they are kept on its first line
+            // only, so the footers count each document once.
+            for (int i = 1; i < detailRows.Count; i++)
+            {
+                var row = detailRows[i];
+                if (row.BILL_ID == detailRows[i - 1].BILL_ID)
+                    row.TOT_AMT = row.TOT_ADD = row.TOT_LESS = row.TOT_TAX1 = row.TOT_TAX2 = row.TOT_TAX3 = row.TOT_TAX4 = row.TOT_TAX5
+                        = row.TOT_NET_AMT = row.PAID_AMOUNT = row.ROUND_AMT = decimal.Zero;
+            }
 
             // The custom footer for the rate is set only in the Details view and only when there
             // are rows, because RATE is hidden in Summary.

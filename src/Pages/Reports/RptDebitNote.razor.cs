@@ -471,6 +471,16 @@ namespace zenlaFen.Pages.Reports
             // This replaces the list reference rather than filling the cleared one. The grid picks
             // up the new rows through the render at the end of this method.
             detailRows = await _db.GetDataAsync<R_SAL_REG>(qry);
+
+            // A document's totals repeat on each of its lines in Details: they are kept on its first line
+            // only, so the footers count each document once.
+            for (int i = 1; i < detailRows.Count; i++)
+            {
+                var row = detailRows[i];
+                if (row.BILL_ID == detailRows[i - 1].BILL_ID)
+                    row.TOT_AMT = row.TOT_ADD = row.TOT_LESS = row.TOT_TAX1 = row.TOT_TAX2 = row.TOT_TAX3 = row.TOT_TAX4 = row.TOT_TAX5
+                        = row.TOT_NET_AMT = row.RCVD_AMOUNT = row.ROUND_AMT = decimal.Zero;
+            }
             #endregion
 
             #region " Average "

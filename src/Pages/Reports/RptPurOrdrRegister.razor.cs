@@ -185,7 +185,7 @@ namespace zenlaFen.Pages.Reports {
 				s += " AND PRD.ITEM_ID IN (" + string.Join ( ',', aItemIds ) + ")";
 			}
 			if ( aItemGrpIds.Count > 0 ) {
-				s += " AND PRD.ITEM_GRP_ID IN (" + string.Join ( ',', aItemGrpIds ) + ")";
+				s += " AND IT.GROUP_ID IN (" + string.Join ( ',', aItemGrpIds ) + ")";
 			}
 			// A default or unset DateTime has a year far below 2000, so no date range is applied
 			// in that case. toDate is used as read and is not checked against fromDate.

@@ -278,6 +278,7 @@ namespace zenlaFen.Pages.Reports
                     new DGColumn() { Name = "E_BILL_DATE", Width = "120px", Caption = "e-"+localizer["Bill"] + localizer["Date"], InputType = inputType.Date, Format = "dd-MM-yyyy" },
                });
 
+                RptViewChanged();
                 loading = false;
 
                 StateHasChanged();
@@ -376,7 +377,7 @@ namespace zenlaFen.Pages.Reports
             }
             if (aItemGrpIds.Count > 0)
             {
-                sCondition += " AND PRD.ITEM_GRP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
+                sCondition += " AND IT.GROUP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
             }
             // The date filter is added only when fromDate is after the year 2000. A session date
             // that failed to parse, or a default DateTime, therefore lists challans of every date
@@ -392,7 +393,7 @@ namespace zenlaFen.Pages.Reports
             string sDBMain = @"SELECT PR.TRANS_DATE, PR.TRANS_CHR, PR.TRANS_NO, PR.CHLN_REF_NO, BK.ACC_NAME AS BOOK,
                 CS.ACC_NAME AS SUPPLIER, CAR.AREA_NAME SUPPLIER_AREA, PR.DUE_DAYS, PR.REMARKS, 
                 PR.TOT_QTY1, PR.TOT_QTY2, PR.TOT_QTY3, PR.TOT_AMT, PR.TOT_ADD, PR.TOT_LESS, PR.TOT_TAX1, PR.TOT_TAX2, PR.TOT_TAX3, PR.TOT_TAX4, PR.TOT_TAX5, PR.TOT_NET_AMT, 
-                ITG.ITEM_GROUP, IT.ITEM_NAME, PRD.QTY1, PRD.QTY2, PRD.QTY3, PRD.RATE, UOM.U_NAME AS RATE_ON, PRD.AMOUNT, 
+                ITG.ITEM_GROUP, IT.ITEM_CODE, IT.ITEM_NAME, PRD.QTY1, PRD.QTY2, PRD.QTY3, PRD.RATE, UOM.U_NAME AS RATE_ON, PRD.AMOUNT, 
                 PRD.ADD_AMT, PRD.LESS_AMT, PRD.TAX1_AMT, PRD.TAX2_AMT, PRD.TAX3_AMT, PRD.TAX4_AMT, PRD.TAX5_AMT, PRD.NET_AMOUNT, 
                 PRD.ITEM_BATCH_NO, PRD.ITEM_SERIAL_NO, PRD.MFG_DATE, PRD.EXP_DATE, PRD.IS_ACTIVE, PRD.PUR_ORDR_NO,
                 PR.TRANS_LR_NO, PR.TRANS_LR_DATE, TRN.ACC_NAME TRANSPORT, PR.DRIVER_NAME, PR.VEHICLE_NO, 

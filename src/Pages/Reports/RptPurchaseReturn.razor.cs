@@ -377,7 +377,7 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
         string cmdText = "SELECT SL.TRANS_DATE, SL.TRANS_CHR, SL.TRANS_NO, SL.SALE_REF_NO, BK.ACC_NAME AS BOOK, " +
                 "ISNULL(ISNULL(RTRIM(MBR.CODE_NO) + '-','') + MA.ACC_NAME, CS.ACC_NAME) AS CUSTOMER,  " +
                 "CAR.AREA_NAME CUSTOMER_AREA, ISNULL(MA.MOBILE_1,MA.MOBILE_2) AS CUSTOMER_MOBILE, SL.DUE_DAYS,  " +
-                "SL.REMARKS, SL.TOT_QTY1, SL.TOT_QTY2, SL.TOT_AMT, SL.TOT_ADD, SL.TOT_LESS, SL.TOT_TAX1, SL.TOT_TAX2, " +
+                "SL.REMARKS, SL.TOT_QTY1, SL.TOT_QTY2, SL.AVG_RATE, SL.TOT_AMT, SL.TOT_ADD, SL.TOT_LESS, SL.TOT_TAX1, SL.TOT_TAX2, " +
                 "SL.TOT_TAX3, SL.TOT_TAX4, SL.TOT_TAX5, SL.TOT_NET_AMT, SL.RCVD_AMOUNT, " +
                 " ITG.ITEM_GROUP, IT.ITEM_CODE, IT.ITEM_NAME, SLD.QTY1, SLD.QTY2, SLD.QTY3, SLD.RATE, UOM.U_NAME AS RATE_ON, SLD.AMOUNT, " +
                 " SLD.ADD_AMT, SLD.LESS_AMT, SLD.TAX1_AMT, SLD.TAX2_AMT, SLD.TAX3_AMT, SLD.TAX4_AMT, SLD.TAX5_AMT, ISNULL(SLD.NET_AMOUNT,SL.TOT_NET_AMT) NET_AMOUNT, RO.ROUND_AMT, " +
@@ -405,6 +405,16 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
         // The query result replaces the list object the grid was bound to. The StateHasChanged at
         // the end passes the new list on.
         detailRows = await _db.GetDataAsync<R_SAL_REG>(cmdText, null, CommandType.Text);
+
+        // A document's totals repeat on each of its lines in Details: they are kept on its first line
+        // only, so the footers count each document once.
+        for (int i = 1; i < detailRows.Count; i++)
+        {
+            var row = detailRows[i];
+            if (row.BILL_ID == detailRows[i - 1].BILL_ID)
+                row.TOT_AMT = row.TOT_ADD = row.TOT_LESS = row.TOT_TAX1 = row.TOT_TAX2 = row.TOT_TAX3 = row.TOT_TAX4 = row.TOT_TAX5
+                    = row.TOT_NET_AMT = row.RCVD_AMOUNT = row.ROUND_AMT = decimal.Zero;
+        }
 
         // In Details the RATE footer shows net total divided by quantity. Weight/meter (QTY2) is
         // the divisor when it is non-zero, otherwise pieces (QTY1). With sums of 1,000 and 250 the

@@ -190,14 +190,14 @@ namespace zenlaFen.Pages.Reports
             if (aBookIds.Count>0) wc +=" AND SL.BOOK_ID IN ("+string.Join(',',aBookIds)+")";
             if (aAccIds.Count>0) wc +=" AND SL.CUSTOMER_ID IN ("+string.Join(',',aAccIds)+")";
             if (aItemIds.Count>0) wc +=" AND SLD.ITEM_ID IN ("+string.Join(',',aItemIds)+")";
-            if (aItemGrpIds.Count>0) wc +=" AND SLD.ITEM_GRP_ID IN ("+string.Join(',',aItemGrpIds)+")";
+            if (aItemGrpIds.Count>0) wc +=" AND IT.GROUP_ID IN ("+string.Join(',',aItemGrpIds)+")";
             // The date filter applies only when fromDate is after year 2000, so a missing or
             // unparsed start date from S_DATE loads every date. Both bounds are inclusive through
             // BETWEEN.
             if (fromDate.Year>2000) wc += " AND SL.TRANS_DATE BETWEEN "+fromDate.toSql("D", true)+" AND "+toDate.toSql("D", true);
             // @YEAR is left in the SQL text for the data layer to resolve. Column aliases must
             // match R_SAL_REG property names, because rows map by name.
-            string ssql = "SELECT SL.TRANS_DATE, SL.TRANS_CHR, SL.TRANS_NO, SL.CHLN_REF_NO, BK.ACC_NAME AS BOOK, CS.ACC_NAME AS CUSTOMER, SL.DUE_DAYS,  "+
+            string ssql = "SELECT SL.TRANS_DATE, SL.TRANS_CHR, SL.TRANS_NO, SL.CHLN_REF_NO, BK.ACC_NAME AS BOOK, CS.ACC_NAME AS CUSTOMER, CAR.AREA_NAME CUSTOMER_AREA, SL.DUE_DAYS,  "+
                 "SL.REMARKS, SL.TOT_AMT, SL.TOT_ADD, SL.TOT_LESS, SL.TOT_TAX1, SL.TOT_TAX2, SL.TOT_TAX3, SL.TOT_TAX4, SL.TOT_TAX5, SL.TOT_NET_AMT,  "+
                 "ITG.ITEM_GROUP, IT.ITEM_NAME, SLD.QTY1, SLD.QTY2, SLD.QTY3, SLD.RATE, UOM.U_NAME AS RATE_ON, SLD.AMOUNT,  "+
                 "SLD.ADD_AMT, SLD.LESS_AMT, SLD.TAX1_AMT, SLD.TAX2_AMT, SLD.TAX3_AMT, SLD.TAX4_AMT, SLD.TAX5_AMT, SLD.NET_AMOUNT,  "+
@@ -207,6 +207,7 @@ namespace zenlaFen.Pages.Reports
                 $" LEFT JOIN @YEAR.T_SAL_CHLN_DET SLD ON SL.ID = SLD.SAL_CHLN_ID AND {rptView} = 2 "+
                 " LEFT JOIN @YEAR.M_ACCOUNT BK ON SL.BOOK_ID = BK.ID "+
                 " LEFT JOIN @YEAR.M_ACCOUNT CS ON SL.CUSTOMER_ID = CS.ID "+
+                " LEFT JOIN @YEAR.M_AREA CAR ON CS.AREA_ID = CAR.ID "+
                 " LEFT JOIN @YEAR.M_ITEM IT ON SLD.ITEM_ID = IT.ID "+
                 " LEFT JOIN @YEAR.M_ITEM_GROUP ITG ON IT.GROUP_ID = ITG.ID "+
                 " LEFT JOIN @YEAR.M_UOM UOM ON SLD.RATE_ON = UOM.ID "+

@@ -210,7 +210,7 @@ public partial class RptSaleOrdRegister : ComponentBase, IDisposable
         if (aBookIds.Count > 0) qrym += " AND SL.BOOK_ID IN (" + string.Join(',', aBookIds) + ")";
         if (aAccIds.Count > 0) qrym += " AND SL.CUSTOMER_ID IN (" + string.Join(',', aAccIds) + ")";
         if (aItemIds.Count > 0) qrym += " AND SLD.ITEM_ID IN (" + string.Join(',', aItemIds) + ")";
-        if (aItemGrpIds.Count > 0) qrym += " AND SLD.ITEM_GRP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
+        if (aItemGrpIds.Count > 0) qrym += " AND IT.GROUP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
         // fromDate keeps its default year-1 value when S_DATE is missing or unparsable. Any year
         // of 2000 or earlier therefore means no date filter, and every order is returned.
         if (fromDate.Year > 2000) qrym += " AND SL.TRANS_DATE BETWEEN " + fromDate.toSql("D") + " AND " + toDate.toSql("D");

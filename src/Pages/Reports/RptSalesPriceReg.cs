@@ -223,7 +223,9 @@ namespace zenlaFen.Pages.Reports
             pageTitle = await Common.GetValue("CMP_NAME", js, "") + "|";
             pageTitle += reportTitle + $" ({fromDate.ToString("dd-MM-yyyy")} - {toDate.ToString("dd-MM-yyyy")})";
 
-            string sWhere = "";
+            // Only sales bills are listed: the table also holds purchase returns, debit notes and
+            // opening bills.
+            string sWhere = " AND SL.VOU_TYPE = 'SLBL' AND SL.IS_OPEN = 0";
 
             // Each filter list adds an IN clause only when it has entries, so an empty selection
             // means no filter on that field. The ids are numbers joined with commas, e.g. 3,7

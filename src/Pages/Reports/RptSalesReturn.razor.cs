@@ -347,7 +347,7 @@ public class RptSalesReturn : ComponentBase, IDisposable
         if (fromDate.Year > 2000) whereCls += " AND PR.TRANS_DATE BETWEEN " + fromDate.toSql("D", true) + " AND " + toDate.toSql("D", true);
 
         string query = "SELECT PR.TRANS_DATE, PR.TRANS_CHR, PR.TRANS_NO, PR.PUR_REF_NO, BK.ACC_NAME AS BOOK, CS.ACC_NAME AS SUPPLIER, CAR.AREA_NAME SUPPLIER_AREA, PR.DUE_DAYS, " +
-                        " PR.TOT_QTY1, PR.TOT_QTY2, PR.TOT_QTY3, PR.AVG_RATE, PR.TOT_AMT, PR.TOT_ADD, PR.TOT_LESS, PR.TOT_TAX1, PR.TOT_TAX2, PR.TOT_TAX3, PR.TOT_TAX4, PR.TOT_TAX5, PR.TOT_NET_AMT, " +
+                        " PR.TOT_QTY1, PR.TOT_QTY2, PR.TOT_QTY3, PR.AVG_RATE, PR.TOT_AMT, PR.TOT_ADD, PR.TOT_LESS, PR.TOT_TAX1, PR.TOT_TAX2, PR.TOT_TAX3, PR.TOT_TAX4, PR.TOT_TAX5, PR.TOT_NET_AMT, PR.RCVD_AMOUNT AS PAID_AMOUNT, " +
                         " ITG.ITEM_GROUP, IT.ITEM_CODE, IT.ITEM_NAME, PRD.QTY1, PRD.QTY2, PRD.QTY3, PRD.RATE, UOM.U_NAME AS RATE_ON, PRD.AMOUNT, " +
                         " PRD.ADD_AMT, PRD.LESS_AMT, PRD.TAX1_AMT, PRD.TAX2_AMT, PRD.TAX3_AMT, PRD.TAX4_AMT, PRD.TAX5_AMT, PRD.NET_AMOUNT, RO.ROUND_AMT, " +
                         " PRD.ITEM_BATCH_NO, PRD.ITEM_SERIAL_NO, PRD.MFG_DATE, PRD.EXP_DATE, PRD.PUR_ORDR_NO, PRD.PUR_CHLN_NO, PR.TRANS_LR_NO, PR.TRANS_LR_DATE, TRN.ACC_NAME TRANSPORT, PR.DRIVER_NAME, PR.VEHICLE_NO, " +
@@ -369,6 +369,16 @@ public class RptSalesReturn : ComponentBase, IDisposable
                         " ORDER BY BK.ACC_NAME, PR.TRANS_DATE, PR.TRANS_NO";
 
         detailRows = await _db.GetDataAsync<R_PUR_REG>(query);
+
+        // A document's totals repeat on each of its lines in Details: they are kept on its first line
+        // only, so the footers count each document once.
+        for (int i = 1; i < detailRows.Count; i++)
+        {
+            var row = detailRows[i];
+            if (row.BILL_ID == detailRows[i - 1].BILL_ID)
+                row.TOT_AMT = row.TOT_ADD = row.TOT_LESS = row.TOT_TAX1 = row.TOT_TAX2 = row.TOT_TAX3 = row.TOT_TAX4 = row.TOT_TAX5
+                    = row.TOT_NET_AMT = row.PAID_AMOUNT = row.ROUND_AMT = decimal.Zero;
+        }
 
         // The average-rate footer is set only for Details rows. In Summary the RATE footer keeps
         // whatever text it had before.
