@@ -78,10 +78,11 @@ public class SalesRegisterTests : RegisterTest
         SeedItems();
         await SaveDocument<SaleReturn>("#cmbSUPPLIER_ID", "Krishna Stores", (2, "QTY1", "2"));
 
+        // The register loads as it opens.
         var page = OpenReport<RptSalesReturn>();
-        await Load(page, 1);
+        page.WaitForState(() => Shown(page).Count == 1);
         Assert.Equal("Krishna Stores", Shown(page)[0]["Supplier"]);
-        await page.FindAll("#rptView input")[1].ChangeAsync(new());
+        await Anew(() => page.FindAll("#rptView input")[1].ChangeAsync(new()));
         page.WaitForState(() => Shown(page).Any(r => r.ContainsValue("Soap")));
         await page.FindAll("#rptView input")[0].ChangeAsync(new());
         page.WaitForState(() => Shown(page).Count == 1 && !Shown(page)[0].ContainsValue("Soap"));

@@ -251,7 +251,8 @@ public class RptSalesReturn : ComponentBase, IDisposable
                                         });
 
             // Until this point detColumns is empty, and RptViewChanged returns early so it never
-            // looks up a column that does not exist yet.
+            // looks up a column that does not exist yet. Now it applies the starting view.
+            RptViewChanged();
             loading = false;
             StateHasChanged();
         }
