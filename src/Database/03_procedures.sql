@@ -392,8 +392,10 @@ $$;
 -- bill lines of a type (1 sales, 2 purchases, 3 sales returns and credit notes, 4 purchase
 -- returns and debit notes; 5 and 7 are 1 and 3 of the previous year's schema, when there is one),
 -- of a company tax (its rate) and of the books listed (NULL: all). A party with a GST number makes
--- the amounts B2B, any other B2C. View 1 sums them a month, rate and state; 2 gives each bill a
--- row a rate, HSN code and category; 3 sums them an HSN code, unit, rate and party GST number.
+-- the amounts B2B, any other B2C. View 1 sums them a month, rate and state (with a GST number only
+-- where all of them are B2B); 2 gives each bill a row a rate, HSN code and category; 3 sums them an
+-- HSN code, unit, rate and B2B or not (B2B with a GST number). The state reads code-name
+-- (24-Gujarat).
 CREATE OR REPLACE FUNCTION @YEAR.GET_GST(p_type integer, p_tax integer, p_books text, p_month integer, p_view integer)
     RETURNS TABLE (TAX_MNTH text, BOOK text, PARTY text, TRANS_NO text, TRANS_DATE text, STATE_NAME text,
                    GST_NO text, HSN_CODE text, UQC text, QTY1 integer, QTY2 numeric, CATEGORY text, TAX text,
@@ -418,7 +420,7 @@ DECLARE
     keys text := CASE p_view
         WHEN 1 THEN 'mno, mnth, tax, per, state'
         WHEN 2 THEN 'mno, mnth, book, party, no, dt, state, gst, tax, per, hsn, cat, id, link'
-        ELSE 'hsn, uqc, cat, tax, per, gst' END;
+        ELSE 'hsn, uqc, cat, tax, per, b2b' END;
 BEGIN
     IF schema IS NULL OR vou IS NULL THEN
         RETURN;
@@ -427,7 +429,8 @@ BEGIN
         WITH l AS (
             SELECT h.ID AS id, to_char(h.TRANS_DATE, 'Mon-YYYY') AS mnth, EXTRACT(MONTH FROM h.TRANS_DATE) AS mno,
                    bk.ACC_NAME::text AS book, pa.ACC_NAME::text AS party, trim(COALESCE(h.TRANS_CHR, '') || ' ' || h.TRANS_NO) AS no,
-                   to_char(h.TRANS_DATE, 'DD-MM-YYYY') AS dt, pa.STATE_ID::text AS state, NULLIF(pa.GST_NO, '')::text AS gst,
+                   to_char(h.TRANS_DATE, 'DD-MM-YYYY') AS dt,
+                   COALESCE(st.STATE_CODE || '-' || st.STATE_NAME, pa.STATE_ID::text)::text AS state, NULLIF(pa.GST_NO, '')::text AS gst,
                    COALESCE(NULLIF(i.HSN_CODE, ''), g.HSN_CODE::text)::text AS hsn, q.UQC_CODE::text AS uqc,
                    g.ITEM_GROUP::text AS cat, COALESCE(t.NAME::text, r.per || '%%') AS tax, r.per,
                    NULLIF(pa.GST_NO, '') IS NOT NULL AS b2b, h.TOT_NET_AMT AS bill_amt,
@@ -443,6 +446,7 @@ BEGIN
             JOIN %1$I.T_%2$s_DET d ON d.%2$s_ID = h.ID
             LEFT JOIN %1$I.M_ACCOUNT bk ON bk.ID = h.BOOK_ID
             LEFT JOIN %1$I.M_ACCOUNT pa ON pa.ID = h.%3$s
+            LEFT JOIN %1$I.M_STATE st ON st.ID = pa.STATE_ID
             LEFT JOIN %1$I.M_ITEM i ON i.ID = d.ITEM_ID
             LEFT JOIN %1$I.M_ITEM_GROUP g ON g.ID = i.GROUP_ID
             LEFT JOIN %1$I.M_UOM u ON u.ID = i.UNIT_ID
@@ -458,9 +462,9 @@ BEGIN
         FROM l GROUP BY %4$s ORDER BY %4$s
     $q$, schema, doc, party, keys,
         CASE p_view
-            WHEN 1 THEN 'mnth, NULL, NULL, NULL, NULL, state, NULL, NULL, NULL, SUM(QTY1)::integer, SUM(QTY2), NULL, tax, per, NULL'
+            WHEN 1 THEN 'mnth, NULL, NULL, NULL, NULL, state, CASE WHEN bool_and(b2b) THEN MAX(gst) END, NULL, NULL, SUM(QTY1)::integer, SUM(QTY2), NULL, tax, per, NULL'
             WHEN 2 THEN 'mnth, book, party, no, dt, state, gst, hsn, NULL, SUM(QTY1)::integer, SUM(QTY2), cat, tax, per, CASE WHEN gst IS NULL THEN ''B2C'' ELSE ''B2B'' END'
-            ELSE 'NULL, NULL, NULL, NULL, NULL, NULL, gst, hsn, uqc, SUM(QTY1)::integer, SUM(QTY2), cat, tax, per, CASE WHEN gst IS NULL THEN ''B2C'' ELSE ''B2B'' END' END,
+            ELSE 'NULL, NULL, NULL, NULL, NULL, NULL, MAX(gst), hsn, uqc, SUM(QTY1)::integer, SUM(QTY2), cat, tax, per, CASE WHEN b2b THEN ''B2B'' ELSE ''B2C'' END' END,
         format(amt, 'b2b'), format(amt, 'NOT b2b'),
         CASE WHEN p_view = 2 THEN 'link' ELSE 'NULL' END)
     USING vou, p_tax, p_books, p_month;

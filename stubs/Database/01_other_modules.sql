@@ -24,6 +24,12 @@ CREATE TABLE IF NOT EXISTS @YEAR.M_ACCOUNT (
     TAX_TYPE smallint, ACC_TYPE_IDs vc, GST_NO vc
 );
 
+-- The states an account's STATE_ID points at, by their GST state code.
+CREATE TABLE IF NOT EXISTS @YEAR.M_STATE (
+    ID smallint PRIMARY KEY,
+    STATE_CODE vc, STATE_NAME vc
+);
+
 -- Member accounts share the id of their M_ACCOUNT row.
 CREATE TABLE IF NOT EXISTS @YEAR.M_MEMBER (
     ID smallint PRIMARY KEY,
@@ -62,3 +68,15 @@ WHERE NOT EXISTS (SELECT 1 FROM @YEAR.M_ACCOUNT a WHERE a.ACC_CODE = v.c);
 
 INSERT INTO @YEAR.M_DEPARTMENT (DEPARTMENT)
 SELECT 'Main Store' WHERE NOT EXISTS (SELECT 1 FROM @YEAR.M_DEPARTMENT);
+
+INSERT INTO @YEAR.M_STATE (ID, STATE_CODE, STATE_NAME)
+SELECT v.i, lpad(v.i::text, 2, '0'), v.n FROM (VALUES
+    (1, 'Jammu and Kashmir'), (2, 'Himachal Pradesh'), (3, 'Punjab'), (4, 'Chandigarh'), (5, 'Uttarakhand'),
+    (6, 'Haryana'), (7, 'Delhi'), (8, 'Rajasthan'), (9, 'Uttar Pradesh'), (10, 'Bihar'), (11, 'Sikkim'),
+    (12, 'Arunachal Pradesh'), (13, 'Nagaland'), (14, 'Manipur'), (15, 'Mizoram'), (16, 'Tripura'),
+    (17, 'Meghalaya'), (18, 'Assam'), (19, 'West Bengal'), (20, 'Jharkhand'), (21, 'Odisha'), (22, 'Chhattisgarh'),
+    (23, 'Madhya Pradesh'), (24, 'Gujarat'), (26, 'Dadra and Nagar Haveli and Daman and Diu'), (27, 'Maharashtra'),
+    (29, 'Karnataka'), (30, 'Goa'), (31, 'Lakshadweep'), (32, 'Kerala'), (33, 'Tamil Nadu'), (34, 'Puducherry'),
+    (35, 'Andaman and Nicobar Islands'), (36, 'Telangana'), (37, 'Andhra Pradesh'), (38, 'Ladakh'), (97, 'Other Territory')
+) AS v(i, n)
+ON CONFLICT DO NOTHING;

@@ -95,11 +95,16 @@ public class StockAndGstTests : RegisterTest
     }
 
     [Fact]
-    public async Task The_gstr1_workbook_holds_the_b2b_bills_the_b2c_rates_and_the_hsn_sums()
+    public async Task The_gstr1_workbook_holds_the_b2b_bills_the_b2c_rates_and_the_hsn_sums_of_each_rate()
     {
         SeedItems();
         SeedGstSales();
-        Db.Execute("UPDATE @YEAR.M_ITEM SET HSN_CODE = CASE ID WHEN 1 THEN '1701' ELSE '3401' END");
+        // A second B2B customer buys soap too: hsn(b2b) sums both, and b2cs has no row for the B2B-only 5%.
+        Db.Execute("""
+            UPDATE @YEAR.M_ITEM SET HSN_CODE = CASE ID WHEN 1 THEN '1701' ELSE '3401' END;
+            INSERT INTO @YEAR.T_SAL_BILL (ID, VOU_TYPE, TRANS_NO, TRANS_DATE, BOOK_ID, CUSTOMER_ID, TOT_NET_AMT, IS_OPEN) VALUES (3, 'SLBL', 3, '2026-11-13', @book, @b2b, 47, 0);
+            INSERT INTO @YEAR.T_SAL_BILL_DET (ID, SAL_BILL_ID, SR_NO, ITEM_ID, QTY1, AMOUNT, TAX1_PER, TAX1_AMT, TAX2_PER, TAX2_AMT, NET_AMOUNT) VALUES (4, 3, 1, 2, 2, 40, 9, 3.6, 9, 3.6, 47.2);
+            """, new { book = Account("Sales"), b2b = Account("Shree Traders") });
         var page = await OpenGst();
         await Press(page.FindAll("button").First(b => b.TextContent == "GSTR1"));
         page.WaitForAssertion(() => JSInterop.VerifyInvoke("excelForPrint"));
@@ -107,10 +112,12 @@ public class StockAndGstTests : RegisterTest
         Assert.StartsWith("GSTR1_", (string)export.Arguments[0]!);
         using var book = new ExcelPackage(new MemoryStream(Convert.FromBase64String((string)export.Arguments[1]!)));
         string[] Row(string sheet, int row, int cols) => Enumerable.Range(1, cols).Select(c => book.Workbook.Worksheets[sheet].Cells[row, c].Text).ToArray();
-        Assert.Equal(["24AAAPK1234A1Z5", "Krishna Stores", "1", "10-11-2026", "538", "24", "N", "Regular", "5", "400"], Row("b2b", 3, 10));
-        Assert.Equal(["OE", "24", "18", "100"], Row("b2cs", 2, 4));
+        Assert.Equal(["24AAAPK1234A1Z5", "Krishna Stores", "1", "10-11-2026", "538", "24-Gujarat", "N", "Regular", "5", "400"], Row("b2b", 3, 10));
+        Assert.Equal("Shree Traders", Row("b2b", 4, 2)[1]);
+        Assert.Equal([["OE", "24-Gujarat", "18", "100"], ["", "", "", ""]], [Row("b2cs", 2, 4), Row("b2cs", 3, 4)]);
+        Assert.Equal([["1701", "Grocery", "", "0", "10", "420", "5", "400"], ["3401", "Grocery", "", "7", "0", "165.2", "18", "140"], ["", "", "", "", "", "", "", ""]],
+            [Row("hsn(b2b)", 2, 8), Row("hsn(b2b)", 3, 8), Row("hsn(b2b)", 4, 8)]);
         Assert.Equal(["3401", "Grocery", "", "5", "0", "118", "18", "100"], Row("hsn(b2c)", 2, 8));
-        Assert.Equal("", book.Workbook.Worksheets["hsn(b2b)"].Cells[4, 1].Text);
     }
 
     [Fact]
