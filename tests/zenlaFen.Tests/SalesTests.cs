@@ -122,6 +122,24 @@ public class SalesTests : PageTest
         Assert.Equal((100m, 20m), (Stock(1, "BAL_QTY2"), Stock(2, "BAL_QTY1")));
     }
 
+    /// <summary>A bill on /sales for Krishna Stores, on the basis given (2 order, 3 challan), of the one line its pick list offers.</summary>
+    private async Task<(IRenderedComponent<SaleMst>, IRenderedComponent<Blazored.Toast.BlazoredToasts>)> SaveBillOfPicked(int basis, string cell, string grid)
+    {
+        var toasts = RenderToasts();
+        var page = Open<SaleMst>(".pg-save");
+        page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
+        await Set(page.Find("#cmbSupId"), Account("Krishna Stores").ToString());
+        await Anew(() => page.FindAll("#radBaseType input")[basis - 1].ChangeAsync(new() { Value = basis.ToString() }));
+        await Press(page.Find("#detGrid .dg-add-row"));
+        await Press(page.Find($"#detGrid .dg-cell-btn[name={cell}]"));
+        page.WaitForState(() => page.FindAll($"#{grid} .dg-pick").Count == 1);
+        await page.Find($"#{grid} .dg-pick").ChangeAsync(new() { Value = true });
+        await Press(page.Find(".dlg-ok"));
+        await Press(page.Find(".pg-save"));
+        toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
+        return (page, toasts);
+    }
+
     [Fact]
     public async Task A_sales_bill_by_challan_marks_its_lines_billed_and_gives_them_back_when_deleted()
     {
@@ -133,19 +151,7 @@ public class SalesTests : PageTest
                 VALUES (701, 700, 1, 2, 5, 25, 1, 125, 125, 1);
             SELECT @YEAR.UPDATE_ITEM_STK_BAL(NULL, NULL, NULL);
             """, new { book = Account("Sales"), customer = Account("Krishna Stores") });
-        var toasts = RenderToasts();
-        var page = Open<SaleMst>(".pg-save");
-        page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
-        await Set(page.Find("#cmbSupId"), Account("Krishna Stores").ToString());
-        await Anew(() => page.FindAll("#radBaseType input")[2].ChangeAsync(new() { Value = "3" }));
-        await Press(page.Find("#detGrid .dg-add-row"));
-        await Press(page.Find("#detGrid .dg-cell-btn[name=SAL_CHLN_NO]"));
-        page.WaitForState(() => page.FindAll("#chlnDetGrid .dg-pick").Count == 1);
-        await page.Find("#chlnDetGrid .dg-pick").ChangeAsync(new() { Value = true });
-        await Press(page.Find(".dlg-ok"));
-        await Press(page.Find(".pg-save"));
-        toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
-
+        var (page, toasts) = await SaveBillOfPicked(3, "SAL_CHLN_NO", "chlnDetGrid");
         Assert.Equal([(701, "7 (1)")], Db.Query<(int, string)>("SELECT SAL_CHLN_DET_ID, SAL_CHLN_NO FROM @YEAR.T_SAL_BILL_DET"));
         Assert.Equal([0], Db.Query<int>("SELECT IS_ACTIVE FROM @YEAR.T_SAL_CHLN_DET"));
         Assert.Equal(15m, Stock(2, "BAL_QTY1"));
@@ -167,18 +173,7 @@ public class SalesTests : PageTest
             INSERT INTO @YEAR.T_SAL_ORDR_DET (ID, SAL_ORDR_ID, SR_NO, ITEM_ID, QTY1, RATE, RATE_ON, AMOUNT, NET_AMOUNT, IS_ACTIVE)
                 VALUES (601, 600, 1, 2, 2, 24, 1, 48, 48, 1);
             """, new { book = Account("Sales"), customer = Account("Krishna Stores") });
-        var toasts = RenderToasts();
-        var page = Open<SaleMst>(".pg-save");
-        page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
-        await Set(page.Find("#cmbSupId"), Account("Krishna Stores").ToString());
-        await Anew(() => page.FindAll("#radBaseType input")[1].ChangeAsync(new() { Value = "2" }));
-        await Press(page.Find("#detGrid .dg-add-row"));
-        await Press(page.Find("#detGrid .dg-cell-btn[name=SAL_ORDR_NO]"));
-        page.WaitForState(() => page.FindAll("#ordDetGrid .dg-pick").Count == 1);
-        await page.Find("#ordDetGrid .dg-pick").ChangeAsync(new() { Value = true });
-        await Press(page.Find(".dlg-ok"));
-        await Press(page.Find(".pg-save"));
-        toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
+        await SaveBillOfPicked(2, "SAL_ORDR_NO", "ordDetGrid");
         Assert.Equal([(601, 24m, 48m)], Db.Query<(int, decimal, decimal)>("SELECT SAL_ORDR_DET_ID, RATE, AMOUNT FROM @YEAR.T_SAL_BILL_DET"));
     }
 
