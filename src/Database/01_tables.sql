@@ -45,6 +45,9 @@ CREATE TABLE IF NOT EXISTS @YEAR.M_ITEM_STK_DET (
     RATE_ON smallint, AMOUNT numeric, BAL_QTY1 numeric(18,3), BAL_QTY2 numeric(18,3), BAL_QTY3 numeric(18,3),
     ITEM_BATCH_NO vc, ITEM_SERIAL_NO vc, MFG_DATE date, EXP_DATE date, ITEM_COMP_ID smallint
 );
+-- The balances have a fixed scale (10 reads 10.000), in a database made before too.
+ALTER TABLE @YEAR.M_ITEM_STK_DET ALTER COLUMN BAL_QTY1 TYPE numeric(18,3), ALTER COLUMN BAL_QTY2 TYPE numeric(18,3),
+    ALTER COLUMN BAL_QTY3 TYPE numeric(18,3);
 
 CREATE TABLE IF NOT EXISTS @YEAR.M_PUR_RATE (
     ID integer PRIMARY KEY,
