@@ -89,7 +89,7 @@ $$;
 -- SYNC_ITEM_JRNL doc, id: brings the stock of a document's items up to date. doc names the
 -- document's tables (PUR_BILL: T_PUR_BILL_DET, whose lines point at PUR_BILL_ID). The items it
 -- held before (T_ITEM_JRNL) and those it holds now, the second item of a line too, are
--- rebalanced; then the journal holds the current ones. A deleted document holds none.
+-- rebalanced, each once; then the journal holds the current ones. A deleted document holds none.
 CREATE OR REPLACE FUNCTION @YEAR.SYNC_ITEM_JRNL(p_doc text, p_id integer)
     RETURNS void LANGUAGE plpgsql AS $$
 DECLARE
@@ -97,11 +97,11 @@ DECLARE
     lines text := format('SELECT ITEM_ID, ITEM_COMP_ID, ITEM_BATCH_NO FROM @YEAR.T_%1$s_DET WHERE %1$s_ID = $1
                           UNION SELECT ITEM2_ID, NULL, NULL FROM @YEAR.T_%1$s_DET WHERE %1$s_ID = $1 AND ITEM2_ID > 0', p_doc);
 BEGIN
-    FOR r IN EXECUTE 'SELECT DISTINCT ITEM_ID, COALESCE(ITEM_COMP_ID, 0) AS COMP, COALESCE(ITEM_BATCH_NO, '''') AS BATCH FROM ('
-                     || lines || ' UNION SELECT ITEM_ID, ITEM_COMP_ID, ITEM_BATCH_NO FROM @YEAR.T_ITEM_JRNL WHERE DOC_TYPE = $2 AND DOC_ID = $1) k'
+    FOR r IN EXECUTE 'SELECT DISTINCT ITEM_ID FROM ('
+                     || lines || ' UNION SELECT ITEM_ID, ITEM_COMP_ID, ITEM_BATCH_NO FROM @YEAR.T_ITEM_JRNL WHERE DOC_TYPE = $2 AND DOC_ID = $1) k WHERE ITEM_ID > 0'
         USING p_id, p_doc
     LOOP
-        PERFORM @YEAR.UPDATE_ITEM_STK_BAL(r.ITEM_ID, r.COMP, r.BATCH);
+        PERFORM @YEAR.UPDATE_ITEM_STK_BAL(r.ITEM_ID, NULL, NULL);
     END LOOP;
     DELETE FROM @YEAR.T_ITEM_JRNL WHERE DOC_TYPE = p_doc AND DOC_ID = p_id;
     EXECUTE 'INSERT INTO @YEAR.T_ITEM_JRNL (DOC_TYPE, DOC_ID, ITEM_ID, ITEM_COMP_ID, ITEM_BATCH_NO) SELECT $2, $1, l.* FROM ('
