@@ -65,8 +65,9 @@ public class SalesRegisterTests : RegisterTest
         SeedItems();
         await SaveDocument<SalChlnMst>("#cmbSupId", "Krishna Stores", (2, "QTY1", "2"));
 
+        // The register loads as it opens.
         var page = OpenReport<RptSaleChlnRegister>();
-        await Load(page, 1);
+        page.WaitForState(() => Shown(page).Count == 1);
         Assert.Equal("Krishna Stores", Shown(page)[0]["Customer"]);
         await Anew(() => page.FindAll("#rptView input")[1].ChangeAsync(new()));
         page.WaitForState(() => Shown(page).Any(r => r.ContainsValue("Soap")));
