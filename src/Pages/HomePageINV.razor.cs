@@ -40,7 +40,7 @@ public class HomePageINV : ComponentBase, IDisposable
 
     private List<M_ITEM_GROUP> grpList = new List<M_ITEM_GROUP>();
     private List<string> grpFields = new List<string> { "Category" };
-    private Dictionary<string, string> aGroup = new Dictionary<string, string>();
+    private Dictionary<string, string> aGroup = new Dictionary<string, string> { { "ITEM_GROUP", "ITEM_GROUP" } };
     private bool loading;
     private int itemGrpID;
 
