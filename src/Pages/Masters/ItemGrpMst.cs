@@ -267,6 +267,7 @@ namespace zenlaFen.Pages.Masters
             itemGrpList = allItemGrpList.FindAll(x => x.ID != editRow.ID);
             // itemGrpRow takes a snapshot of the row before the edit. CloseModel reads the parent
             // fields back from it, and UpdateAutoAsync receives it alongside editRow.
+            itemGrpRow = new M_ITEM_GROUP();
             _db.CopyClassValue(itemGrpRow, editRow);
         }
         private void DeleteClick(sRowEventArg e)
@@ -380,11 +381,9 @@ namespace zenlaFen.Pages.Masters
         {
             if (EntryStatus == AEDVStatus.Edit)
             {
-                // A cancelled edit gets its parent id and name back from the snapshot. Any other
-                // field typed into the dialog stays on the row, because editRow is the same object
-                // the grid holds.
-                editRow.P_ITEM_GROUP = itemGrpRow.P_ITEM_GROUP;
-                editRow.P_ITEM_GROUP_ID = itemGrpRow.P_ITEM_GROUP_ID;
+                // A cancelled edit gets every field back from the snapshot, because editRow is the
+                // same object the grid holds.
+                _db.CopyClassValue(editRow, itemGrpRow);
             }
             EntryStatus = AEDVStatus.None;
             // This puts back the full parent list that EditClick narrowed, so the next add or edit
