@@ -706,13 +706,15 @@ namespace zenlaFen.Pages.Masters
         }
 
         /// <summary>
-        /// Only an edit needs restoring, from currRow. An add is abandoned by leaving status None.
+        /// Only an edit needs restoring, the item from currRow and its rows from curr_det. An add
+        /// is abandoned by leaving status None.
         /// </summary>
         private void CancelClick()
         {
             if (paging.PageStatus == AEDVStatus.Edit)
             {
                 _db.CopyClassValue<M_ITEM>(bindRow, currRow);
+                detailRows = _db.CopyClass<M_ITEM_OPEN_STOCK>(curr_det);
             }
             paging.PageStatus = AEDVStatus.None;
             StateHasChanged();
