@@ -222,7 +222,7 @@ namespace zenlaFen.Pages.Masters
             // Average rate is SUM(AMOUNT)/SUM(QTY2) over all detail lines of the chosen sales book
             // in the date range, cast to two decimals. For example, 5000 / 125 gives 40.00. With
             // no matching rows the SUM is NULL, and ISNULL turns the result into 0.
-            string sql = "SELECT CAST(ISNULL((SUM(AMOUNT)/SUM(QTY2)),0) AS decimal(8,2)) AVG_RATE " +
+            string sql = "SELECT CAST(ISNULL((SUM(AMOUNT)/NULLIF(SUM(QTY2),0)),0) AS decimal(8,2)) AVG_RATE " +
                 " FROM @YEAR.T_SAL_BILL S " +
                 " JOIN @YEAR.T_SAL_BILL_DET SD ON S.ID = SD.SAL_BILL_ID " +
                 $" WHERE S.TRANS_DATE BETWEEN {bindRow.FROM_DATE.toSql()} AND {bindRow.TO_DATE.toSql()} " +
@@ -289,6 +289,11 @@ namespace zenlaFen.Pages.Masters
         {
             try
             {
+                if (bindRow.APPLY_RATE == 0)
+                {
+                    tSrv!.ShowError(localizer!["Avg. Rate"].Value + " = 0");
+                    return;
+                }
                 // The new ID is fetched before the batch because the header insert and every
                 // detail row refer to it.
                 bindRow.ID = await _db!.GetNewIDAsync("@YEAR.M_PUR_RATE", "ID", 1);
