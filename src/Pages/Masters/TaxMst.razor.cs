@@ -91,6 +91,7 @@ namespace zenlaFen.Pages.Masters
             bindRow = (M_TAX)e.Row;
             // Keeps a snapshot of the row as it was before editing, so UpdateAutoAsync gets both
             // the edited and the previous values.
+            currRow = new M_TAX();
             _db.CopyClassValue<M_TAX>(currRow, bindRow);
         }
 
