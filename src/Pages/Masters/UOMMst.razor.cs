@@ -315,7 +315,7 @@ namespace zenlaFen.Pages.Masters
         {
             EntryStatus = AEDVStatus.Edit;
             // The grid row itself becomes the edit model, so typing in the form changes the listed
-            // row at once. CloseModel only puts back the unit type fields on cancel.
+            // row at once. CloseModel puts back the snapshot values on cancel.
             editRow = (M_UOM)e.Row;
             // The unit being edited is taken out of the parent choices so it cannot be picked as
             // its own parent. CloseModel restores the full list.
@@ -443,10 +443,8 @@ namespace zenlaFen.Pages.Masters
             // Restore original value if cancel clicked.
             if (EntryStatus == AEDVStatus.Edit)
             {
-                // Only the unit type name and ID are put back on cancel. Other fields typed into
-                // the shared row object stay changed in the grid.
-                editRow.U_TYPE_NAME = uomRow.U_TYPE_NAME;
-                editRow.U_TYPE_ID = uomRow.U_TYPE_ID;
+                // All fields of the shared row object are put back from the snapshot on cancel.
+                _db.CopyClassValue(editRow, uomRow);
             }
             // Restore full PUOMList
             pUOMList = allPUOMList;
