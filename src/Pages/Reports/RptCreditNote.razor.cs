@@ -297,7 +297,7 @@ namespace zenlaFen.Pages.Reports
                 // of 1000.00 over a QTY2 of 40 shows 25.00. When QTY2 sums to zero the footer is
                 // left unchanged to avoid division by zero.
                 if (detailRows.Sum(x => x.QTY2).toDecimal() != 0)
-                    detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.TOT_NET_AMT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
+                    detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
             }
 
             loading = false;
