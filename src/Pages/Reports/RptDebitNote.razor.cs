@@ -428,9 +428,11 @@ namespace zenlaFen.Pages.Reports
             if (aAccIds.Count > 0) Wh += " AND SL.CUSTOMER_ID IN (" + string.Join(',', aAccIds) + ")";
 
             // The item and item-group conditions refer to SLD columns. In the Summary view the
-            // detail join never matches, so those columns are NULL.
-            if (aItemIds.Count > 0) Wh += " AND SLD.ITEM_ID IN (" + string.Join(',', aItemIds) + ")";
-            if (aItemGrpIds.Count > 0) Wh += " AND SLD.ITEM_GRP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
+            // detail join never matches, so they are tested against the bill's lines in a subquery.
+            string? Dw = "";
+            if (aItemIds.Count > 0) Dw += " AND SLD.ITEM_ID IN (" + string.Join(',', aItemIds) + ")";
+            if (aItemGrpIds.Count > 0) Dw += " AND SLD.ITEM_GRP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
+            if (Dw != "") Wh += rptView == 2 ? Dw : $" AND EXISTS (SELECT 1 FROM @YEAR.T_SAL_BILL_DET SLD WHERE SLD.SAL_BILL_ID = SL.ID{Dw})";
 
             // The date range is applied only when fromDate lies after the year 2000. A from-date
             // that was never loaded (DateTime.MinValue) therefore lists debit notes of every date
@@ -493,9 +495,9 @@ namespace zenlaFen.Pages.Reports
                 // the footer text is not assigned, so no division by zero happens. Example: a net
                 // of 1,500.00 over a QTY2 total of 12.5 gives 120.00.
                 if (detailRows.Sum(x => x.QTY2).toDecimal() != 0)
-                    detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.TOT_NET_AMT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
+                    detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
                 else if (detailRows.Sum(x => x.QTY1).toDecimal() != 0)
-                    detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.TOT_NET_AMT).toDecimal() / detailRows.Sum(x => x.QTY1).toDecimal()).ToString("N2");
+                    detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal() / detailRows.Sum(x => x.QTY1).toDecimal()).ToString("N2");
             }
             if (detColumns.Count > 0 && detailRows.Count > 0 && rptView == 1)
             {
