@@ -229,8 +229,18 @@ namespace zenlaFen.Pages.Reports
 
             // Id lists go as comma-separated text, e.g. books 3 and 7 become "3,7"; an empty
             // selection sends an empty string.
-            detailRows = await _db.GetDataAsync<R_PUR_SUM_REG>("@YEAR.[GET_PARTY_PUR_SUM]",
+            try
+            {
+                detailRows = await _db.GetDataAsync<R_PUR_SUM_REG>("@YEAR.[GET_PARTY_PUR_SUM]",
                                     new { fromDate, toDate, sumOf, bookIDs = string.Join<Int16>(',', aBookIds), itemGrpIDs = string.Join<Int32>(',', aItemGrpIds), itemIDs = string.Join<Int32>(',', aItemIds) }, CommandType.StoredProcedure);
+            }
+            catch (Exception ex)
+            {
+                loading = false;
+                StateHasChanged();
+                await js.InvokeVoidAsync("alert", ex.Message);
+                return;
+            }
 
             // Width and visibility are reset each time so settings from a previous view do not
             // carry over.
