@@ -210,6 +210,8 @@ namespace zenlaFen.Pages.Reports
             }
 
             loading = true;
+            try
+            {
             // The rows are cleared and rendered first so the grid shows empty while the query
             // runs, rather than showing the previous result.
             detailRows.Clear();
@@ -267,8 +269,16 @@ namespace zenlaFen.Pages.Reports
             // Changing DGColumn properties alone is not picked up by the grid. It has to be told
             // to refresh its columns.
             purSumReg.ColumnsChanges();
-            loading = false;
-            StateHasChanged();
+            }
+            catch (Exception)
+            {
+                _ = js.InvokeVoidAsync("alert", "Load failed!");
+            }
+            finally
+            {
+                loading = false;
+                StateHasChanged();
+            }
         }
         void onItemGroupChanged()
         {
