@@ -133,7 +133,7 @@ namespace zenlaFen.Pages.Reports
             builder.AddComponentParameter(44, "Values", reportViewAs);
             // Choosing a view reloads the data immediately. ValueChanged below has already stored
             // the new rptView.
-            builder.AddComponentParameter(45, "ItemChanged", EventCallback.Factory.Create<byte>(this, LoadData));
+            builder.AddComponentParameter(45, "ItemChanged", EventCallback.Factory.Create<byte>(this, RptViewChanged));
             builder.AddComponentParameter(46, "Style", "width:70px|width:280px");
             builder.AddComponentParameter(47, "Value", rptView);
             builder.AddComponentParameter(48, "ValueChanged", EventCallback.Factory.Create<byte>(this, value => rptView = value));
@@ -466,8 +466,8 @@ namespace zenlaFen.Pages.Reports
             // Filters on the delivery account when one is set, otherwise on the supplier. This is
             // the same expression the CS join uses for the SUPPLIER column.
             if (aAccIds.Count > 0) where += " AND ISNULL(PR.DELIVERY_ID, PR.SUPPLIER_ID) IN (" + string.Join(',', aAccIds) + ")";
-            if (aItemIds.Count > 0) where += " AND PRD.ITEM_ID IN (" + string.Join(',', aItemIds) + ")";
-            if (aItemGrpIds.Count > 0) where += " AND PRD.ITEM_GRP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
+            if (aItemIds.Count > 0) where += rptView == 2 ? " AND PRD.ITEM_ID IN (" + string.Join(',', aItemIds) + ")" : " AND EXISTS (SELECT 1 FROM @YEAR.T_PUR_BILL_DET XD WHERE XD.PUR_BILL_ID = PR.ID AND XD.ITEM_ID IN (" + string.Join(',', aItemIds) + "))";
+            if (aItemGrpIds.Count > 0) where += rptView == 2 ? " AND PRD.ITEM_GRP_ID IN (" + string.Join(',', aItemGrpIds) + ")" : " AND EXISTS (SELECT 1 FROM @YEAR.T_PUR_BILL_DET XG WHERE XG.PUR_BILL_ID = PR.ID AND XG.ITEM_GRP_ID IN (" + string.Join(',', aItemGrpIds) + "))";
             // The date filter is applied only when the start year is after 2000. A default or
             // unset start date therefore lists every date.
             if (fromDate.Year > 2000) where += " AND PR.TRANS_DATE BETWEEN " + fromDate.toSql("D", true) + " AND " + toDate.toSql("D", true);
@@ -502,9 +502,9 @@ namespace zenlaFen.Pages.Reports
             // The average rate footer is only computed in details view.
             if (detColumns.Count > 0 && detailRows.Count > 0 && rptView == 2)
             {
-                // Average rate = sum of TOT_NET_AMT / sum of QTY2. For example, 1000 / 40 shows
+                // Average rate = sum of NET_AMOUNT / sum of QTY2. For example, 1000 / 40 shows
                 // 25.00. It is skipped when the quantity sum is 0, to avoid dividing by zero.
-                if (detailRows.Sum(x => x.QTY2).toDecimal() != 0) detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.TOT_NET_AMT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
+                if (detailRows.Sum(x => x.QTY2).toDecimal() != 0) detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
             }
             loading = false;
             StateHasChanged();
