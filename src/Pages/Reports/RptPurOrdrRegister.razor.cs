@@ -243,10 +243,9 @@ namespace zenlaFen.Pages.Reports {
 				// A total QTY2 of zero would make the division below throw. In that case the RATE
 				// footer keeps its previous text.
 				if ( detailRows.Sum ( x => x.QTY2 ).toDecimal () != decimal.Zero ) {
-					// Average rate = total net amount / total QTY2. The totals are taken after the
-					// zeroing above, so each order's net counts once. For example, one order with
-					// net 1,000 and lines of QTY2 30 and 20 gives 1,000 / 50 = 20.00.
-					detColumns.GetColumn ( "RATE" ).FooterText = (detailRows.Sum ( x => x.TOT_NET_AMT ).toDecimal () / detailRows.Sum ( x => x.QTY2 ).toDecimal ()).ToString ( "N2" );
+					// Average rate = total line net amount of the shown lines / total QTY2. For
+					// example, lines with nets 600 and 400 and QTY2 30 and 20 give 1,000 / 50 = 20.00.
+					detColumns.GetColumn ( "RATE" ).FooterText = (detailRows.Sum ( x => x.NET_AMOUNT ).toDecimal () / detailRows.Sum ( x => x.QTY2 ).toDecimal ()).ToString ( "N2" );
 				}
 			}
 			loading = false;
