@@ -366,9 +366,9 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
 
         // ITEM FILTER
         if (aItemIds.Count > 0)
-            sFilterString = sFilterString + " AND SLD.ITEM_ID IN (" + string.Join(',', aItemIds) + ")";
+            sFilterString = sFilterString + (rptView == 2 ? " AND SLD.ITEM_ID IN (" : " AND SL.ID IN (SELECT SAL_BILL_ID FROM @YEAR.T_SAL_BILL_DET WHERE ITEM_ID IN (") + string.Join(',', aItemIds) + (rptView == 2 ? ")" : "))");
         if (aItemGrpIds.Count > 0)
-            sFilterString = sFilterString + " AND SLD.ITEM_GRP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
+            sFilterString = sFilterString + (rptView == 2 ? " AND SLD.ITEM_GRP_ID IN (" : " AND SL.ID IN (SELECT SAL_BILL_ID FROM @YEAR.T_SAL_BILL_DET WHERE ITEM_GRP_ID IN (") + string.Join(',', aItemGrpIds) + (rptView == 2 ? ")" : "))");
 
         // ----------------------------------------------- REPORT DATA-ACCESS --------------------------------------------
         if (fromDate.Year > 2000)
@@ -422,9 +422,9 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
         if (detColumns.Count > 0 && detailRows.Count > 0 && rptView == 2)
         {
             if (detailRows.Sum(x => x.QTY2).toDecimal() != 0)
-                detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.TOT_NET_AMT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
+                detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
             else if (detailRows.Sum(x => x.QTY1).toDecimal() != 0)
-                detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.TOT_NET_AMT).toDecimal() / detailRows.Sum(x => x.QTY1).toDecimal()).ToString("N2");
+                detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal() / detailRows.Sum(x => x.QTY1).toDecimal()).ToString("N2");
         }
         // Summary uses the same rule on bill-level totals for AVG_RATE: TOT_QTY2 first, then
         // TOT_QTY1. Net 5,000 over 2,000 pieces gives "2.50".
