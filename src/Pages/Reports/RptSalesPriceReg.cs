@@ -269,6 +269,9 @@ namespace zenlaFen.Pages.Reports
             aGroup.Add("BOOK_NAME", "BOOK_NAME");
 
             //Footer
+            if (detColumns.Count > 0)
+                detColumns.GetColumn("RATE").FooterText = null;
+
             if (detColumns.Count > 0 && detailRows!.Count > 0)
             {
                 // Average rate = total AMOUNT / total QTY2, skipped when the quantity total is
