@@ -341,8 +341,9 @@ public class RptSalesReturn : ComponentBase, IDisposable
         // below uses the same expression, so the filter and the displayed name always refer to the
         // same account.
         if (aAccIds.Count > 0) whereCls += " AND ISNULL(PR.DELIVERY_ID, PR.SUPPLIER_ID) IN (" + string.Join(',', aAccIds) + ")";
-        if (aItemIds.Count > 0) whereCls += " AND PRD.ITEM_ID IN (" + string.Join(',', aItemIds) + ")";
-        if (aItemGrpIds.Count > 0) whereCls += " AND PRD.ITEM_GRP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
+        string detIn = rptView == 2 ? " AND PRD.{0} IN ({1})" : " AND PR.ID IN (SELECT PUR_BILL_ID FROM @YEAR.T_PUR_BILL_DET WHERE {0} IN ({1}))";
+        if (aItemIds.Count > 0) whereCls += string.Format(detIn, "ITEM_ID", string.Join(',', aItemIds));
+        if (aItemGrpIds.Count > 0) whereCls += string.Format(detIn, "ITEM_GRP_ID", string.Join(',', aItemGrpIds));
         // The range is applied only once a real from-date is loaded. With the default date the
         // whole year's data is returned.
         if (fromDate.Year > 2000) whereCls += " AND PR.TRANS_DATE BETWEEN " + fromDate.toSql("D", true) + " AND " + toDate.toSql("D", true);
@@ -388,7 +389,7 @@ public class RptSalesReturn : ComponentBase, IDisposable
             // This skips the division when the weight or meter total is zero, so the footer keeps
             // its previous text. For example, sums of 1000.00 and 40.000 give "25.00".
             if (detailRows.Sum(x => x.QTY2).toDecimal() != 0)
-                detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.TOT_NET_AMT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
+                detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
         }
 
         loading = false;
