@@ -248,7 +248,7 @@ public class RptStockRegister : ComponentBase, IDisposable
             {
                 aGroup.Add("ITEM_GROUP", "ITEM_GROUP");
                 detColumns.GetColumn("ITEM_GROUP").Visible = false;
-                detailRows = detailRows.OrderBy(x => x.ITEM_NAME).ToList();
+                detailRows = detailRows.OrderBy(x => x.ITEM_GROUP).ToList();
             }
         }
 
