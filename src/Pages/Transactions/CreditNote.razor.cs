@@ -751,7 +751,7 @@ public class CreditNote : ComponentBase, IDisposable
         var aRow = taxSetup.FindAll(x => x.SHOW_IN == "M");
         foreach (var item in aRow)
         {
-            T_PUR_BILL_DET_AL row = new() { AL_ACC_ID = item.AL_ACC_ID, AL_CAPTION = item.AL_CAPTION, AL_PER = item.AL_PER, AL_AMT = item.AL_AMT, SR_NO = nSrNo++ };
+            T_PUR_BILL_DET_AL row = new() { AL_ACC_ID = item.AL_ACC_ID, AL_CAPTION = item.AL_CAPTION, AL_PER = item.AL_PER, AL_AMT = item.AL_AMT, AL_TYPE = item.AL_TYPE.toString().ToCharArray()[0], SR_NO = nSrNo++ };
             alRows.Add(row);
         }
         loading = false;
@@ -1195,14 +1195,14 @@ public class CreditNote : ComponentBase, IDisposable
             {
                 continue;
             }
-            // A row with zero amount takes AL_PER percent of TOT_AMT. That only applies when its
-            // base field is empty or TOT_AMT, and TOT_AMT here is the value from before the
-            // recount below.
-            if (item.AL_AMT == 0)
+            // A row with a percent takes AL_PER percent of the current detail amount total, unless
+            // auto tax is off and it already has an amount. That only applies when its base field
+            // is empty or TOT_AMT.
+            if (item.AL_PER != 0 && (autoCalcTax || item.AL_AMT == 0))
             {
                 if (item.AL_BASE_FIELD.isEmpty() || item.AL_BASE_FIELD == nameof(T_PUR_BILL.TOT_AMT))
                 {
-                    item.AL_AMT = Math.Round((bindRow.TOT_AMT * item.AL_PER) / 100, 2, MidpointRounding.AwayFromZero);
+                    item.AL_AMT = Math.Round((detailRows.Sum(x => x.AMOUNT) * item.AL_PER) / 100, 2, MidpointRounding.AwayFromZero);
                 }
             }
             // A '-' type subtracts its amount. Any other type adds it.
@@ -1274,7 +1274,8 @@ public class CreditNote : ComponentBase, IDisposable
                         var confirmed = await _js.InvokeAsync<bool>("confirm", "Are you sure?");
                         if (confirmed)
                         {
-                            txt_TRANS_NO_Change(null);
+                            string sWhere = $"VOU_TYPE = {cVouType.toSql()} AND BOOK_ID = {bindRow.BOOK_ID} AND ISNULL(TRANS_CHR,'') = ISNULL({bindRow.TRANS_CHR.toSql("C")},'') AND IS_OPEN = 0";
+                            bindRow.TRANS_NO = await _db.GetMaxNoAsync("@YEAR.T_PUR_BILL", nameof(T_PUR_BILL.TRANS_NO), sWhere);
                             nFind = 0;
                         }
                     }
@@ -1338,14 +1339,14 @@ public class CreditNote : ComponentBase, IDisposable
                     bindRow.TOT_TAX5 = detailRows.Sum(x => x.TAX5_AMT);
                     bindRow.TOT_ADD = detailRows.Sum(x => x.ADD_AMT);
                     bindRow.TOT_LESS = detailRows.Sum(x => x.LESS_AMT);
-                    var nAdd = detailRows.Sum(x => x.NET_AMOUNT);
+                    var nAdd = detailRows.Sum(x => x.NET_AMOUNT) + alRows.Where(x => !((autoAmtRound && x.AL_CAPTION.equals(_localization["Round Off"])) || x.AL_CAPTION.equals("Round Off"))).Sum(x => x.AL_TYPE == '-' ? -x.AL_AMT : x.AL_AMT);
 
-                    // At save, the net becomes the sum of the line nets rounded to a whole number.
-                    // Only the first row captioned exactly "Round Off" gets the difference. Other
-                    // add/less amounts are not added into this total.
+                    // At save, the net becomes the sum of the line nets and the non-round-off
+                    // add/less rows, rounded to a whole number. Only the first row captioned
+                    // exactly "Round Off" gets the difference.
                     if(alRows.Count > 0)
                     {
-                        var nCorr = nAdd - Math.Round(nAdd, 0);
+                        var nCorr = nAdd - Math.Round(nAdd, 0, MidpointRounding.AwayFromZero);
                         var al1 = alRows.FindAll(x=> x.AL_CAPTION == "Round Off");
                         if(al1.Count > 0)
                         {
@@ -1488,7 +1489,7 @@ public class CreditNote : ComponentBase, IDisposable
 
     /// <summary>
     /// Cancelling an add reloads the last note in the list. Cancelling an edit copies the saved
-    /// header back from currRow.
+    /// header back from currRow and the detail lists from their snapshots.
     /// </summary>
     private void CancelClick()
     {
@@ -1500,9 +1501,11 @@ public class CreditNote : ComponentBase, IDisposable
                 PageChange(IDs);
             }
         }
-        else if (paging.PageStatus == AEDVStatus.Edit)
+        else if (paging.PageLastStatus == AEDVStatus.Edit)
         {
             _db.CopyClassValue(bindRow, currRow);
+            detailRows = _db.CopyClass(curr_det);
+            alRows = _db.CopyClass(curr_al);
         }
         paging.PageStatus = AEDVStatus.None;
         StateHasChanged();
