@@ -859,7 +859,7 @@ namespace zenlaFen.Pages.Transactions
 			List<M_TAX_SETUP> TI = taxSetup.Where(x => x.SHOW_IN == "M").ToList();
 			foreach(M_TAX_SETUP itm in TI)
 			{
-				T_SAL_BILL_DET_AL al = new T_SAL_BILL_DET_AL() { AL_ACC_ID= itm.AL_ACC_ID, AL_CAPTION = itm.AL_CAPTION, AL_PER=itm.AL_PER, AL_AMT=itm.AL_AMT, SR_NO = iSrNo++ };
+				T_SAL_BILL_DET_AL al = new T_SAL_BILL_DET_AL() { AL_ACC_ID= itm.AL_ACC_ID, AL_CAPTION = itm.AL_CAPTION, AL_PER=itm.AL_PER, AL_AMT=itm.AL_AMT, AL_TYPE = itm.AL_TYPE.toString().ToCharArray()[0], SR_NO = iSrNo++ };
 				alRows.Add(al);
 			}
 
@@ -1191,6 +1191,7 @@ namespace zenlaFen.Pages.Transactions
 					if (row.RATE_ON < 1) row.RATE_ON = 1;
                     M_ITEM item = itemList.Find(x => x.ID == row.ITEM_ID);
 					if (item!=null) {
+						row.TAX1_AMT = row.TAX2_AMT = row.TAX3_AMT = row.TAX4_AMT = row.TAX5_AMT = 0;
 						if (row.ITEM_GRP_ID<1) row.ITEM_GRP_ID = item.GROUP_ID;
 						// The item's buy rate always replaces the line rate when an item is
 						// picked.
@@ -1382,10 +1383,9 @@ namespace zenlaFen.Pages.Transactions
 						bindRow.TOT_ADD = detailRows.Sum(x => x.ADD_AMT);
 						bindRow.TOT_LESS = detailRows.Sum(x => x.LESS_AMT);
 
-						decimal dNetAmt = detailRows.Sum(x => x.NET_AMOUNT);
-						// Only the round-off adjustment is applied to the saved net. Other
-						// add/less rows change the net shown on screen but not dNetAmt, which
-						// starts from the line NET_AMOUNT sum alone.
+						decimal dNetAmt = detailRows.Sum(x => x.NET_AMOUNT) + alRows.Where(x => x.AL_CAPTION != "Round Off").Sum(x => x.AL_TYPE == '-' ? -x.AL_AMT : x.AL_AMT);
+						// The signed add/less rows other than the "Round Off" row are added to
+						// the line NET_AMOUNT sum; the round-off adjustment is applied below.
 						if (alRows.Count > 0)
 						{
 							// Math.Round here is called without a mode, so midpoints go to the
@@ -1515,6 +1515,8 @@ namespace zenlaFen.Pages.Transactions
 			else if (paging.PageStatus == AEDVStatus.Edit)
 			{
 				_db.CopyClassValue<T_SAL_BILL>(bindRow, currRow);
+				detailRows = _db.CopyClass<T_SAL_BILL_DET>(curr_det);
+				alRows = _db.CopyClass<T_SAL_BILL_DET_AL>(curr_al);
 			}
 			paging.PageStatus = AEDVStatus.View;
 			StateHasChanged();
