@@ -625,13 +625,13 @@ public partial class PurChlnMst : ComponentBase, IDisposable
     void calcNetAmtWithAddLess()
     {
         decimal aTotLessAdd = 0;
+        bindRow.TOT_AMT = detailRows.Sum(x => x.AMOUNT);
         foreach (var row in alRows)
         {
-            if (row.AL_AMT == 0)
+            if (row.AL_PER != 0)
             {
-                // An add/less row with a zero amount takes its percentage of TOT_AMT. TOT_AMT is
-                // refreshed only further down, so this uses the total from the previous
-                // calculation.
+                // An add/less row with a percentage takes that percentage of the current TOT_AMT
+                // each time the totals are calculated.
                 row.AL_AMT = (bindRow.TOT_AMT * row.AL_PER) / 100;
             }
             // Rows of type '-' are subtracted; any other type adds.
@@ -836,6 +836,8 @@ public partial class PurChlnMst : ComponentBase, IDisposable
         else if (paging.PageLastStatus == AEDVStatus.Updating)
         {
             _db.CopyClassValue<T_PUR_CHLN>(bindRow, currRow);
+            detailRows = _db.CopyClass<T_PUR_CHLN_DET>(curr_det);
+            alRows = _db.CopyClass<T_PUR_CHLN_DET_AL>(curr_al);
         }
 
         paging.PageStatus = AEDVStatus.None;
@@ -959,6 +961,9 @@ public partial class PurChlnMst : ComponentBase, IDisposable
         }
 
         detColumns.GetColumn("PUR_ORDR_NO").Visible = bindRow.BASE_BY == 2;
+
+        var supRow = allPartyList.Find(x => x.ID == bindRow.SUPPLIER_ID);
+        equalState = supRow != null && nCmpStateId == supRow.STATE_ID;
 
         dueDaysChanged();
         StateHasChanged();
