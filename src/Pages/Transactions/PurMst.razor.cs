@@ -1361,15 +1361,15 @@ public class PurMst : ComponentBase, IDisposable
         bindRow.TOT_TAX4 = detailRows.Sum(x => x.TAX4_AMT);
         bindRow.TOT_TAX5 = detailRows.Sum(x => x.TAX5_AMT);
 
-        // The Round Off row is skipped here because its amount is derived from the final total
-        // below. Counting it in this sum would round twice.
+        // With auto round on, the Round Off row is skipped here because its amount is derived from
+        // the final total below. Counting it in this sum would round twice.
         foreach (var trow in alRows)
         {
             // The caption is matched both in its localized form and as the literal "Round Off".
             // This lets a row saved under either caption be recognised.
             if (autoAmtRound && trow.AL_CAPTION.equals(localizer["Round Off"]))
                 continue;
-            if (trow.AL_CAPTION.equals("Round Off"))
+            if (autoAmtRound && trow.AL_CAPTION.equals("Round Off"))
                 continue;
             // An add/less row with a zero amount is filled from its percent of TOT_AMT, the sum of
             // line amounts before taxes. This happens only when its base field is empty or
@@ -1427,7 +1427,8 @@ public class PurMst : ComponentBase, IDisposable
                         string rMal = $"{localizer["{0} {1} already exist!", localizer["Bill No."], bindRow.TRANS_CHR + " " + bindRow.TRANS_NO]}\n" + localizer["Do you want generate new no.?"];
                         if (await _js.InvokeAsync<bool>("confirm", rMal))
                         {
-                            txt_TRANS_NO_Change(null);
+                            string whr = $"VOU_TYPE = {cVouType.toSql("S")} AND BOOK_ID = {bindRow.BOOK_ID} AND ISNULL(TRANS_CHR,'') = ISNULL({bindRow.TRANS_CHR.toSql("C")},'') AND IS_OPEN = 0";
+                            bindRow.TRANS_NO = await _db.GetMaxNoAsync("@YEAR.T_PUR_BILL", "TRANS_NO", whr);
                             nFind = 0;
                         }
                     }
