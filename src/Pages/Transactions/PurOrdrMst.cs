@@ -591,6 +591,7 @@ namespace zenlaFen.Pages.Transactions {
                         row.TAX5_PER = itemRow.TAX5_PER;
                         row.LESS_PER = itemRow.LESS_PER;
                         row.ADD_PER = itemRow.ADD_PER;
+                        row.LESS_AMT = 0; row.ADD_AMT = 0;
                     }
                     setTotalValue(row);
                     break;
@@ -675,11 +676,11 @@ namespace zenlaFen.Pages.Transactions {
                 Dictionary<string, string> errList = new();
 
                 if (paging.PageLastStatus != AEDVStatus.Delete) {
-                    // Duplicate check: the same number and prefix on another ID counts as taken.
-                    // The ID != filter lets an edited order keep its own number. The book is not
-                    // part of this filter, even though numbers are suggested per book.
+                    // Duplicate check: the same number and prefix on another ID in the same book
+                    // counts as taken. The ID != filter lets an edited order keep its own number.
+                    // The book is part of this filter, because numbers are suggested per book.
                     if (!bindRow.TRANS_NO.isEmpty()) {
-                        if (_db.ExecScaler<int>($"SELECT ID FROM @YEAR.T_PUR_ORDR WHERE ID != {bindRow.ID} AND TRANS_DATE IS NOT NULL AND TRANS_NO = {bindRow.TRANS_NO.toSql("N")} AND ISNULL(TRANS_CHR,'') = ISNULL({bindRow.TRANS_CHR.toSql()},'')") > 0) {
+                        if (_db.ExecScaler<int>($"SELECT ID FROM @YEAR.T_PUR_ORDR WHERE ID != {bindRow.ID} AND BOOK_ID = {bindRow.BOOK_ID} AND TRANS_DATE IS NOT NULL AND TRANS_NO = {bindRow.TRANS_NO.toSql("N")} AND ISNULL(TRANS_CHR,'') = ISNULL({bindRow.TRANS_CHR.toSql()},'')") > 0) {
                             errList.Add("txtTRANS_CHR", localizer["{0} {1} already exist!", localizer["Order"] + localizer["No."], bindRow.TRANS_CHR + " " + bindRow.TRANS_NO]);
                         }
                     }
@@ -802,8 +803,9 @@ namespace zenlaFen.Pages.Transactions {
                 }
             }
             else if (paging.PageLastStatus == AEDVStatus.Edit) {
-                // Cancelling an edit restores the header from the snapshot taken in EditClick.
+                // Cancelling an edit restores the header and lines from the snapshots taken in EditClick.
                 _db.CopyClassValue(bindRow, currRow);
+                detailRows = _db.CopyClass<T_PUR_ORDR_DET>(curr_det);
             }
             paging.PageStatus = AEDVStatus.View;
             StateHasChanged();
@@ -812,13 +814,28 @@ namespace zenlaFen.Pages.Transactions {
         private string srchMnth = "";
         private string searchChr = "";
         /// <summary>
-        /// Lists orders with IS_OPEN = 0. The month filter is the only condition added here, and it
-        /// matches the month number in any year.
+        /// Lists orders with IS_OPEN = 0. The date range, number range, prefix and month filters are
+        /// added here, and the month filter matches the month number in any year.
         /// </summary>
         private async void SearchClick() {
 
             loading = true; StateHasChanged();
             var sWhere = "";
+            if (searchFromDate != default) {
+                sWhere += $" AND P.TRANS_DATE >= '{searchFromDate:yyyyMMdd}'";
+            }
+            if (searchToDate != default) {
+                sWhere += $" AND P.TRANS_DATE < '{searchToDate.Date.AddDays(1):yyyyMMdd}'";
+            }
+            if (searchFromNo > 0) {
+                sWhere += $" AND P.TRANS_NO >= {searchFromNo}";
+            }
+            if (searchToNo > 0) {
+                sWhere += $" AND P.TRANS_NO <= {searchToNo}";
+            }
+            if (!searchChr.isEmpty()) {
+                sWhere += $" AND ISNULL(P.TRANS_CHR,'') = {searchChr.toSql()}";
+            }
             if (!srchMnth.isEmpty()) {
                 sWhere += $" AND MONTH(P.TRANS_DATE) = {srchMnth}";
             }
@@ -883,6 +900,7 @@ namespace zenlaFen.Pages.Transactions {
             else {
                 _db.CopyClassValue(bindRow, new T_PUR_ORDR());
             }
+            partyChanged(partyList.Find(x => x.ID == bindRow.SUPPLIER_ID));
             // Recalculates the unsaved due date for the loaded order.
             dueDaysChanged();
             StateHasChanged();
