@@ -397,7 +397,7 @@ public partial class SalChlnMst : ComponentBase, IDisposable
             case "ITEM_ID":
                 // A main item, when chosen, takes precedence over the item for rate, unit and tax
                 // lookup. The batch list below is still loaded by ITEM_ID.
-                var itm = itemList.Find(x => x.ID == (row.ITEM2_ID > 0 ? row.ITEM2_ID : row.ITEM_ID));
+                var itm = row.ITEM2_ID > 0 ? item2List.Find(x => x.ID == row.ITEM2_ID) : itemList.Find(x => x.ID == row.ITEM_ID);
                 if (itm != null)
                 {                    
                     // The item sale rate is copied only for direct challans. Lines pulled from an
@@ -410,8 +410,8 @@ public partial class SalChlnMst : ComponentBase, IDisposable
                     // the inter-state rate set.
                     row.TAX1_PER = 0; row.TAX2_PER = 0; row.TAX3_PER = 0;
                     // TAX1/TAX2 apply when the customer's state equals the company state, and TAX3
-                    // applies otherwise. equalState is set only when a customer is picked in the
-                    // combo.
+                    // applies otherwise. equalState is set when a customer is picked in the combo
+                    // or a challan is loaded.
                     if (equalState && itm.TAX1_PER > 0)
                     {
                         row.TAX1_PER = itm.TAX1_PER;
@@ -620,9 +620,9 @@ public partial class SalChlnMst : ComponentBase, IDisposable
             {
                 if (!bindRow.TRANS_NO.isEmpty())
                 {
-                    // The challan number must be unique within its prefix in the year table. The
+                    // The challan number must be unique within its book and prefix in the year table. The
                     // ID check excludes the record being edited from the duplicate search.
-                    if (_db.ExecScaler<int>("SELECT ID FROM @YEAR.T_SAL_CHLN WHERE ID != " + bindRow.ID + " AND TRANS_DATE IS NOT NULL AND TRANS_NO = " + bindRow.TRANS_NO.toSql("N", true) + " AND ISNULL(TRANS_CHR,'') = ISNULL(" + bindRow.TRANS_CHR.toSql("C", true) + ",'')") > 0)
+                    if (_db.ExecScaler<int>("SELECT ID FROM @YEAR.T_SAL_CHLN WHERE ID != " + bindRow.ID + " AND BOOK_ID = " + bindRow.BOOK_ID + " AND TRANS_DATE IS NOT NULL AND TRANS_NO = " + bindRow.TRANS_NO.toSql("N", true) + " AND ISNULL(TRANS_CHR,'') = ISNULL(" + bindRow.TRANS_CHR.toSql("C", true) + ",'')") > 0)
                     { db.Add("txtTRANS_CHR", localizer["{0} {1} already exist!", localizer["Challan"] + localizer["No."], bindRow.TRANS_CHR + " " + bindRow.TRANS_NO]); }
                 }
 
@@ -665,7 +665,7 @@ public partial class SalChlnMst : ComponentBase, IDisposable
                     calcNetAmtWithAddLess();
                 }
 
-                string cUpdateOrdr = "";
+                string cUpdateOrdr = "", cFreeOrdr = "";
                 // Every linked order line is switched inactive on save and back to active on
                 // delete, so it leaves or rejoins the pick list. Lines without an order contribute
                 // 0 to this list.
@@ -692,6 +692,7 @@ public partial class SalChlnMst : ComponentBase, IDisposable
                         // previous line.
                         if (detailRows.FindAll(x => x.ITEM_ID == row.ITEM_ID && x.ITEM_COMP_ID == row.ITEM_COMP_ID && x.ITEM_BATCH_NO.toString() == row.ITEM_BATCH_NO.toString()).Count > 0)
                             cStkUpd.Add($"EXEC @YEAR.[UPDATE_ITEM_STK_BAL] {row.ITEM_ID}, {row.ITEM_COMP_ID}, {row.ITEM_BATCH_NO.toSql("C", true)}");
+                        if (row.SAL_ORDR_DET_ID > 0 && !detailRows.Exists(x => x.SAL_ORDR_DET_ID == row.SAL_ORDR_DET_ID)) { cFreeOrdr += row.SAL_ORDR_DET_ID + ","; }
                         cStkUpd.Add($"EXEC @YEAR.[UPDATE_ITEM_STK_BAL] {row.ITEM2_ID}, null, null");
                     }
                 }
@@ -705,6 +706,7 @@ public partial class SalChlnMst : ComponentBase, IDisposable
                 _db.AddSql(_db.GetUpdateSql<T_SAL_CHLN_DET_AL>("@YEAR.[T_SAL_CHLN_DET_AL]", paging.PageLastStatus, alRows, curr_al));
 
                 if (!cUpdateOrdr.isEmpty()) { _db.AddSql($"UPDATE @YEAR.T_SAL_ORDR_DET SET IS_ACTIVE = {(paging.PageLastStatus == AEDVStatus.Delete ? 1 : 0)} WHERE ID IN ({cUpdateOrdr})"); }
+                if (!cFreeOrdr.isEmpty()) { _db.AddSql($"UPDATE @YEAR.T_SAL_ORDR_DET SET IS_ACTIVE = 1 WHERE ID IN ({cFreeOrdr.TrimEnd(',')})"); }
                 // The journal procedure is run on delete as well, with the same header ID.
                 _db.AddSql($"EXEC @YEAR.[UPDATE_SAL_JRNL_CI] {bindRow.ID}, 0, 'SLCH'");
 
@@ -766,7 +768,7 @@ public partial class SalChlnMst : ComponentBase, IDisposable
     private void CancelClick()
     {
         // Cancelling a new entry reloads the last record in the list. Cancelling an edit copies
-        // the saved header values back, but leaves the line and add/less rows as they are.
+        // the saved header, line and add/less values back.
         if (paging.PageLastStatus == AEDVStatus.New)
         {
             if (dataItems.Count > 0)
@@ -778,6 +780,8 @@ public partial class SalChlnMst : ComponentBase, IDisposable
         else if (paging.PageLastStatus == AEDVStatus.Edit)
         {
             _db.CopyClassValue(bindRow, currRow);
+            detailRows = _db.CopyClass(curr_det);
+            alRows = _db.CopyClass(curr_al);
         }
         paging.PageStatus = AEDVStatus.None;
         StateHasChanged();
@@ -853,6 +857,9 @@ public partial class SalChlnMst : ComponentBase, IDisposable
             _db.CopyClassValue(bindRow, rows[0]);
         else
             _db.CopyClassValue(bindRow, new T_SAL_CHLN());
+
+        var party = partyList.Find(x => x.ID == bindRow.CUSTOMER_ID);
+        equalState = party != null && nCmpStateId == party.STATE_ID;
 
         detColumns.GetColumn("SAL_ORDR_NO").Visible = bindRow.BASE_BY == 2;
         dueDaysChanged();
