@@ -128,6 +128,7 @@ public class SalesTests : PageTest
         var toasts = RenderToasts();
         var page = Open<SaleMst>(".pg-save");
         page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
+        await Set(page.Find("#cmbPAY_TYPE"), "3");
         await Set(page.Find("#cmbSupId"), Account("Krishna Stores").ToString());
         await Anew(() => page.FindAll("#radBaseType input")[basis - 1].ChangeAsync(new() { Value = basis.ToString() }));
         await Press(page.Find("#detGrid .dg-add-row"));

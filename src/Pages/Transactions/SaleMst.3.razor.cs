@@ -57,9 +57,9 @@ namespace zenlaFen.Pages.Transactions
         {
             if (row == null) return;
 
-            // In Add or undecided mode the full party list is restored and the customer is left as
-            // it is. Only in other modes is the list filtered by pay type and the customer reset.
-            if (paging!.PageStatus == AEDVStatus.Add || paging!.PageStatus == AEDVStatus.Indifinate)
+            // Outside Add or undecided mode the full party list is restored and the customer is left as
+            // it is. Only in Add or undecided mode is the list filtered by pay type and the customer reset.
+            if (paging!.PageStatus != AEDVStatus.Add && paging!.PageStatus != AEDVStatus.Indifinate)
             {
                 if (partyList.Count != allPartyList.Count)
                 {
@@ -230,7 +230,7 @@ namespace zenlaFen.Pages.Transactions
                         row.ITEM_SERIAL_NO = xItems[0].ITEM_SERIAL_NO;
                         row.ITEM_COMP_ID = xItems[0].ITEM_COMP_ID;
                     }
-                    showItemStock(row.ITEM_ID, row.ITEM2_ID);
+                    showItemStock(row.ITEM_ID, row.ITEM2_ID, row.ITEM_BATCH_NO);
                     break;
                 case nameof(T_SAL_BILL_DET.RATE_ON):
                 case nameof(T_SAL_BILL_DET.ADD_PER):
