@@ -575,6 +575,26 @@ public class SaleOpen : ComponentBase, IDisposable
         {
             whr += " AND S.BOOK_ID = " + srchBookID.ToString();
         }
+        if (!searchChr.isEmpty())
+        {
+            whr += " AND S.TRANS_CHR = " + searchChr.toSql("C", true);
+        }
+        if (searchFromNo > 0)
+        {
+            whr += " AND S.TRANS_NO >= " + searchFromNo.ToString();
+        }
+        if (searchToNo > 0)
+        {
+            whr += " AND S.TRANS_NO <= " + searchToNo.ToString();
+        }
+        if (searchFromDate != default)
+        {
+            whr += " AND S.TRANS_DATE >= '" + searchFromDate.Date.ToString("yyyyMMdd") + "'";
+        }
+        if (searchToDate != default)
+        {
+            whr += " AND S.TRANS_DATE < '" + searchToDate.Date.AddDays(1).ToString("yyyyMMdd") + "'";
+        }
         
         // Both joins are LEFT joins, so a bill whose book or customer account is missing still
         // appears, just with an empty name.
