@@ -265,6 +265,8 @@ namespace zenlaFen.Pages.Transactions
                             }
                         row.TAX4_PER = item.TAX4_PER;
                         row.TAX5_PER = item.TAX5_PER;
+                        row.LESS_AMT = 0;
+                        row.ADD_AMT = 0;
                         row.LESS_PER = item.LESS_PER;
                         row.ADD_PER = item.ADD_PER;
                         }
@@ -356,9 +358,9 @@ namespace zenlaFen.Pages.Transactions
                     {
                     if (!bindRow.TRANS_NO.isEmpty())
                         {
-                        // A number may be used once per prefix across the year table, skipping
-                        // this record itself and rows without a date.
-                        if (_db.ExecScaler<int>($"SELECT ID FROM @YEAR.T_SAL_ORDR WHERE ID != {bindRow.ID} AND TRANS_DATE IS NOT NULL AND TRANS_NO = {bindRow.TRANS_NO.toSql("N")} AND ISNULL(TRANS_CHR,'') = ISNULL({bindRow.TRANS_CHR.toSql("C")},'')") > 0)
+                        // A number may be used once per book and prefix in the year table,
+                        // skipping this record itself and rows without a date.
+                        if (_db.ExecScaler<int>($"SELECT ID FROM @YEAR.T_SAL_ORDR WHERE ID != {bindRow.ID} AND TRANS_DATE IS NOT NULL AND BOOK_ID = {bindRow.BOOK_ID} AND TRANS_NO = {bindRow.TRANS_NO.toSql("N")} AND ISNULL(TRANS_CHR,'') = ISNULL({bindRow.TRANS_CHR.toSql("C")},'')") > 0)
                             _IsValidfields.Add("txtTRANS_CHR", localizer["{0} {1} already exist!", localizer["Order"] + localizer["No."], bindRow.TRANS_CHR + " " + bindRow.TRANS_NO]);
                         }
 
@@ -480,6 +482,7 @@ namespace zenlaFen.Pages.Transactions
             else if (paging.PageLastStatus == AEDVStatus.Edit)
                 {
                 _db.CopyClassValue(bindRow, currRow);
+                detailRows = _db.CopyClass(curr_det);
                 }
             paging.PageStatus = AEDVStatus.None;
             StateHasChanged();
@@ -560,6 +563,7 @@ namespace zenlaFen.Pages.Transactions
             if (aRows != null && aRows.Count > 0)
                 {
                 _db.CopyClassValue(bindRow, aRows[0]);
+                partyChanged(partyList.Find(x => x.ID == bindRow.CUSTOMER_ID));
                 }
             else
                 {
