@@ -228,6 +228,7 @@ namespace zenlaFen.Pages.Transactions
                     AL_CAPTION = item.AL_CAPTION,
                     AL_PER = item.AL_PER,
                     AL_AMT = item.AL_AMT,
+                    AL_TYPE = item.AL_TYPE.toString().ToCharArray()[0],
                     SR_NO = nSrNo++
                 });
             }
@@ -542,7 +543,8 @@ namespace zenlaFen.Pages.Transactions
                             string question = localizer["{0} {1} already exist!", localizer["Bill No."], bindRow.TRANS_CHR + " " + bindRow.TRANS_NO] + "\n" + localizer["Do you want generate new no.?"];
                             if (await _js.InvokeAsync<bool>("confirm", question))
                             {
-                                txt_TRANS_NO_Change(null);
+                                var str = "VOU_TYPE = " + cVouType.toSql("S", true) + " AND BOOK_ID = " + bindRow.BOOK_ID + " AND ISNULL(TRANS_CHR,'') = ISNULL(" + bindRow.TRANS_CHR.toSql("C", true) + ",'') AND IS_OPEN = 0";
+                                bindRow.TRANS_NO = await _db.GetMaxNoAsync("@YEAR.T_PUR_BILL", "TRANS_NO", str);
                                 nFind = 0;
                             }
                         }
@@ -707,9 +709,11 @@ namespace zenlaFen.Pages.Transactions
                     PageChange(aPage);
                 }
             }
-            else if (paging.PageStatus == AEDVStatus.Edit)
+            else if (paging.PageStatus == AEDVStatus.Edit || paging.PageLastStatus == AEDVStatus.Edit)
             {
                 _db.CopyClassValue(bindRow, currRow);
+                detailRows = _db.CopyClass(curr_det);
+                alRows = _db.CopyClass(curr_al);
             }
             paging.PageStatus = AEDVStatus.View;
             StateHasChanged();
