@@ -337,6 +337,7 @@ namespace ZenlaFen.Pages.Masters
             });
             // CloseModel reads the parent fields back from itemGrpRow, so it must hold the values
             // from before the edit. Take this copy before the form can change editRow.
+            itemGrpRow = new();
             _db.CopyClassValue(itemGrpRow, editRow);
         }
         void DeleteClick(sRowEventArg e)
