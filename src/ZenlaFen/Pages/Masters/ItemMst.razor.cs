@@ -502,9 +502,9 @@ namespace ZenlaFen.Pages.Masters
             if (row == null) { return; }
             switch (e.Column.Name)
             {
-                case "QTY1":
-                case "QTY2":
-                case "QTY3":
+                case "OPEN_QTY1":
+                case "OPEN_QTY2":
+                case "OPEN_QTY3":
                 case "RATE":
                 case "RATE_ON":
                     // The rate unit's U_TYPE_ID picks which quantity is priced: 2 uses OPEN_QTY2
@@ -669,6 +669,7 @@ namespace ZenlaFen.Pages.Masters
             if (paging.PageStatus == AEDVStatus.Edit)
             {
                 _db.CopyClassValue(bindRow, currRow);
+                detailRows = _db.CopyClass(curr_det);
             }
             paging.PageStatus = AEDVStatus.None;
             StateHasChanged();
