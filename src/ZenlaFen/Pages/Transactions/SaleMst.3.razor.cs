@@ -196,7 +196,7 @@ namespace ZenlaFen.Pages.Transactions
                             row.RATE_ON = 1;
                         // A second item, when chosen, decides the rate, unit and taxes instead of
                         // the first.
-                        M_ITEM? item = itemList.Find(x => x.ID == (row.ITEM2_ID > 0 ? row.ITEM2_ID : row.ITEM_ID));
+                        M_ITEM? item = row.ITEM2_ID > 0 ? item2List.Find(x => x.ID == row.ITEM2_ID) : itemList.Find(x => x.ID == row.ITEM_ID);
                         if (item != null)
                         {
                             if (row.ITEM_GRP_ID < 1)
@@ -397,8 +397,8 @@ namespace ZenlaFen.Pages.Transactions
             T_SAL_BILL_DET_AL? rowRO = alRows.Find(x => x.AL_CAPTION.equals(localizer["Round Off"]) || x.AL_CAPTION.equals("Round Off"));
             if (rowRO != null)
             {
-                // Without autoAmtRound, a round-off amount the user has entered is kept and is not
-                // added to the net here.
+                // Without autoAmtRound, a round-off amount the user has entered is kept and is
+                // applied to the net as entered.
                 if (autoAmtRound || rowRO.AL_AMT == 0)
                 {
                     // calcRO is the gap to the nearest whole amount, with .5 rounding away from
@@ -410,6 +410,8 @@ namespace ZenlaFen.Pages.Transactions
                     rowRO.AL_AMT = Math.Abs(calcRO);
                     bindRow.TOT_NET_AMT -= calcRO;
                 }
+                else
+                    bindRow.TOT_NET_AMT += (rowRO.AL_TYPE == '-' ? (-rowRO.AL_AMT) : rowRO.AL_AMT);
             }
             StateHasChanged();
         }
