@@ -80,7 +80,8 @@ namespace zenlaFen.Pages.Transactions
                             {
                                 // Generating a new number replaces TRANS_NO, so the clash is
                                 // cleared by setting nFind to 0 rather than re-querying.
-                                this.txt_TRANS_NO_Change(null);
+                                var cWhere = $"VOU_TYPE = {cVouType.toSql()} AND BOOK_ID = {bindRow.BOOK_ID} AND ISNULL(TRANS_CHR,'') = ISNULL({bindRow.TRANS_CHR.toSql("C")},'') AND IS_OPEN = 0";
+                                bindRow.TRANS_NO = await _db.GetMaxNoAsync("@YEAR.T_SAL_BILL", "TRANS_NO", cWhere);
                                 nFind = 0;
                             }
                         }
