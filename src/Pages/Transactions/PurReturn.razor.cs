@@ -950,7 +950,7 @@ namespace zenlaFen.Pages.Transactions
         private void CancelClick()
         {
             // Cancelling an add returns to the last listed entry. Cancelling an edit restores the
-            // values kept in currRow.
+            // values kept in currRow and the lines kept in curr_det and curr_al.
             if (paging.PageLastStatus == AEDVStatus.AddNew)
             {
                 if (dataItems.Count > 0)
@@ -962,6 +962,8 @@ namespace zenlaFen.Pages.Transactions
             else if (paging.PageStatus == AEDVStatus.Edit)
             {
                 _db.CopyClassValue(bindRow, currRow);
+                detailRows = _db.CopyClass(curr_det);
+                alRows = _db.CopyClass(curr_al);
             }
 
             paging.PageStatus = AEDVStatus.View;

@@ -285,7 +285,8 @@ namespace zenlaFen.Pages.Transactions
         private void CancelClick()
         {
             // Cancelling a new entry reloads the last bill in the list, if there is one.
-            // Cancelling an edit copies the saved values from currRow back into bindRow.
+            // Cancelling an edit copies the saved values from currRow back into bindRow, and the
+            // saved lines from curr_det and curr_al.
             if (paging.PageLastStatus == AEDVStatus.New)
             {
                 if (dataItems.Count > 0)
@@ -294,6 +295,8 @@ namespace zenlaFen.Pages.Transactions
             else if (paging.PageStatus == AEDVStatus.Edit)
             {
                 _db.CopyClassValue(bindRow, currRow);
+                detailRows = _db.CopyClass(curr_det);
+                alRows = _db.CopyClass(curr_al);
             }
             paging.PageStatus = AEDVStatus.View;
             StateHasChanged();
