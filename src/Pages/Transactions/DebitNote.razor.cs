@@ -1388,11 +1388,9 @@ namespace zenlaFen.Pages.Transactions
 						// the line NET_AMOUNT sum; the round-off adjustment is applied below.
 						if (alRows.Count > 0)
 						{
-							// Math.Round here is called without a mode, so midpoints go to the
-							// even whole number (1234.50 becomes 1234, 1235.50 becomes 1236). The
-							// on-screen total in calcNetAmtWithAddLess rounds midpoints away from
-							// zero instead.
-							decimal dRoundOff = dNetAmt - Math.Round(dNetAmt, 0);
+							// Midpoints round away from zero, as the on-screen total in
+							// calcNetAmtWithAddLess does (1234.50 becomes 1235).
+							decimal dRoundOff = dNetAmt - Math.Round(dNetAmt, 0, MidpointRounding.AwayFromZero);
 							// Only rows whose caption is exactly "Round Off" are matched here; a
 							// localized caption does not match at save time.
 							List<T_SAL_BILL_DET_AL> roundRows = alRows.FindAll(x => x.AL_CAPTION == "Round Off");

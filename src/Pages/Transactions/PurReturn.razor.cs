@@ -801,7 +801,8 @@ namespace zenlaFen.Pages.Transactions
                         bindRow.TOT_TAX5 = detailRows.Sum(x => x.TAX5_AMT);
                         bindRow.TOT_ADD = detailRows.Sum(x => x.ADD_AMT);
                         bindRow.TOT_LESS = detailRows.Sum(x => x.LESS_AMT);
-                        decimal total = detailRows.Sum(x => x.NET_AMOUNT);
+                        decimal total = detailRows.Sum(x => x.NET_AMOUNT) + alRows.Where(x => x.AL_CAPTION != "Round Off").Sum(x => x.AL_TYPE == '-' ? -x.AL_AMT : x.AL_AMT);
+                        // The signed add/less rows other than "Round Off" are added to the lines.
                         // Round-off applies only when add/less rows exist and one is captioned
                         // exactly "Round Off". Otherwise the net total is saved unrounded.
                         if (alRows.Count > 0)

@@ -584,7 +584,7 @@ namespace zenlaFen.Pages.Transactions
                         bindRow.TOT_TAX5 = detailRows.Sum(x => x.TAX5_AMT);
                         bindRow.TOT_ADD = detailRows.Sum(x => x.ADD_AMT);
                         bindRow.TOT_LESS = detailRows.Sum(x => x.LESS_AMT);
-                        var dAmt = detailRows.Sum(x => x.NET_AMOUNT);
+                        var dAmt = detailRows.Sum(x => x.NET_AMOUNT) + alRows.Where(x => x.AL_CAPTION != "Round Off").Sum(x => x.AL_TYPE == '-' ? -x.AL_AMT : x.AL_AMT);
                         if (alRows.Count > 0)
                         {
                             decimal diff = dAmt - Math.Round(dAmt, 0);
