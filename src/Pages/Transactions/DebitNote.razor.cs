@@ -1061,13 +1061,12 @@ namespace zenlaFen.Pages.Transactions
                 // rounding is on.
                 if ((!autoAmtRound || !row2.AL_CAPTION.equals(localizer["Round Off"])) && !row2.AL_CAPTION.equals("Round Off"))
                 {
-                    // A zero amount with a percentage is derived from TOT_AMT as it stood before
-                    // this call. TOT_AMT is refreshed just below, so the percentage uses the
-                    // previous line total until the next recalculation.
-                    if (row2.AL_AMT == 0)
+                    // A row with a percentage takes it of the current line amount total, unless
+                    // auto tax is off and it already has an amount.
+                    if (row2.AL_PER != 0 && (autoCalcTax || row2.AL_AMT == 0))
                     {
                         if (row2.AL_BASE_FIELD.isEmpty() || row2.AL_BASE_FIELD=="TOT_AMT")
-                            row2.AL_AMT = Math.Round(bindRow.TOT_AMT * row2.AL_PER / 100, 2, MidpointRounding.AwayFromZero);
+                            row2.AL_AMT = Math.Round(detailRows.Sum(x => x.AMOUNT) * row2.AL_PER / 100, 2, MidpointRounding.AwayFromZero);
                     }
                     // A '-' type subtracts; every other AL_TYPE value, including the default char,
                     // adds.

@@ -1371,11 +1371,11 @@ public class PurMst : ComponentBase, IDisposable
                 continue;
             if (autoAmtRound && trow.AL_CAPTION.equals("Round Off"))
                 continue;
-            // An add/less row with a zero amount is filled from its percent of TOT_AMT, the sum of
+            // An add/less row with a percent is filled from its percent of TOT_AMT, the sum of
             // line amounts before taxes. This happens only when its base field is empty or
-            // TOT_NET_AMT. Example: AL_PER 2 on TOT_AMT 5000 gives 100.00. A non-zero amount is
-            // kept as typed.
-            if (trow.AL_AMT == 0 && (trow.AL_BASE_FIELD.isEmpty() || trow.AL_BASE_FIELD == "TOT_NET_AMT"))
+            // TOT_NET_AMT. Example: AL_PER 2 on TOT_AMT 5000 gives 100.00. With auto tax off, a
+            // non-zero amount is kept as typed.
+            if (trow.AL_PER != 0 && (autoCalcTax || trow.AL_AMT == 0) && (trow.AL_BASE_FIELD.isEmpty() || trow.AL_BASE_FIELD == "TOT_NET_AMT"))
                 trow.AL_AMT = Math.Round(bindRow.TOT_AMT * trow.AL_PER / 100, 2, MidpointRounding.AwayFromZero);
             // A '-' type subtracts the row and any other type adds it.
             aVal += trow.AL_TYPE == '-' ? -trow.AL_AMT : trow.AL_AMT;

@@ -545,12 +545,12 @@ public partial class SalChlnMst : ComponentBase, IDisposable
     private void calcNetAmtWithAddLess()
     {
         decimal counter = 0;
+        bindRow.TOT_AMT = detailRows.Sum(x => x.AMOUNT);
         foreach (var row in alRows)
         {
-            // Percentage-based add/less rows read TOT_AMT before it is recomputed below. They use
-            // the total from the previous pass, and a row whose amount is already non-zero is
-            // never recalculated from its percentage.
-            if (row.AL_AMT == 0) { row.AL_AMT = (bindRow.TOT_AMT * row.AL_PER) / 100; }
+            // A percentage-based add/less row takes that percentage of the current TOT_AMT each
+            // time the totals are calculated.
+            if (row.AL_PER != 0) { row.AL_AMT = (bindRow.TOT_AMT * row.AL_PER) / 100; }
             counter += row.AL_TYPE == '-' ? -row.AL_AMT : row.AL_AMT;
         }
 

@@ -322,21 +322,20 @@ namespace zenlaFen.Pages.Transactions
         private void calcNetAmtWithAddLess()
         {
             decimal dbl = 0;
-            // The Round Off row is skipped here so its own amount is never counted into the sum it
-            // is meant to round. The English caption is always skipped, but the localized caption
-            // is skipped only when auto round is on.
+            // With auto round on, the Round Off row is skipped here so its own amount is never
+            // counted into the sum it is meant to round; a Round Off typed with auto round off
+            // counts as entered.
             foreach (var item in alRows)
             {
                 if (autoAmtRound && item.AL_CAPTION.equals(localizer["Round Off"])) continue;
-                if (item.AL_CAPTION.equals("Round Off")) continue;
+                if (autoAmtRound && item.AL_CAPTION.equals("Round Off")) continue;
 
-                // A percent row is filled only while its amount is zero, so a typed amount wins
-                // over the percent. The percent is taken from TOT_AMT as it stood before the
-                // totals below are refreshed, which means it uses the value from the last call.
-                if (item.AL_AMT == 0)
+                // A percent row takes its percent of the current line amount total, unless auto
+                // tax is off and it already has an amount, so a typed amount wins over the percent.
+                if (item.AL_PER != 0 && (autoCalcTax || item.AL_AMT == 0))
                 {
                     if (item.AL_BASE_FIELD.isEmpty() || item.AL_BASE_FIELD == nameof(T_SAL_BILL.TOT_AMT))
-                        item.AL_AMT = Math.Round((bindRow.TOT_AMT * item.AL_PER) / 100, 2, MidpointRounding.AwayFromZero);
+                        item.AL_AMT = Math.Round((detailRows.Sum(x => x.AMOUNT) * item.AL_PER) / 100, 2, MidpointRounding.AwayFromZero);
                 }
                 dbl += item.AL_TYPE == '-' ? -item.AL_AMT : item.AL_AMT;
             }
