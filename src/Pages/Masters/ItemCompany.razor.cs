@@ -332,6 +332,7 @@ public class ItemCompany : ComponentBase
         editRow = (M_ITEM_COMPANY)e.Row;
         // itemGrpRow is handed to UpdateAutoAsync with editRow on save, so this call must run
         // whenever an edit starts.
+        itemGrpRow = new();
         _db.CopyClassValue(itemGrpRow, editRow);
     }
 

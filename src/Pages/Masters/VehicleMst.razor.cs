@@ -200,6 +200,7 @@ public class VehicleMst : ComponentBase
         editRow = (M_VEHICLE)e.Row;
         // Runs after editRow is set to the clicked row, because this call reads editRow.
         // itemGrpRow and editRow are both passed to UpdateAutoAsync in SaveData.
+        itemGrpRow = new();
         _db.CopyClassValue<M_VEHICLE>(itemGrpRow, editRow);
     }
     void DeleteClick(sRowEventArg e)
