@@ -328,7 +328,7 @@ public class ItemCompany : ComponentBase
     {
         EntryStatus = AEDVStatus.Edit;
         // editRow is the grid's own row object, not a copy. Values typed into the form are written
-        // straight into the row the grid shows, even before Save.
+        // straight into the row the grid shows, even before Save, until a cancel puts them back.
         editRow = (M_ITEM_COMPANY)e.Row;
         // itemGrpRow is handed to UpdateAutoAsync with editRow on save, so this call must run
         // whenever an edit starts.
@@ -404,8 +404,9 @@ public class ItemCompany : ComponentBase
     /// </summary>
     private void CloseModel()
     {
-        // Setting None removes the dialog on the next render. For an edit, editRow keeps any
-        // changes already made to the grid row.
+        // Setting None removes the dialog on the next render. A cancelled edit gets the grid row's
+        // values back from the snapshot.
+        if (EntryStatus == AEDVStatus.Edit) _db.CopyClassValue(editRow, itemGrpRow);
         EntryStatus = AEDVStatus.None;
     }
 }

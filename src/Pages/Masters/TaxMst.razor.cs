@@ -87,7 +87,7 @@ namespace zenlaFen.Pages.Masters
         {
             EntryStatus = AEDVStatus.Edit;
             // bindRow is the grid's own row object, so edits in the popup show in the grid before
-            // Save, and stay even if the popup is cancelled.
+            // Save; CloseModel puts the snapshot back if the popup is cancelled.
             bindRow = (M_TAX)e.Row;
             // Keeps a snapshot of the row as it was before editing, so UpdateAutoAsync gets both
             // the edited and the previous values.
@@ -150,6 +150,7 @@ namespace zenlaFen.Pages.Masters
 
         private void CloseModel()
         {
+            if (EntryStatus == AEDVStatus.Edit) _db.CopyClassValue(bindRow, currRow);
             EntryStatus = AEDVStatus.None;
         }
     }

@@ -258,8 +258,9 @@ public class VehicleMst : ComponentBase
     }
     void CloseModel()
     {
-        // Only the mode changes. editRow stays as it is until the next Add, Edit or Delete click
-        // replaces it.
+        // A cancelled edit gets the grid row's values back from the snapshot. editRow stays until
+        // the next Add, Edit or Delete click replaces it.
+        if (EntryStatus == AEDVStatus.Edit) _db.CopyClassValue(editRow, itemGrpRow);
         EntryStatus = AEDVStatus.View;
     }
 }
