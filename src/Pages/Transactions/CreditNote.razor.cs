@@ -1638,6 +1638,7 @@ public class CreditNote : ComponentBase, IDisposable
         {
             _db.CopyClassValue(bindRow, new T_PUR_BILL());
         }
+        partyChanged(allPartyList.Find(x => x.ID == bindRow.SUPPLIER_ID));
         dueDaysChanged();
         StateHasChanged();
     }

@@ -1638,6 +1638,7 @@ namespace zenlaFen.Pages.Transactions
 			}
 
 			// The due date is recomputed from the loaded date and due days.
+			partyChanged(allPartyList.Find(x => x.ID == bindRow.CUSTOMER_ID));
 			dueDaysChanged();
 			StateHasChanged();
         }

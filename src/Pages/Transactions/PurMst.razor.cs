@@ -1727,6 +1727,7 @@ public class PurMst : ComponentBase, IDisposable
 
         // The due date is not stored. It is derived again from TRANS_DATE plus DUE_DAYS after each
         // load.
+        partyChanged(allPartyList.Find(x => x.ID == bindRow.SUPPLIER_ID));
         dueDaysChanged();
         StateHasChanged();
     }

@@ -1116,6 +1116,7 @@ namespace zenlaFen.Pages.Transactions
               _db.CopyClassValue(bindRow, new T_SAL_BILL());
             }
 
+            partyChanged(allPartyList.Find(x => x.ID == bindRow.CUSTOMER_ID));
             dueDaysChanged();
             StateHasChanged();
         }

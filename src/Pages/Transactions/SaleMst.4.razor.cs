@@ -431,6 +431,7 @@ namespace zenlaFen.Pages.Transactions
                 _db.CopyClassValue(bindRow, new T_SAL_BILL());
             }
             // dueDaysChanged is called after every load.
+            partyChanged(allPartyList.Find(x => x.ID == bindRow.CUSTOMER_ID));
             dueDaysChanged();
             StateHasChanged();
         }

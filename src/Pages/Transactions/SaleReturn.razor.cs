@@ -793,6 +793,7 @@ namespace zenlaFen.Pages.Transactions
             }
             else
                 _db.CopyClassValue(bindRow, new T_PUR_BILL());
+            partyChanged(allPartyList.Find(x => x.ID == bindRow.SUPPLIER_ID));
             dueDaysChanged();
             StateHasChanged();
         }
