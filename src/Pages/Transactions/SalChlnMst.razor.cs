@@ -794,9 +794,12 @@ public partial class SalChlnMst : ComponentBase, IDisposable
         loading = true;
         StateHasChanged();
         string cWhere = "";
-        // The month filter only matches the calendar month number. The date and number range
-        // inputs are not used in this query.
+        // The month filter only matches the calendar month number. The prefix, number range and
+        // date range apply as in the other documents' searches.
         if (!srchMnth.isEmpty()) { cWhere += " AND MONTH(S.TRANS_DATE) = " + srchMnth; }
+        if (!searchChr.isEmpty()) { cWhere += " AND ISNULL(S.TRANS_CHR,'') = " + searchChr.toSql("C"); }
+        if (searchFromNo > 0) { cWhere += $" AND S.TRANS_NO BETWEEN {searchFromNo} AND {searchToNo}"; }
+        if (searchFromDate.Year >= 2001) { cWhere += " AND S.TRANS_DATE BETWEEN " + searchFromDate.toSql("D") + " AND " + searchToDate.toSql("D"); }
 
         string cSql = "SELECT S.[ID], S.[TRANS_DATE], S.[TRANS_CHR], S.[TRANS_NO], S.[DUE_DAYS], S.[TOT_NET_AMT], " +
                         " B.ACC_NAME BOOK_NAME, C.ACC_NAME CUSTOMER_NAME, S.[BOOK_ID], S.[CUSTOMER_ID] " +
