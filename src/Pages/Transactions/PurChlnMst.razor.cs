@@ -736,7 +736,7 @@ public partial class PurChlnMst : ComponentBase, IDisposable
                     calcNetAmtWithAddLess();
                 }
 
-                string pOrderIds = "";
+                string pOrderIds = "", freeOrdr = "";
                 foreach (var row in detailRows)
                 {
                     pOrderIds = pOrderIds + row.PUR_ORDR_DET_ID + ",";
@@ -759,6 +759,8 @@ public partial class PurChlnMst : ComponentBase, IDisposable
                         // company and batch still appear in the grid.
                         var itRows = detailRows.FindAll(x => x.ITEM_ID == row.ITEM_ID && x.ITEM_COMP_ID == row.ITEM_COMP_ID && x.ITEM_BATCH_NO.toString() == row.ITEM_BATCH_NO.toString());
                         if (itRows.Count > 0) iSqls.Add($"EXEC @YEAR.[UPDATE_ITEM_STK_BAL] {row.ITEM_ID}, {row.ITEM_COMP_ID}, {row.ITEM_BATCH_NO.toSql()}");
+                        // An order line taken off the challan goes back to its pick list.
+                        if (row.PUR_ORDR_DET_ID > 0 && !detailRows.Exists(x => x.PUR_ORDR_DET_ID == row.PUR_ORDR_DET_ID)) freeOrdr += row.PUR_ORDR_DET_ID + ",";
                     }
                 }
                 // Everything between Beging and End is sent together. A non-empty message from End
@@ -770,6 +772,7 @@ public partial class PurChlnMst : ComponentBase, IDisposable
                 // Linked order lines are closed (IS_ACTIVE 0) when the challan is saved and
                 // reopened when it is deleted.
                 if (!pOrderIds.isEmpty()) _db.AddSql($"UPDATE @YEAR.T_PUR_ORDR_DET SET IS_ACTIVE = {(paging.PageLastStatus == AEDVStatus.Deleting ? 1 : 0)} WHERE ID IN ({pOrderIds})");
+                if (!freeOrdr.isEmpty()) _db.AddSql($"UPDATE @YEAR.T_PUR_ORDR_DET SET IS_ACTIVE = 1 WHERE ID IN ({freeOrdr.TrimEnd(',')})");
                 _db.AddSql($"EXEC @YEAR.[UPDATE_PUR_JRNL_CI] {bindRow.ID}, 0, 'PRCH'");
                 if (iSqls.Count > 0) _db.AddSql(string.Join(";", iSqls));
                 string eMsg = await _db.End();

@@ -1480,7 +1480,7 @@ public class PurMst : ComponentBase, IDisposable
                     calcNetAmtWithAddLess();
                 }
 
-                string ordr_chln = "", chln = "";
+                string ordr_chln = "", chln = "", freeOrdr = "", freeChln = "";
                 foreach (var row in detailRows)
                 {
                     // With order-based entry the order line IDs are gathered, and otherwise any
@@ -1516,6 +1516,9 @@ public class PurMst : ComponentBase, IDisposable
                         {
                             aList.Add($"EXEC @YEAR.[UPDATE_ITEM_STK_BAL] {trow.ITEM_ID}, {trow.ITEM_COMP_ID}, {trow.ITEM_BATCH_NO.toSql("C")}");
                         }
+                        // An order or challan line taken off the bill goes back to its pick list.
+                        if (trow.PUR_ORDR_DET_ID > 0 && !detailRows.Exists(x => x.PUR_ORDR_DET_ID == trow.PUR_ORDR_DET_ID)) freeOrdr += trow.PUR_ORDR_DET_ID + ",";
+                        if (trow.PUR_CHLN_DET_ID > 0 && !detailRows.Exists(x => x.PUR_CHLN_DET_ID == trow.PUR_CHLN_DET_ID)) freeChln += trow.PUR_CHLN_DET_ID + ",";
                     }
                 }
 
@@ -1531,6 +1534,10 @@ public class PurMst : ComponentBase, IDisposable
                     _db.AddSql($"UPDATE @YEAR.T_PUR_ORDR_DET SET IS_ACTIVE = {((paging.PageLastStatus == AEDVStatus.Delete) ? 1 : 0)} WHERE ID IN ({ordr_chln})");
                 else if (!chln.isEmpty())
                     _db.AddSql($"UPDATE @YEAR.T_PUR_CHLN_DET SET IS_ACTIVE = {((paging.PageLastStatus == AEDVStatus.Delete) ? 1 : 0)} WHERE ID IN ({chln})");
+                if (!freeOrdr.isEmpty())
+                    _db.AddSql($"UPDATE @YEAR.T_PUR_ORDR_DET SET IS_ACTIVE = 1 WHERE ID IN ({freeOrdr.TrimEnd(',')})");
+                if (!freeChln.isEmpty())
+                    _db.AddSql($"UPDATE @YEAR.T_PUR_CHLN_DET SET IS_ACTIVE = 1 WHERE ID IN ({freeChln.TrimEnd(',')})");
 
                 _db.AddSql($"EXEC @YEAR.[UPDATE_PUR_JRNL_BI] {bindRow.ID}, 0, {cVouType.toSql("S")}");
 

@@ -154,7 +154,7 @@ namespace zenlaFen.Pages.Transactions
                     // Order line IDs are only collected when BASE_BY is 2; otherwise a line's
                     // challan ID is collected. The results are comma lists such as "101,102" used
                     // in the IN clauses below.
-                    string js = "", chlnIds = "";
+                    string js = "", chlnIds = "", freeOrdr = "", freeChln = "";
                     foreach (T_SAL_BILL_DET det in detailRows)
                     {
                         if (bindRow.BASE_BY == 2 && det.SAL_ORDR_DET_ID != 0)
@@ -188,6 +188,9 @@ namespace zenlaFen.Pages.Transactions
                                 sqls.Add($"EXEC @YEAR.[UPDATE_ITEM_STK_BAL] {row.ITEM_ID}, {row.ITEM_COMP_ID}, {row.ITEM_BATCH_NO.toSql("C")}");
                             }
                             sqls.Add($"EXEC @YEAR.[UPDATE_ITEM_STK_BAL] {row.ITEM2_ID}, null, null");
+                            // An order or challan line taken off the bill goes back to its pick list.
+                            if (row.SAL_ORDR_DET_ID > 0 && !detailRows.Exists(x => x.SAL_ORDR_DET_ID == row.SAL_ORDR_DET_ID)) freeOrdr += row.SAL_ORDR_DET_ID + ",";
+                            if (row.SAL_CHLN_DET_ID > 0 && !detailRows.Exists(x => x.SAL_CHLN_DET_ID == row.SAL_CHLN_DET_ID)) freeChln += row.SAL_CHLN_DET_ID + ",";
                         }
                     }
 
@@ -215,6 +218,8 @@ namespace zenlaFen.Pages.Transactions
                     {
                         _db.AddSql($"UPDATE @YEAR.T_SAL_CHLN_DET SET IS_ACTIVE = {(paging.PageLastStatus == AEDVStatus.Delete ? 1 : 0)} WHERE ID IN ({chlnIds})");
                     }
+                    if (!freeOrdr.isEmpty()) _db.AddSql($"UPDATE @YEAR.T_SAL_ORDR_DET SET IS_ACTIVE = 1 WHERE ID IN ({freeOrdr.TrimEnd(',')})");
+                    if (!freeChln.isEmpty()) _db.AddSql($"UPDATE @YEAR.T_SAL_CHLN_DET SET IS_ACTIVE = 1 WHERE ID IN ({freeChln.TrimEnd(',')})");
                     _db.AddSql($"EXEC @YEAR.[UPDATE_SAL_JRNL_BI] {bindRow.ID}, 0, {cVouType.toSql("S")}");
 
                     // Stock balance calls go last so they run after the bill rows have changed,
