@@ -241,10 +241,10 @@ namespace zenlaFen.Pages.Reports
             // agree.
             if (aAccIds.Count > 0) sWhere += " AND ISNULL(PR.DELIVERY_ID, PR.SUPPLIER_ID) IN (" + string.Join(',', aAccIds) + ")";
             // Item and item group filters apply to detail columns. In the Summary view these are
-            // null because of the detail join condition, so any item filter there removes every
-            // row.
-            if (aItemIds.Count > 0) sWhere += " AND PRD.ITEM_ID IN (" + string.Join(',', aItemIds) + ")";
-            if (aItemGrpIds.Count > 0) sWhere += " AND PRD.ITEM_GRP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
+            // null because of the detail join condition, so there they test the note's lines.
+            string detIn = rptView == 2 ? " AND PRD.{0} IN ({1})" : " AND PR.ID IN (SELECT PUR_BILL_ID FROM @YEAR.T_PUR_BILL_DET WHERE {0} IN ({1}))";
+            if (aItemIds.Count > 0) sWhere += string.Format(detIn, "ITEM_ID", string.Join(',', aItemIds));
+            if (aItemGrpIds.Count > 0) sWhere += string.Format(detIn, "ITEM_GRP_ID", string.Join(',', aItemGrpIds));
             // The date range applies only when fromDate holds a real date; an unset DateTime has
             // year 1, and in that case every date is included.
             if (fromDate.Year > 2000) sWhere += $" AND PR.TRANS_DATE BETWEEN {fromDate.toSql("D", true)} AND {toDate.toSql("D", true)}";

@@ -181,11 +181,13 @@ namespace zenlaFen.Pages.Reports {
 				s += " AND PR.SUPPLIER_ID IN (" + string.Join ( ',', aAccIds ) + ")";
 			}
 
+			// In Summary the lines are not joined, so the item filters test the order's lines.
+			string detIn = rptView == 2 ? " AND {0} IN ({1})" : " AND PR.ID IN (SELECT PRD.PUR_ORDR_ID FROM @YEAR.T_PUR_ORDR_DET PRD JOIN @YEAR.M_ITEM IT ON PRD.ITEM_ID = IT.ID WHERE {0} IN ({1}))";
 			if ( aItemIds.Count > 0 ) {
-				s += " AND PRD.ITEM_ID IN (" + string.Join ( ',', aItemIds ) + ")";
+				s += string.Format ( detIn, "PRD.ITEM_ID", string.Join ( ',', aItemIds ) );
 			}
 			if ( aItemGrpIds.Count > 0 ) {
-				s += " AND IT.GROUP_ID IN (" + string.Join ( ',', aItemGrpIds ) + ")";
+				s += string.Format ( detIn, "IT.GROUP_ID", string.Join ( ',', aItemGrpIds ) );
 			}
 			// A default or unset DateTime has a year far below 2000, so no date range is applied
 			// in that case. toDate is used as read and is not checked against fromDate.

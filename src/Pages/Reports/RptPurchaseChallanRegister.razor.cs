@@ -371,13 +371,15 @@ namespace zenlaFen.Pages.Reports
                 // displayed supplier always agree.
                 sCondition += " AND ISNULL(PR.DELIVERY_ID, PR.SUPPLIER_ID) IN (" + string.Join(',', aAccIds) + ")";
             }
+            // In Summary the lines are not joined, so the item filters test the challan's lines.
+            string detIn = rptView == 2 ? " AND {0} IN ({1})" : " AND PR.ID IN (SELECT PRD.PUR_CHLN_ID FROM @YEAR.T_PUR_CHLN_DET PRD JOIN @YEAR.M_ITEM IT ON PRD.ITEM_ID = IT.ID WHERE {0} IN ({1}))";
             if (aItemIds.Count > 0)
             {
-                sCondition += " AND PRD.ITEM_ID IN (" + string.Join(',', aItemIds) + ")";
+                sCondition += string.Format(detIn, "PRD.ITEM_ID", string.Join(',', aItemIds));
             }
             if (aItemGrpIds.Count > 0)
             {
-                sCondition += " AND IT.GROUP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
+                sCondition += string.Format(detIn, "IT.GROUP_ID", string.Join(',', aItemGrpIds));
             }
             // The date filter is added only when fromDate is after the year 2000. A session date
             // that failed to parse, or a default DateTime, therefore lists challans of every date
@@ -445,14 +447,13 @@ namespace zenlaFen.Pages.Reports
             // item quantities.
             if (detColumns.Count > 0 && detailRows.Count > 0 && rptView == 2)
             {
-                // This is the average rate over the whole result: the sum of net challan totals
-                // divided by the sum of QTY2. It runs only after the repeat rows were zeroed, so
-                // each challan's net amount counts once. For example, net 1000 over QTY2 40 gives
-                // 25.00. If total QTY2 is zero, the footer keeps its previous text and nothing is
-                // divided.
+                // This is the average rate over the whole result: the sum of the shown lines' net
+                // amounts divided by the sum of QTY2, so an item filter leaves out the other lines
+                // of a challan. For example, net 1000 over QTY2 40 gives 25.00. If total QTY2 is
+                // zero, the footer keeps its previous text and nothing is divided.
                 if (detailRows.Sum(x => x.QTY2).toDecimal() != 0)
                 {
-                    detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.TOT_NET_AMT).toDecimal()/ detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
+                    detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal()/ detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
                 }
             }
 

@@ -189,8 +189,10 @@ namespace zenlaFen.Pages.Reports
             // condition, so no selection means all values.
             if (aBookIds.Count>0) wc +=" AND SL.BOOK_ID IN ("+string.Join(',',aBookIds)+")";
             if (aAccIds.Count>0) wc +=" AND SL.CUSTOMER_ID IN ("+string.Join(',',aAccIds)+")";
-            if (aItemIds.Count>0) wc +=" AND SLD.ITEM_ID IN ("+string.Join(',',aItemIds)+")";
-            if (aItemGrpIds.Count>0) wc +=" AND IT.GROUP_ID IN ("+string.Join(',',aItemGrpIds)+")";
+            // In Summary the lines are not joined, so the item filters test the challan's lines.
+            string detIn = rptView == 2 ? " AND {0} IN ({1})" : " AND SL.ID IN (SELECT SLD.SAL_CHLN_ID FROM @YEAR.T_SAL_CHLN_DET SLD JOIN @YEAR.M_ITEM IT ON SLD.ITEM_ID = IT.ID WHERE {0} IN ({1}))";
+            if (aItemIds.Count>0) wc +=string.Format(detIn,"SLD.ITEM_ID",string.Join(',',aItemIds));
+            if (aItemGrpIds.Count>0) wc +=string.Format(detIn,"IT.GROUP_ID",string.Join(',',aItemGrpIds));
             // The date filter applies only when fromDate is after year 2000, so a missing or
             // unparsed start date from S_DATE loads every date. Both bounds are inclusive through
             // BETWEEN.
@@ -245,14 +247,14 @@ namespace zenlaFen.Pages.Reports
             }
             aGroup.Clear();    
             // The RATE footer is replaced by an average rate only in Details view with rows
-            // present. It divides the challan net totals by the summed QTY2, after the zeroing
-            // above, so each challan's net is counted once. Example: net 900 over QTY2 of 30 shows
+            // present. It divides the shown lines' net amounts by the summed QTY2, so an item filter
+            // leaves out the other lines of a challan. Example: net 900 over QTY2 of 30 shows
             // 30.00.
             if (detColumns.Count>0 && detailRows.Count>0 && rptView == 2){
                 decimal qty = detailRows.Sum(x => x.QTY2).toDecimal();
                 // The zero check guards the division. When QTY2 sums to zero the footer keeps
                 // whatever text it had before, including an average from an earlier load.
-                if (qty !=0) detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.TOT_NET_AMT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
+                if (qty !=0) detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
             }
             loading = false;
             StateHasChanged();

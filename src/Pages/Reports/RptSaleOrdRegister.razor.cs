@@ -209,8 +209,10 @@ public partial class RptSaleOrdRegister : ComponentBase, IDisposable
         // list. An empty list adds no condition at all, which means all values pass, not none.
         if (aBookIds.Count > 0) qrym += " AND SL.BOOK_ID IN (" + string.Join(',', aBookIds) + ")";
         if (aAccIds.Count > 0) qrym += " AND SL.CUSTOMER_ID IN (" + string.Join(',', aAccIds) + ")";
-        if (aItemIds.Count > 0) qrym += " AND SLD.ITEM_ID IN (" + string.Join(',', aItemIds) + ")";
-        if (aItemGrpIds.Count > 0) qrym += " AND IT.GROUP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
+        // In Summary the lines are not joined, so the item filters test the order's lines.
+        string detIn = rptView == 2 ? " AND {0} IN ({1})" : " AND SL.ID IN (SELECT SLD.SAL_ORDR_ID FROM @YEAR.T_SAL_ORDR_DET SLD JOIN @YEAR.M_ITEM IT ON SLD.ITEM_ID = IT.ID WHERE {0} IN ({1}))";
+        if (aItemIds.Count > 0) qrym += string.Format(detIn, "SLD.ITEM_ID", string.Join(',', aItemIds));
+        if (aItemGrpIds.Count > 0) qrym += string.Format(detIn, "IT.GROUP_ID", string.Join(',', aItemGrpIds));
         // fromDate keeps its default year-1 value when S_DATE is missing or unparsable. Any year
         // of 2000 or earlier therefore means no date filter, and every order is returned.
         if (fromDate.Year > 2000) qrym += " AND SL.TRANS_DATE BETWEEN " + fromDate.toSql("D") + " AND " + toDate.toSql("D");
@@ -254,13 +256,13 @@ public partial class RptSaleOrdRegister : ComponentBase, IDisposable
         // No grouping is applied, so the grid lists rows flat in query order.
         aGroup.Clear();
         // The average rate goes in the RATE footer and is shown only in detail view. It divides
-        // the net total by the summed QTY2. Because of the zeroing above, TOT_NET_AMT counts each
-        // order once. For example, a net of 1000 over a QTY2 of 40 shows 25.00. When QTY2 sums to
-        // zero, the division is skipped and the footer keeps its previous text.
+        // the shown lines' net amounts by the summed QTY2, so an item filter leaves out the other
+        // lines of an order. For example, a net of 1000 over a QTY2 of 40 shows 25.00. When QTY2
+        // sums to zero, the division is skipped and the footer keeps its previous text.
         if (detColumns.Count > 0 && detailRows.Count > 0 && rptView == 2)
         {
             decimal qty2 = detailRows.Sum(x => x.QTY2).toDecimal();
-            decimal netAmount = detailRows.Sum(x => x.TOT_NET_AMT).toDecimal();
+            decimal netAmount = detailRows.Sum(x => x.NET_AMOUNT).toDecimal();
             if (qty2 != 0) detColumns.GetColumn("RATE").FooterText = (netAmount / qty2).ToString("N2");
         }
         loading = false;
