@@ -291,11 +291,12 @@ namespace zenlaFen.Pages.Reports
 
             // The custom footer for the rate is set only in the Details view and only when there
             // are rows, because RATE is hidden in Summary.
+            if (detColumns.Count > 0) detColumns.GetColumn("RATE").FooterText = null;
             if (detColumns.Count > 0 && detailRows.Count > 0 && rptView == 2)
             {
                 // The footer shows net amount divided by total weight or meter. For example, a net
-                // of 1000.00 over a QTY2 of 40 shows 25.00. When QTY2 sums to zero the footer is
-                // left unchanged to avoid division by zero.
+                // of 1000.00 over a QTY2 of 40 shows 25.00. When QTY2 sums to zero the footer stays
+                // empty, to avoid division by zero.
                 if (detailRows.Sum(x => x.QTY2).toDecimal() != 0)
                     detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
             }

@@ -488,6 +488,7 @@ namespace zenlaFen.Pages.Reports
             #region " Average "
             // Only one average footer is computed per load, the one for the view in effect. RATE
             // belongs to the Details view and AVG_RATE to the Summary view.
+            if (detColumns.Count > 0) detColumns.GetColumn("RATE").FooterText = null;
             if (detColumns.Count > 0 && detailRows.Count > 0 && rptView == 2)
             {
                 // The average rate prefers the QTY2 total (weight or meter) and falls back to the

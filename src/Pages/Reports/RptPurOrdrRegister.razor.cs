@@ -241,9 +241,10 @@ namespace zenlaFen.Pages.Reports {
 
 			// An average rate is shown only in Details, where QTY2 holds real line quantities. In
 			// Summary, QTY2 is empty.
+			if ( detColumns.Count > 0 ) detColumns.GetColumn ( "RATE" ).FooterText = null;
 			if ( detColumns.Count > 0 && detailRows.Count > 0 && rptView == 2 ) {
 				// A total QTY2 of zero would make the division below throw. In that case the RATE
-				// footer keeps its previous text.
+				// footer stays empty.
 				if ( detailRows.Sum ( x => x.QTY2 ).toDecimal () != decimal.Zero ) {
 					// Average rate = total line net amount of the shown lines / total QTY2. For
 					// example, lines with nets 600 and 400 and QTY2 30 and 20 give 1,000 / 50 = 20.00.

@@ -445,12 +445,13 @@ namespace zenlaFen.Pages.Reports
 
             // The rate footer only makes sense in the detail view, because only that view carries
             // item quantities.
+            if (detColumns.Count > 0) detColumns.GetColumn("RATE").FooterText = null;
             if (detColumns.Count > 0 && detailRows.Count > 0 && rptView == 2)
             {
                 // This is the average rate over the whole result: the sum of the shown lines' net
                 // amounts divided by the sum of QTY2, so an item filter leaves out the other lines
                 // of a challan. For example, net 1000 over QTY2 40 gives 25.00. If total QTY2 is
-                // zero, the footer keeps its previous text and nothing is divided.
+                // zero, the footer stays empty and nothing is divided.
                 if (detailRows.Sum(x => x.QTY2).toDecimal() != 0)
                 {
                     detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal()/ detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");

@@ -418,7 +418,8 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
 
         // In Details the RATE footer shows net total divided by quantity. Weight/meter (QTY2) is
         // the divisor when it is non-zero, otherwise pieces (QTY1). With sums of 1,000 and 250 the
-        // footer reads "4.00". If both sums are zero, the footer keeps its previous text.
+        // footer reads "4.00". If both sums are zero, the footer stays empty.
+        if (detColumns.Count > 0) detColumns.GetColumn("RATE").FooterText = null;
         if (detColumns.Count > 0 && detailRows.Count > 0 && rptView == 2)
         {
             if (detailRows.Sum(x => x.QTY2).toDecimal() != 0)

@@ -250,10 +250,11 @@ namespace zenlaFen.Pages.Reports
             // present. It divides the shown lines' net amounts by the summed QTY2, so an item filter
             // leaves out the other lines of a challan. Example: net 900 over QTY2 of 30 shows
             // 30.00.
+            if (detColumns.Count>0) detColumns.GetColumn("RATE").FooterText = null;
             if (detColumns.Count>0 && detailRows.Count>0 && rptView == 2){
                 decimal qty = detailRows.Sum(x => x.QTY2).toDecimal();
-                // The zero check guards the division. When QTY2 sums to zero the footer keeps
-                // whatever text it had before, including an average from an earlier load.
+                // The zero check guards the division. When QTY2 sums to zero the footer stays
+                // empty.
                 if (qty !=0) detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
             }
             loading = false;

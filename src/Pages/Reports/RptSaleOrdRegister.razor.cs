@@ -258,7 +258,8 @@ public partial class RptSaleOrdRegister : ComponentBase, IDisposable
         // The average rate goes in the RATE footer and is shown only in detail view. It divides
         // the shown lines' net amounts by the summed QTY2, so an item filter leaves out the other
         // lines of an order. For example, a net of 1000 over a QTY2 of 40 shows 25.00. When QTY2
-        // sums to zero, the division is skipped and the footer keeps its previous text.
+        // sums to zero, the division is skipped and the footer stays empty.
+        if (detColumns.Count > 0) detColumns.GetColumn("RATE").FooterText = null;
         if (detColumns.Count > 0 && detailRows.Count > 0 && rptView == 2)
         {
             decimal qty2 = detailRows.Sum(x => x.QTY2).toDecimal();

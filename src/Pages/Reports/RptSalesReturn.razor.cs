@@ -382,12 +382,12 @@ public class RptSalesReturn : ComponentBase, IDisposable
                     = row.TOT_NET_AMT = row.PAID_AMOUNT = row.ROUND_AMT = decimal.Zero;
         }
 
-        // The average-rate footer is set only for Details rows. In Summary the RATE footer keeps
-        // whatever text it had before.
+        // The average-rate footer is set only for Details rows; each load empties it first.
+        if (detColumns.Count > 0) detColumns.GetColumn("RATE").FooterText = null;
         if (detColumns.Count > 0 && detailRows.Count > 0 && rptView == 2)
         {
-            // This skips the division when the weight or meter total is zero, so the footer keeps
-            // its previous text. For example, sums of 1000.00 and 40.000 give "25.00".
+            // This skips the division when the weight or meter total is zero, so the footer stays
+            // empty. For example, sums of 1000.00 and 40.000 give "25.00".
             if (detailRows.Sum(x => x.QTY2).toDecimal() != 0)
                 detColumns.GetColumn("RATE").FooterText = (detailRows.Sum(x => x.NET_AMOUNT).toDecimal() / detailRows.Sum(x => x.QTY2).toDecimal()).ToString("N2");
         }
