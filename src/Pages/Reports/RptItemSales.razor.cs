@@ -307,7 +307,17 @@ namespace zenlaFen.Pages.Reports
             // comma-joined list passed through toSql, then 1 for the summary view and 0 for
             // details. An empty selection joins to an empty string before toSql. Selecting books 3
             // and 7 sends the joined text "3,7".
-            detailRows = await _db?.GetDataAsync<RPT_ITEM_SALES>($"EXEC @YEAR.RPT_ITEM_SALES {nPAY_TYPE}, {string.Join(',', aBookIds).toSql("C", true)}, {string.Join(',', aAccIds).toSql("C", true)}, {string.Join(',', aItemGrpIds).toSql("C", true)}, {string.Join(',', aItemIds).toSql("C", true)}, {(rptView == 1 ? 1 : 0)}", new { }, CommandType.Text)!;
+            try
+            {
+                detailRows = await _db?.GetDataAsync<RPT_ITEM_SALES>($"EXEC @YEAR.RPT_ITEM_SALES {nPAY_TYPE}, {string.Join(',', aBookIds).toSql("C", true)}, {string.Join(',', aAccIds).toSql("C", true)}, {string.Join(',', aItemGrpIds).toSql("C", true)}, {string.Join(',', aItemIds).toSql("C", true)}, {(rptView == 1 ? 1 : 0)}", new { }, CommandType.Text)!;
+            }
+            catch (Exception ex)
+            {
+                loading = false;
+                StateHasChanged();
+                await js!.InvokeVoidAsync("alert", ex.Message);
+                return;
+            }
             // Each byte in aGroupOn is a 1-based position in reportGroupBy: 1 Book, 2 Customer, 3
             // Area, 4 Item, 5 Item Category. Each match adds a key to aGroup, and Dictionary.Add
             // throws if a key is already present. aGroup is cleared above, so a byte seen twice in
