@@ -167,7 +167,7 @@ namespace zenlaFen.Pages.Transactions
                 case nameof(T_SAL_BILL_DET.ITEM2_ID):
                     // RATE_ON is kept at least 1 so a later unit lookup does not start from 0.
                     if (row.RATE_ON < 1) row.RATE_ON = 1; //tender ok korar por rate on 0 jate na hoy
-                    var pItem = itemList.Find(x => x.ID == (row.ITEM2_ID > 0 ? row.ITEM2_ID : row.ITEM_ID));
+                    var pItem = row.ITEM2_ID > 0 ? item2List.Find(x => x.ID == row.ITEM2_ID) : itemList.Find(x => x.ID == row.ITEM_ID);
                     if (pItem != null)
                     {
                         if (row.ITEM_GRP_ID < 1) row.ITEM_GRP_ID = pItem.GROUP_ID;
