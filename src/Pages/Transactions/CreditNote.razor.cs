@@ -981,6 +981,8 @@ public class CreditNote : ComponentBase, IDisposable
                 var aItem = itemList.Find(x => x.ID == row.ITEM_ID);
                 if (aItem != null)
                 {
+                    // The previous item's amounts go, so a percent the new item lacks leaves none.
+                    row.LESS_AMT = row.ADD_AMT = row.TAX1_AMT = row.TAX2_AMT = row.TAX3_AMT = row.TAX4_AMT = row.TAX5_AMT = 0;
                     if (row.ITEM_GRP_ID < 1) row.ITEM_GRP_ID = aItem.GROUP_ID;                    
                     // A rate already typed in is kept. Only a zero rate takes the item's buy rate.
                     if (row.RATE == 0) row.RATE = aItem.BUY_RATE;

@@ -1190,7 +1190,7 @@ namespace zenlaFen.Pages.Transactions
 					if (row.RATE_ON < 1) row.RATE_ON = 1;
                     M_ITEM item = itemList.Find(x => x.ID == row.ITEM_ID);
 					if (item!=null) {
-						row.TAX1_AMT = row.TAX2_AMT = row.TAX3_AMT = row.TAX4_AMT = row.TAX5_AMT = 0;
+						row.LESS_AMT = row.ADD_AMT = row.TAX1_AMT = row.TAX2_AMT = row.TAX3_AMT = row.TAX4_AMT = row.TAX5_AMT = 0;
 						if (row.ITEM_GRP_ID<1) row.ITEM_GRP_ID = item.GROUP_ID;
 						// The item's buy rate always replaces the line rate when an item is
 						// picked.

@@ -514,6 +514,8 @@ public partial class PurChlnMst : ComponentBase, IDisposable
                 var item = itemList.Find(x => x.ID == row.ITEM_ID);
                 if (item != null)
                 {
+                    // The previous item's amounts go, so a percent the new item lacks leaves none.
+                    row.LESS_AMT = row.ADD_AMT = row.TAX1_AMT = row.TAX2_AMT = row.TAX3_AMT = row.TAX4_AMT = row.TAX5_AMT = 0;
                     // The item's buy rate is used only when no rate has been entered yet.
                     if (row.RATE == 0) row.RATE = item.BUY_RATE;
                     row.RATE_ON = item.UNIT_ID;

@@ -1205,6 +1205,8 @@ public class PurMst : ComponentBase, IDisposable
                 var itemRow = itemList.Find(x => x.ID == row.ITEM_ID);
                 if (itemRow != null)
                 {
+                    // The previous item's amounts go, so a percent the new item lacks leaves none.
+                    row.LESS_AMT = row.ADD_AMT = row.TAX1_AMT = row.TAX2_AMT = row.TAX3_AMT = row.TAX4_AMT = row.TAX5_AMT = 0;
                     if (row.ITEM_GRP_ID < 1)
                         row.ITEM_GRP_ID = itemRow.GROUP_ID;
                     // The item's buy rate is used only when no rate has been entered yet. RATE_ON

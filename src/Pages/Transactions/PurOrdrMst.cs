@@ -591,7 +591,7 @@ namespace zenlaFen.Pages.Transactions {
                         row.TAX5_PER = itemRow.TAX5_PER;
                         row.LESS_PER = itemRow.LESS_PER;
                         row.ADD_PER = itemRow.ADD_PER;
-                        row.LESS_AMT = 0; row.ADD_AMT = 0;
+                        row.LESS_AMT = row.ADD_AMT = row.TAX1_AMT = row.TAX2_AMT = row.TAX3_AMT = row.TAX4_AMT = row.TAX5_AMT = 0;
                     }
                     setTotalValue(row);
                     break;

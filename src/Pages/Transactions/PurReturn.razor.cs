@@ -550,6 +550,8 @@ namespace zenlaFen.Pages.Transactions
                     M_ITEM item = itemList.Find(x => x.ID == row.ITEM_ID);
                     if (item != null)
                     {
+                        // The previous item's amounts go, so a percent the new item lacks leaves none.
+                        row.LESS_AMT = row.ADD_AMT = row.TAX1_AMT = row.TAX2_AMT = row.TAX3_AMT = row.TAX4_AMT = row.TAX5_AMT = 0;
                         if (row.ITEM_GRP_ID < 1) row.ITEM_GRP_ID = item.GROUP_ID;
 
                         if (row.RATE != item.BUY_RATE) row.RATE = item.BUY_RATE;

@@ -400,6 +400,8 @@ public partial class SalChlnMst : ComponentBase, IDisposable
                 var itm = row.ITEM2_ID > 0 ? item2List.Find(x => x.ID == row.ITEM2_ID) : itemList.Find(x => x.ID == row.ITEM_ID);
                 if (itm != null)
                 {                    
+                    // The previous item's amounts go, so a percent the new item lacks leaves none.
+                    row.LESS_AMT = row.ADD_AMT = row.TAX1_AMT = row.TAX2_AMT = row.TAX3_AMT = row.TAX4_AMT = row.TAX5_AMT = 0;
                     // The item sale rate is copied only for direct challans. Lines pulled from an
                     // order keep the order rate.
                     if (bindRow.BASE_BY == 1) { row.RATE = itm.SALE_RATE; }

@@ -170,6 +170,8 @@ namespace zenlaFen.Pages.Transactions
                     var pItem = row.ITEM2_ID > 0 ? item2List.Find(x => x.ID == row.ITEM2_ID) : itemList.Find(x => x.ID == row.ITEM_ID);
                     if (pItem != null)
                     {
+                        // The previous item's amounts go, so a percent the new item lacks leaves none.
+                        row.LESS_AMT = row.ADD_AMT = row.TAX1_AMT = row.TAX2_AMT = row.TAX3_AMT = row.TAX4_AMT = row.TAX5_AMT = 0;
                         if (row.ITEM_GRP_ID < 1) row.ITEM_GRP_ID = pItem.GROUP_ID;
                         // A line picked from an order or a challan keeps its rate.
                         if (!fromChlnOrdr && row.RATE != pItem.SALE_RATE) row.RATE = pItem.SALE_RATE;

@@ -267,6 +267,7 @@ namespace zenlaFen.Pages.Transactions
                         row.TAX5_PER = item.TAX5_PER;
                         row.LESS_AMT = 0;
                         row.ADD_AMT = 0;
+                        row.TAX1_AMT = row.TAX2_AMT = row.TAX3_AMT = row.TAX4_AMT = row.TAX5_AMT = 0;
                         row.LESS_PER = item.LESS_PER;
                         row.ADD_PER = item.ADD_PER;
                         }
