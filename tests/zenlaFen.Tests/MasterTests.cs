@@ -68,6 +68,12 @@ public class MasterTests : PageTest
         toasts.WaitForAssertion(() => Assert.Contains("Item Category Edit Successfully...", toasts.Markup));
         Assert.Equal([("Whole Spices", 910, (int)grocery)],
             Db.Query<(string, int, int)>("SELECT ITEM_GROUP, HSN_CODE, P_ITEM_GROUP_ID FROM @YEAR.M_ITEM_GROUP WHERE GROUP_CODE = 'SP'"));
+
+        // A cancelled edit of another category leaves both rows as they were.
+        await Press(Row(page, "Grocery").QuerySelector(".dg-edit")!);
+        await Set(page.Find("#txtITEM_GROUP"), "Dry Grocery");
+        await Press(page.Find("#btnCancel"));
+        Assert.Equal(("G", "SP"), (Row(page, "Grocery").QuerySelector("td")!.TextContent, Row(page, "Whole Spices").QuerySelector("td")!.TextContent));
     }
 
     [Fact]

@@ -85,6 +85,8 @@ public class PurchaseRegisterTests : RegisterTest
         await Pick(page, "#cmbITEM_GRP_IDs", 2);
         await Load(page, 1);
         Assert.Equal("Soap", Shown(page)[0]["Item Name"]);
+        await Anew(() => page.FindAll("#rptView input")[0].ChangeAsync(new()));
+        await Load(page, 1);
     }
 
     [Fact]

@@ -72,10 +72,11 @@ public class ReturnAndNoteTests : PageTest
         await Set(page.Find("#cmbSUPPLIER_ID"), Account("Krishna Stores").ToString());
         await Press(page.Find("#detGrid .dg-add-row"));
         await Line(page, "detGrid", 1, ("ITEM_ID", "2"), ("QTY1", "2"));
+        await Line(page, "alGrid", 2, ("AL_AMT", "10"));
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("Entry Save Successfully.", toasts.Markup));
         var note = Db.Query<T_PUR_BILL>("SELECT * FROM @YEAR.T_PUR_BILL").Single();
-        Assert.Equal(("CRNT", Account("Krishna Stores"), 1, 47m), (note.VOU_TYPE, note.SUPPLIER_ID, note.TRANS_NO, note.TOT_NET_AMT));
+        Assert.Equal(("CRNT", Account("Krishna Stores"), 1, 57m), (note.VOU_TYPE, note.SUPPLIER_ID, note.TRANS_NO, note.TOT_NET_AMT));
         Assert.Equal([2m], Db.Query<decimal>("SELECT BAL_QTY1 FROM @YEAR.M_ITEM_STK_DET"));
 
         // The page stays in Add mode after an add: Cancel shows the note saved.
@@ -85,6 +86,12 @@ public class ReturnAndNoteTests : PageTest
         await Line(page, "detGrid", 1, ("QTY1", "3"));
         await Press(page.Find(".pg-save"));
         page.WaitForAssertion(() => Assert.Equal([3m], Db.Query<decimal>("SELECT BAL_QTY1 FROM @YEAR.M_ITEM_STK_DET")));
+
+        // A cancelled edit shows the saved line again.
+        await Press(page.WaitForElement(".pg-edit"));
+        await Line(page, "detGrid", 1, ("QTY1", "5"));
+        await Press(page.Find(".pg-cancel"));
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("#detGrid tbody td"), td => td.TextContent == "3"));
 
         await Press(page.WaitForElement(".pg-add"));
         await Set(page.Find("#cmbPAY_TYPE"), "3");
