@@ -8,7 +8,7 @@ namespace zenlaFen.Pages.Reports
     /// through.
     /// </summary>
     [Route("/itemstockX")]
-    public class RptItemStrock : ComponentBase
+    public class RptItemStock : ComponentBase
     {
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
