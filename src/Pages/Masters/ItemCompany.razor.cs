@@ -60,7 +60,7 @@ public class ItemCompany : ComponentBase
     /// <summary>
     /// The item grp row
     /// </summary>
-    private M_ITEM_COMPANY itemGrpRow = new();
+    private M_ITEM_COMPANY companyRow = new();
     /// <summary>
     /// The entry status
     /// </summary>
@@ -330,10 +330,10 @@ public class ItemCompany : ComponentBase
         // editRow is the grid's own row object, not a copy. Values typed into the form are written
         // straight into the row the grid shows, even before Save, until a cancel puts them back.
         editRow = (M_ITEM_COMPANY)e.Row;
-        // itemGrpRow is handed to UpdateAutoAsync with editRow on save, so this call must run
+        // companyRow is handed to UpdateAutoAsync with editRow on save, so this call must run
         // whenever an edit starts.
-        itemGrpRow = new();
-        _db.CopyClassValue(itemGrpRow, editRow);
+        companyRow = new();
+        _db.CopyClassValue(companyRow, editRow);
     }
 
     /// <summary>
@@ -342,7 +342,7 @@ public class ItemCompany : ComponentBase
     /// <param name="e">The e.</param>
     private void DeleteClick(sRowEventArg e)
     {
-        // Unlike edit, delete takes no snapshot into itemGrpRow before saving.
+        // Unlike edit, delete takes no snapshot into companyRow before saving.
         EntryStatus = AEDVStatus.Delete;
         editRow = (M_ITEM_COMPANY)e.Row;
     }
@@ -354,7 +354,7 @@ public class ItemCompany : ComponentBase
     {
         try
         {
-            await _db.UpdateAutoAsync($"@YEAR.[M_ITEM_COMPANY]", EntryStatus, editRow, itemGrpRow);
+            await _db.UpdateAutoAsync($"@YEAR.[M_ITEM_COMPANY]", EntryStatus, editRow, companyRow);
             if (EntryStatus == AEDVStatus.Add)
             {
                 // After an insert, the ID is read back and the row is appended to the local list.
@@ -366,10 +366,10 @@ public class ItemCompany : ComponentBase
             {
                 // The row is matched by ID. If no match is found, the list is left unchanged, and
                 // the toast still reports success.
-                itemGrpRow = dataItems.FirstOrDefault(u => u.ID == editRow.ID);
-                if (itemGrpRow != null)
+                companyRow = dataItems.FirstOrDefault(u => u.ID == editRow.ID);
+                if (companyRow != null)
                 {
-                    int i = dataItems.IndexOf(itemGrpRow);
+                    int i = dataItems.IndexOf(companyRow);
                     dataItems[i] = editRow;
                 }
             }
@@ -377,10 +377,10 @@ public class ItemCompany : ComponentBase
             {
                 // Removal is done by ID from the local list after the database call. If the row is
                 // absent, only the database changes.
-                itemGrpRow = dataItems.FirstOrDefault(u => u.ID == editRow.ID);
-                if (itemGrpRow != null)
+                companyRow = dataItems.FirstOrDefault(u => u.ID == editRow.ID);
+                if (companyRow != null)
                 {
-                    dataItems.Remove(itemGrpRow);
+                    dataItems.Remove(companyRow);
                 }
             }
             // The action word comes from paging.PageLastStatus, looked up as a resource key. The
@@ -406,7 +406,7 @@ public class ItemCompany : ComponentBase
     {
         // Setting None removes the dialog on the next render. A cancelled edit gets the grid row's
         // values back from the snapshot.
-        if (EntryStatus == AEDVStatus.Edit) _db.CopyClassValue(editRow, itemGrpRow);
+        if (EntryStatus == AEDVStatus.Edit) _db.CopyClassValue(editRow, companyRow);
         EntryStatus = AEDVStatus.None;
     }
 }

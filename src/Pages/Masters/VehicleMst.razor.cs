@@ -122,7 +122,7 @@ public class VehicleMst : ComponentBase
 
     string title = "Vehicle";
     List<string> formControls = new();
-    M_VEHICLE itemGrpRow = new(); List<M_VEHICLE> dataItems = new();
+    M_VEHICLE vehicleRow = new(); List<M_VEHICLE> dataItems = new();
     List<M_STD_LIST> vtypeList= new();
     List<AccList> transportList = new();
     List<AccList> driverList = new();
@@ -188,7 +188,7 @@ public class VehicleMst : ComponentBase
     void AddClick()
     {
         EntryStatus = AEDVStatus.Add;
-        // itemGrpRow is not reset here, so in Add mode it still holds whatever the last edit or
+        // vehicleRow is not reset here, so in Add mode it still holds whatever the last edit or
         // save left in it.
         editRow = new();
     }
@@ -199,13 +199,13 @@ public class VehicleMst : ComponentBase
         // bindings write straight into the grid's row while the modal is open.
         editRow = (M_VEHICLE)e.Row;
         // Runs after editRow is set to the clicked row, because this call reads editRow.
-        // itemGrpRow and editRow are both passed to UpdateAutoAsync in SaveData.
-        itemGrpRow = new();
-        _db.CopyClassValue<M_VEHICLE>(itemGrpRow, editRow);
+        // vehicleRow and editRow are both passed to UpdateAutoAsync in SaveData.
+        vehicleRow = new();
+        _db.CopyClassValue<M_VEHICLE>(vehicleRow, editRow);
     }
     void DeleteClick(sRowEventArg e)
     {
-        // No copy into itemGrpRow is made for delete, so SaveData receives whatever it holds at
+        // No copy into vehicleRow is made for delete, so SaveData receives whatever it holds at
         // that moment.
         EntryStatus = AEDVStatus.Delete;
         editRow = (M_VEHICLE)e.Row;
@@ -217,7 +217,7 @@ public class VehicleMst : ComponentBase
             // The database write comes first, and the local list changes only after it returns. If
             // it throws, dataItems is unchanged, EntryStatus keeps its mode and the modal stays
             // open beside the error toast.
-            await _db.UpdateAutoAsync<M_VEHICLE>("@YEAR.[M_VEHICLE]", EntryStatus, editRow, itemGrpRow);
+            await _db.UpdateAutoAsync<M_VEHICLE>("@YEAR.[M_VEHICLE]", EntryStatus, editRow, vehicleRow);
             if (EntryStatus == AEDVStatus.Add)
             {
                 // The new key is read back, so the row can be edited or deleted at once.
@@ -228,19 +228,19 @@ public class VehicleMst : ComponentBase
             }
             else if (EntryStatus == AEDVStatus.Edit)
             {
-                // itemGrpRow is reassigned here to the list's row with the same ID, so after an
+                // vehicleRow is reassigned here to the list's row with the same ID, so after an
                 // edit it no longer holds what EditClick copied into it.
-                itemGrpRow = dataItems.FirstOrDefault(u => u.ID == editRow.ID);
+                vehicleRow = dataItems.FirstOrDefault(u => u.ID == editRow.ID);
                 // Replacing by index keeps the row in its place in the list. If no row has that
                 // ID, the list is left as it is.
-                if (itemGrpRow != null) { int indx = dataItems.IndexOf(itemGrpRow); dataItems[indx] = editRow;}
+                if (vehicleRow != null) { int indx = dataItems.IndexOf(vehicleRow); dataItems[indx] = editRow;}
             }
             else if (EntryStatus == AEDVStatus.Delete)
             {
-                itemGrpRow = dataItems.FirstOrDefault(u => u.ID == editRow.ID);
+                vehicleRow = dataItems.FirstOrDefault(u => u.ID == editRow.ID);
                 // Removes the object found by ID rather than editRow, so a different instance with
                 // the same ID is still removed.
-                if (itemGrpRow != null) { dataItems.Remove(itemGrpRow); }
+                if (vehicleRow != null) { dataItems.Remove(vehicleRow); }
             }
             // The middle word is looked up from paging.PageLastStatus, not from EntryStatus;
             // appending "" turns it into a string key.
@@ -260,7 +260,7 @@ public class VehicleMst : ComponentBase
     {
         // A cancelled edit gets the grid row's values back from the snapshot. editRow stays until
         // the next Add, Edit or Delete click replaces it.
-        if (EntryStatus == AEDVStatus.Edit) _db.CopyClassValue(editRow, itemGrpRow);
+        if (EntryStatus == AEDVStatus.Edit) _db.CopyClassValue(editRow, vehicleRow);
         EntryStatus = AEDVStatus.View;
     }
 }
