@@ -429,10 +429,10 @@ namespace zenlaFen.Pages.Reports
 
             // The item and item-group conditions refer to SLD columns. In the Summary view the
             // detail join never matches, so they are tested against the bill's lines in a subquery.
-            string? Dw = "";
-            if (aItemIds.Count > 0) Dw += " AND SLD.ITEM_ID IN (" + string.Join(',', aItemIds) + ")";
-            if (aItemGrpIds.Count > 0) Dw += " AND SLD.ITEM_GRP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
-            if (Dw != "") Wh += rptView == 2 ? Dw : $" AND EXISTS (SELECT 1 FROM @YEAR.T_SAL_BILL_DET SLD WHERE SLD.SAL_BILL_ID = SL.ID{Dw})";
+            string? detWh = "";
+            if (aItemIds.Count > 0) detWh += " AND SLD.ITEM_ID IN (" + string.Join(',', aItemIds) + ")";
+            if (aItemGrpIds.Count > 0) detWh += " AND SLD.ITEM_GRP_ID IN (" + string.Join(',', aItemGrpIds) + ")";
+            if (detWh != "") Wh += rptView == 2 ? detWh : $" AND EXISTS (SELECT 1 FROM @YEAR.T_SAL_BILL_DET SLD WHERE SLD.SAL_BILL_ID = SL.ID{detWh})";
 
             // The date range is applied only when fromDate lies after the year 2000. A from-date
             // that was never loaded (DateTime.MinValue) therefore lists debit notes of every date

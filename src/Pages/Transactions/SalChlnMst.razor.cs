@@ -546,14 +546,14 @@ public partial class SalChlnMst : ComponentBase, IDisposable
 
     private void calcNetAmtWithAddLess()
     {
-        decimal counter = 0;
+        decimal addLess = 0;
         bindRow.TOT_AMT = detailRows.Sum(x => x.AMOUNT);
         foreach (var row in alRows)
         {
             // A percentage-based add/less row takes that percentage of the current TOT_AMT each
             // time the totals are calculated.
             if (row.AL_PER != 0) { row.AL_AMT = (bindRow.TOT_AMT * row.AL_PER) / 100; }
-            counter += row.AL_TYPE == '-' ? -row.AL_AMT : row.AL_AMT;
+            addLess += row.AL_TYPE == '-' ? -row.AL_AMT : row.AL_AMT;
         }
 
         bindRow.TOT_AMT = detailRows.Sum(x => x.AMOUNT);
@@ -564,7 +564,7 @@ public partial class SalChlnMst : ComponentBase, IDisposable
         bindRow.TOT_TAX3 = detailRows.Sum(x => x.TAX3_AMT);
         bindRow.TOT_TAX4 = detailRows.Sum(x => x.TAX4_AMT);
         bindRow.TOT_TAX5 = detailRows.Sum(x => x.TAX5_AMT);
-        bindRow.TOT_NET_AMT = detailRows.Sum(x => x.NET_AMOUNT) + counter;
+        bindRow.TOT_NET_AMT = detailRows.Sum(x => x.NET_AMOUNT) + addLess;
 
         if (autoAmtRound)
         {

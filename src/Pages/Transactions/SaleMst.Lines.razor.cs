@@ -323,7 +323,7 @@ namespace zenlaFen.Pages.Transactions
 
         private void calcNetAmtWithAddLess()
         {
-            decimal dbl = 0;
+            decimal addLess = 0;
             // With auto round on, the Round Off row is skipped here so its own amount is never
             // counted into the sum it is meant to round; a Round Off typed with auto round off
             // counts as entered.
@@ -339,7 +339,7 @@ namespace zenlaFen.Pages.Transactions
                     if (item.AL_BASE_FIELD.isEmpty() || item.AL_BASE_FIELD == nameof(T_SAL_BILL.TOT_AMT))
                         item.AL_AMT = Math.Round((detailRows.Sum(x => x.AMOUNT) * item.AL_PER) / 100, 2, MidpointRounding.AwayFromZero);
                 }
-                dbl += item.AL_TYPE == '-' ? -item.AL_AMT : item.AL_AMT;
+                addLess += item.AL_TYPE == '-' ? -item.AL_AMT : item.AL_AMT;
             }
 
             // Totals are rebuilt from the detail rows on every call. NET_AMOUNT must already be
@@ -352,7 +352,7 @@ namespace zenlaFen.Pages.Transactions
             bindRow.TOT_TAX3 = detailRows.Sum(x => x.TAX3_AMT);
             bindRow.TOT_TAX4 = detailRows.Sum(x => x.TAX4_AMT);
             bindRow.TOT_TAX5 = detailRows.Sum(x => x.TAX5_AMT);
-            bindRow.TOT_NET_AMT = detailRows.Sum(x => x.NET_AMOUNT) + dbl;
+            bindRow.TOT_NET_AMT = detailRows.Sum(x => x.NET_AMOUNT) + addLess;
 
             var pRoundoff =
                     alRows.Find(x => x.AL_CAPTION.equals(localizer["Round Off"]) || x.AL_CAPTION.equals("Round Off"));

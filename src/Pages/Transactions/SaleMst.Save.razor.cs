@@ -154,15 +154,15 @@ namespace zenlaFen.Pages.Transactions
                     // Order line IDs are only collected when BASE_BY is 2; otherwise a line's
                     // challan ID is collected. The results are comma lists such as "101,102" used
                     // in the IN clauses below.
-                    string js = "", chlnIds = "", freeOrdr = "", freeChln = "";
+                    string ordrIds = "", chlnIds = "", freeOrdr = "", freeChln = "";
                     foreach (T_SAL_BILL_DET det in detailRows)
                     {
                         if (bindRow.BASE_BY == 2 && det.SAL_ORDR_DET_ID != 0)
-                        { js += $"{det.SAL_ORDR_DET_ID},"; }
+                        { ordrIds += $"{det.SAL_ORDR_DET_ID},"; }
                         else if (det.SAL_CHLN_DET_ID != 0)
                         { chlnIds += $"{det.SAL_CHLN_DET_ID},"; }
                     }
-                    js = js.TrimEnd(new char[] { ',', ' ' });
+                    ordrIds = ordrIds.TrimEnd(new char[] { ',', ' ' });
                     chlnIds = chlnIds.TrimEnd(new char[] { ',', ' ' });
 
                     List<string> sqls = new List<string>();
@@ -210,9 +210,9 @@ namespace zenlaFen.Pages.Transactions
                     // Only one source table is updated: order lines take precedence, and challan
                     // lines are flagged only when no order IDs were collected. Saving marks the
                     // lines IS_ACTIVE 0 and deleting sets them back to 1.
-                    if (!js.isEmpty())
+                    if (!ordrIds.isEmpty())
                     {
-                        _db.AddSql($"UPDATE @YEAR.T_SAL_ORDR_DET SET IS_ACTIVE = {(paging.PageLastStatus == AEDVStatus.Delete ? 1 : 0)} WHERE ID IN ({js})");
+                        _db.AddSql($"UPDATE @YEAR.T_SAL_ORDR_DET SET IS_ACTIVE = {(paging.PageLastStatus == AEDVStatus.Delete ? 1 : 0)} WHERE ID IN ({ordrIds})");
                     }
                     else if (!chlnIds.isEmpty())
                     {
