@@ -365,10 +365,11 @@ public class RptPurchaseReturn : ComponentBase, IDisposable
             sFilterString = sFilterString + " AND SL.CUSTOMER_ID IN (" + string.Join(',', aAccIds) + ")";
 
         // ITEM FILTER
+        string detIn = rptView == 2 ? " AND SLD.{0} IN ({1})" : " AND SL.ID IN (SELECT SAL_BILL_ID FROM @YEAR.T_SAL_BILL_DET WHERE {0} IN ({1}))";
         if (aItemIds.Count > 0)
-            sFilterString = sFilterString + (rptView == 2 ? " AND SLD.ITEM_ID IN (" : " AND SL.ID IN (SELECT SAL_BILL_ID FROM @YEAR.T_SAL_BILL_DET WHERE ITEM_ID IN (") + string.Join(',', aItemIds) + (rptView == 2 ? ")" : "))");
+            sFilterString = sFilterString + string.Format(detIn, "ITEM_ID", string.Join(',', aItemIds));
         if (aItemGrpIds.Count > 0)
-            sFilterString = sFilterString + (rptView == 2 ? " AND SLD.ITEM_GRP_ID IN (" : " AND SL.ID IN (SELECT SAL_BILL_ID FROM @YEAR.T_SAL_BILL_DET WHERE ITEM_GRP_ID IN (") + string.Join(',', aItemGrpIds) + (rptView == 2 ? ")" : "))");
+            sFilterString = sFilterString + string.Format(detIn, "ITEM_GRP_ID", string.Join(',', aItemGrpIds));
 
         // ----------------------------------------------- REPORT DATA-ACCESS --------------------------------------------
         if (fromDate.Year > 2000)
