@@ -261,5 +261,18 @@ public class SalesTests : PageTest
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("already exist!", toasts.Markup));
         Assert.Single(Db.Query<int>("SELECT ID FROM @YEAR.T_SAL_BILL"));
+
+        // With a number of its own the next bill saves; the search, with the dates the page fills
+        // in, lists both bills, and a row opens its bill.
+        await Set(page.Find("#txtTRANS_CHR_no"), "2");
+        await Set(page.Find("#txtTOT_NET_AMT"), "2750.50");
+        await Press(page.Find(".pg-save"));
+        page.WaitForAssertion(() => Assert.Equal("0", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
+        await Press(page.Find(".pg-cancel"));
+        await Press(page.Find(".pg-search"));
+        await Press(page.Find(".vx-search .bi-search").ParentElement!);
+        page.WaitForState(() => page.FindAll(".vx-search .vx-grid tbody tr").Count == 2);
+        await Press(page.FindAll(".vx-search .vx-grid tbody tr").Single(tr => tr.TextContent.Contains("1,500.00")));
+        page.WaitForAssertion(() => Assert.Equal("1", page.Find("#txtTRANS_CHR_no").GetAttribute("value")));
     }
 }

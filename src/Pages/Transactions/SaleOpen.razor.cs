@@ -367,8 +367,9 @@ public class SaleOpen : ComponentBase, IDisposable
             // gives a 450px grid.
             screenHeight = dim[0] - 500;
             string dd = await Common.GetValue("S_DATE", _js);
-            // The search range defaults from the S_DATE value up to the current moment.
-            searchFromDate = dd.toDateTime();
+            // The search range defaults from the day before the S_DATE value, the date a new
+            // opening bill takes, up to the current moment.
+            searchFromDate = dd.toDateTime().AddDays(-1);
             searchToDate = DateTime.Now;
             bookList = await _dbAccLst.GetAccList(AccTypes.Sale, "", true);
             partyList = await _dbAccLst.GetAccList(AccTypes.DirectCustomer, "", true);
