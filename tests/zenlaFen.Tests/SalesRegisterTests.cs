@@ -44,6 +44,9 @@ public class SalesRegisterTests : RegisterTest
         Assert.Equal("305.00", Footer(page)["Total Net Amount"]);
         await page.FindAll("#rptGroup input")[2].ChangeAsync(new());
         page.WaitForState(() => Groups(page).SequenceEqual(["Krishna Stores"]));
+        Db.Execute("INSERT INTO @YEAR.M_AREA (ID, AREA_NAME) VALUES (1, 'North'); UPDATE @YEAR.M_ACCOUNT SET AREA_ID = 1 WHERE ACC_NAME = 'Krishna Stores'");
+        await Anew(() => page.FindAll("#rptGroup input")[3].ChangeAsync(new()));
+        page.WaitForState(() => Groups(page).Contains("North") && Shown(page).Count == 2);
     }
 
     [Fact]

@@ -378,11 +378,11 @@ public partial class RptSaleBillRegister : ComponentBase, IDisposable
                 ls += $" AND SL.TRANS_DATE BETWEEN {fromDate.toSql("D", true)} AND {toDate.toSql("D", true)}";
 
             string sql = "";
-            // In the Details view, CUSTOMER also has the area name appended, because this query
-            // selects no separate CUSTOMER_AREA column.
+            // In the Details view, CUSTOMER also has the area name appended; CUSTOMER_AREA is
+            // selected too, for the Area grouping.
             if (details)
                 sql = "SELECT SL.TRANS_DATE, SL.TRANS_CHR, SL.TRANS_NO, SL.SALE_REF_NO, BK.ACC_NAME AS BOOK, ISNULL(ISNULL(RTRIM(MBR.CODE_NO) + '-','') + MA.ACC_NAME, CS.ACC_NAME) + ISNULL(' - ' + CAR.AREA_NAME,'') AS CUSTOMER, " +
-                                " SL.REMARKS, ((SLD.AMOUNT+ISNULL(SLD.ADD_AMT,0))-ISNULL(SLD.LESS_AMT,0)) TAXABLE_AMT, " +
+                                " CAR.AREA_NAME CUSTOMER_AREA, SL.REMARKS, ((SLD.AMOUNT+ISNULL(SLD.ADD_AMT,0))-ISNULL(SLD.LESS_AMT,0)) TAXABLE_AMT, " +
                                 " ITG.ITEM_GROUP, IT.ITEM_CODE, IT.ITEM_NAME, SLD.QTY1, SLD.QTY2, SLD.QTY3, SLD.RATE, UOM.U_NAME AS RATE_ON, SLD.AMOUNT, " +
                                 " SLD.ADD_AMT, SLD.LESS_AMT, SLD.TAX1_AMT, SLD.TAX2_AMT, SLD.TAX3_AMT, SLD.TAX4_AMT, SLD.TAX5_AMT, SLD.NET_AMOUNT, " +
                                 " SLD.ITEM_BATCH_NO, SLD.ITEM_SERIAL_NO, SLD.MFG_DATE, SLD.EXP_DATE, SLD.SAL_ORDR_NO, SLD.SAL_CHLN_NO, " +
