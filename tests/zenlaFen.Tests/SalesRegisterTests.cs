@@ -47,6 +47,16 @@ public class SalesRegisterTests : RegisterTest
         Db.Execute("INSERT INTO @YEAR.M_AREA (ID, AREA_NAME) VALUES (1, 'North'); UPDATE @YEAR.M_ACCOUNT SET AREA_ID = 1 WHERE ACC_NAME = 'Krishna Stores'");
         await Anew(() => page.FindAll("#rptGroup input")[3].ChangeAsync(new()));
         page.WaitForState(() => Groups(page).Contains("North") && Shown(page).Count == 2);
+
+        // A bill of another prefix with the same number, whose lines lie between those of the
+        // first bill (an UPDATE moves a row to the end of the table): each total counts once.
+        Db.Execute("""
+            INSERT INTO @YEAR.T_SAL_BILL (ID, VOU_TYPE, TRANS_CHR, TRANS_NO, TRANS_DATE, BOOK_ID, CUSTOMER_ID, IS_OPEN, TOT_NET_AMT) VALUES (9001, 'SLBL', 'A', 1, CURRENT_DATE - 1, @book, @party, 0, 500);
+            INSERT INTO @YEAR.T_SAL_BILL_DET (ID, SAL_BILL_ID, SR_NO, ITEM_ID, QTY1, AMOUNT, NET_AMOUNT) VALUES (9001, 9001, 1, 1, 1, 250, 250), (9002, 9001, 2, 2, 1, 250, 250);
+            UPDATE @YEAR.T_SAL_BILL_DET SET SR_NO = SR_NO WHERE SAL_BILL_ID <> 9001 AND SR_NO = 2;
+            """, new { book = Account("Sales"), party = Account("Krishna Stores") });
+        await Load(page, 4);
+        Assert.Equal("805.00", Footer(page)["Total Net Amount"]);
     }
 
     [Fact]
@@ -60,6 +70,17 @@ public class SalesRegisterTests : RegisterTest
         await Load(page, 1);
         Assert.Equal($"salesorder?entryid={id}", page.Find("#rptGrid tbody a").GetAttribute("href"));
         Assert.Equal("591", Footer(page)["Total.Amount"]);
+
+        // An order of another prefix with the same number and date, whose lines lie between those
+        // of the first order (an UPDATE moves a row to the end of the table): each total counts once.
+        Db.Execute("""
+            INSERT INTO @YEAR.T_SAL_ORDR (ID, TRANS_CHR, TRANS_NO, TRANS_DATE, BOOK_ID, CUSTOMER_ID, TOT_NET_AMT) SELECT 9001, 'A', 1, TRANS_DATE, BOOK_ID, CUSTOMER_ID, 500 FROM @YEAR.T_SAL_ORDR;
+            INSERT INTO @YEAR.T_SAL_ORDR_DET (ID, SAL_ORDR_ID, SR_NO, ITEM_ID, QTY1, NET_AMOUNT) VALUES (9001, 9001, 1, 1, 1, 250), (9002, 9001, 2, 2, 1, 250);
+            UPDATE @YEAR.T_SAL_ORDR_DET SET SR_NO = SR_NO WHERE SAL_ORDR_ID <> 9001 AND SR_NO = 2;
+            """);
+        await Anew(() => page.FindAll("#rptView input")[1].ChangeAsync(new()));
+        page.WaitForState(() => Shown(page).Count == 4);
+        Assert.Equal("1,091", Footer(page)["Total.Amount"]);
     }
 
     [Fact]
@@ -74,6 +95,14 @@ public class SalesRegisterTests : RegisterTest
         Assert.Equal("Krishna Stores", Shown(page)[0]["Customer"]);
         await Anew(() => page.FindAll("#rptView input")[1].ChangeAsync(new()));
         page.WaitForState(() => Shown(page).Any(r => r.ContainsValue("Soap")));
+
+        // Two challans of two books with the same number and date: each one's total counts once.
+        Db.Execute("""
+            INSERT INTO @YEAR.T_SAL_CHLN (ID, TRANS_NO, TRANS_DATE, BOOK_ID, CUSTOMER_ID, IS_OPEN, TOT_NET_AMT) VALUES (9001, 1, CURRENT_DATE, @sales, @party, 0, 300), (9002, 1, CURRENT_DATE, @purchase, @party, 0, 500);
+            INSERT INTO @YEAR.T_SAL_CHLN_DET (ID, SAL_CHLN_ID, SR_NO, ITEM_ID, QTY1, NET_AMOUNT) VALUES (9001, 9001, 1, 1, 1, 100), (9002, 9002, 1, 1, 1, 250), (9003, 9001, 2, 2, 1, 200), (9004, 9002, 2, 2, 1, 250);
+            """, new { sales = Account("Sales"), purchase = Account("Purchase"), party = Account("Krishna Stores") });
+        await Load(page, 5);
+        Assert.Equal(Db.Query<decimal>("SELECT SUM(TOT_NET_AMT) FROM @YEAR.T_SAL_CHLN").Single().ToString("N0"), Footer(page)["Total.Amount"]);
     }
 
     [Fact]

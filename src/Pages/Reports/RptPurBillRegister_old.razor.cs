@@ -495,7 +495,7 @@ namespace zenlaFen.Pages.Reports
         PIVOT (
     		SUM([ADLS_AMT]) FOR [ADLS] IN (ADLS1_AMT, ADLS2_AMT, ADLS3_AMT, ADLS4_AMT, ADLS5_AMT)
     ) AS PT ) RO
- WHERE PR.IS_OPEN = 0 {where} ORDER BY {groupOnText} PR.TRANS_NO";
+ WHERE PR.IS_OPEN = 0 {where} ORDER BY {groupOnText} PR.TRANS_NO, PR.ID";
             // This replaces the list instance passed to the grid. The grid sees it on the next
             // render, triggered below.
             detailRows = await _db.GetDataAsync<R_PUR_REG>(sql);

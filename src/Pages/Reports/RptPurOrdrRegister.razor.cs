@@ -196,8 +196,9 @@ namespace zenlaFen.Pages.Reports {
 			}
 			// The detail join carries "rptView = 2", so in Summary it never matches. Each order
 			// then yields one row with empty item columns. In Details, an order yields one row per
-			// detail line, each repeating the order totals. The ORDER BY keeps the rows of one
-			// order next to each other, which the loop below depends on.
+			// detail line, each repeating the order totals. The ORDER BY, which ends with the
+			// order's ID, keeps the rows of one order next to each other, which the loop below
+			// depends on.
 			string sql = 
 				@"SELECT PR.TRANS_DATE, PR.TRANS_CHR, PR.TRANS_NO, PR.ORDER_REF_NO, BK.ACC_NAME AS BOOK, CS.ACC_NAME AS SUPPLIER, PR.DUE_DAYS,  PR.REMARKS, PR.TOT_AMT, PR.TOT_ADD, PR.TOT_LESS, PR.TOT_TAX1, PR.TOT_TAX2, PR.TOT_TAX3, PR.TOT_TAX4, PR.TOT_TAX5, PR.TOT_NET_AMT, " +
 				@" ITG.ITEM_GROUP, IT.ITEM_NAME, PRD.QTY1, PRD.QTY2, PRD.QTY3, PRD.RATE, UOM.U_NAME AS RATE_ON, PRD.AMOUNT, " +
@@ -211,7 +212,7 @@ namespace zenlaFen.Pages.Reports {
 				$" LEFT JOIN { "@YEAR.M_ITEM"} IT ON PRD.ITEM_ID = IT.ID " +
 				$" LEFT JOIN { "@YEAR.M_ITEM_GROUP"} ITG ON IT.GROUP_ID = ITG.ID " +
 				$" LEFT JOIN { "@YEAR.M_UOM"} UOM ON PRD.RATE_ON = UOM.ID " +
-				$" WHERE 1=1 { s} ORDER BY PR.TRANS_DATE, PR.TRANS_NO";
+				$" WHERE 1=1 { s} ORDER BY PR.TRANS_DATE, PR.TRANS_NO, PR.ID";
 			// The query result replaces the list cleared above. This assignment gives the grid a
 			// new list instance.
 			detailRows = await _db.GetDataAsync<R_PUR_REG> ( sql );

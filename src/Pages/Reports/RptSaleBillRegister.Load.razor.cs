@@ -304,7 +304,7 @@ public partial class RptSaleBillRegister : ComponentBase, IDisposable
             }
 
             // The order of aGroupOn sets the sort order. For example, [3,2] gives "ORDER BY
-            // CUSTOMER,TRANS_DATE, SL.TRANS_NO".
+            // CUSTOMER,TRANS_DATE, SL.TRANS_NO, SL.ID".
             foreach (byte ww in aGroupOn)
             {
                 if (ww == 1)
@@ -432,9 +432,10 @@ public partial class RptSaleBillRegister : ComponentBase, IDisposable
                                 "     ) AS PT " +
                                 "  ) RO ";
 
-            // lstg always ends with a comma when it is not empty, so SL.TRANS_NO can follow it
-            // directly as the last sort key.
-            sql += $" WHERE SL.IS_OPEN = 0 {ls} ORDER BY {lstg} SL.TRANS_NO";
+            // lstg always ends with a comma when it is not empty, so SL.TRANS_NO and SL.ID can
+            // follow it directly as the last sort keys (the ID keeps the lines of two books'
+            // bills of one number apart).
+            sql += $" WHERE SL.IS_OPEN = 0 {ls} ORDER BY {lstg} SL.TRANS_NO, SL.ID";
 
             // The list is replaced rather than filled in place. Both grids read detailRows again
             // on the next render.

@@ -215,7 +215,7 @@ namespace zenlaFen.Pages.Reports
                 " LEFT JOIN @YEAR.M_UOM UOM ON SLD.RATE_ON = UOM.ID "+
                 " LEFT JOIN @YEAR.M_ACCOUNT TRN ON SL.TRANSPORT_ID = TRN.ID "+
                 " WHERE 1=1 "+wc+
-                " ORDER BY SL.TRANS_DATE, SL.TRANS_NO";
+                " ORDER BY SL.TRANS_DATE, SL.TRANS_NO, SL.ID";
             detailRows = await _db.GetDataAsync<R_SAL_REG>(ssql, null, System.Data.CommandType.Text);
             // Summary and detail rows repeat the challan header for every detail line, so the
             // challan totals are kept only on the first row of each BILL_ID and zeroed on the
@@ -225,10 +225,9 @@ namespace zenlaFen.Pages.Reports
             int lastId = 0;
             for (int i=0; i<detailRows.Count; i++)
             {
-                // This relies on rows of one challan arriving next to each other. The ORDER BY
-                // sorts on TRANS_DATE and TRANS_NO, not on BILL_ID, so two challans sharing a date
-                // and number could interleave, and then totals would be kept on more than one row
-                // for a challan.
+                // This relies on rows of one challan arriving next to each other: the ORDER BY
+                // ends with the challan's ID, so two challans sharing a date and number (of two
+                // books) do not interleave.
                 if (lastId == detailRows[i].BILL_ID){ 
                     detailRows[i].TOT_AMT = decimal.Zero;
                     detailRows[i].TOT_ADD = decimal.Zero;

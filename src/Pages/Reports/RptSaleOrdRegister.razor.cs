@@ -228,14 +228,14 @@ public partial class RptSaleOrdRegister : ComponentBase, IDisposable
                 " LEFT JOIN @YEAR.M_ITEM_GROUP ITG ON IT.GROUP_ID = ITG.ID " +
                 " LEFT JOIN @YEAR.M_UOM UOM ON SLD.RATE_ON = UOM.ID " +
                 " WHERE 1=1 " + qrym +
-                " ORDER BY SL.TRANS_DATE, SL.TRANS_NO";
+                " ORDER BY SL.TRANS_DATE, SL.TRANS_NO, SL.ID";
 
         detailRows = await _db.GetDataAsync<R_SAL_REG>(qry);
         // The header totals (TOT_*) repeat on every detail row of the same order. Only the first
         // row of each BILL_ID keeps them, so the footer SUMs count each order once. For example,
         // an order with three items and a TOT_NET_AMT of 500 would otherwise add 1500 to the
         // footer. This works only while all rows of one order come back next to each other, which
-        // the ORDER BY on TRANS_DATE, TRANS_NO is relied on to give. chcKey starts at 0, so the
+        // the ORDER BY on TRANS_DATE, TRANS_NO and ID gives. chcKey starts at 0, so the
         // first row is always kept unless its BILL_ID is 0.
         int chcKey = 0;
         for (int i = 0; i < detailRows.Count; i++)
