@@ -357,9 +357,10 @@ public class ItemCompany : ComponentBase
             await _db.UpdateAutoAsync($"@YEAR.[M_ITEM_COMPANY]", EntryStatus, editRow, companyRow);
             if (EntryStatus == AEDVStatus.Add)
             {
-                // After an insert, the ID is read back and the row is appended to the local list.
-                // The grid updates without reloading the whole list from the database.
-                editRow.ID = await _db.ExecScalerAsync<short>($"SELECT IDENT_CURRENT('@YEAR.[M_ITEM_COMPANY]')", null, CommandType.Text);
+                // After an insert, the ID is read back (the newest row of this code and name, not
+                // the table's last ID, which another user's add may have taken) and the row is
+                // appended to the local list. The grid updates without reloading the whole list.
+                editRow.ID = await _db.ExecScalerAsync<short>($"SELECT MAX(ID) FROM @YEAR.[M_ITEM_COMPANY] WHERE COMP_CODE = @COMP_CODE AND ISNULL(COMP_NAME,'') = ISNULL(@COMP_NAME,'')", editRow, CommandType.Text);
                 dataItems.Add(editRow);
             }
             else if (EntryStatus == AEDVStatus.Edit)

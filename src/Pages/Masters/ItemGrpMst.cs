@@ -329,10 +329,10 @@ namespace zenlaFen.Pages.Masters
                     await _db.UpdateAutoAsync("@YEAR.[M_ITEM_GROUP]", EntryStatus, editRow, itemGrpRow);
                     if (EntryStatus == AEDVStatus.Add)
                     {
-                        // After an add, the new ID is read back with IDENT_CURRENT on the same
-                        // table. The result is read as a short, so the ID has to fit in a 16-bit
-                        // range.
-                        editRow.ID = await _db.ExecScalerAsync<short>("SELECT IDENT_CURRENT('@YEAR.[M_ITEM_GROUP]')");
+                        // After an add, the new ID is read back as the ID of the category with this
+                        // name (not the table's last ID, which another user's add may have taken).
+                        // The result is read as a short, so the ID has to fit in a 16-bit range.
+                        editRow.ID = await _db.ExecScalerAsync<short>("SELECT MAX(ID) FROM @YEAR.[M_ITEM_GROUP] WHERE ITEM_GROUP = @ITEM_GROUP", editRow);
                         // The new row is put straight into the grid instead of reloading the list.
                         // It goes at the end and is not sorted into place.
                         dataItems.Add(editRow);

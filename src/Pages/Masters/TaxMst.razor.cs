@@ -109,9 +109,10 @@ namespace zenlaFen.Pages.Masters
 
                 if (EntryStatus == AEDVStatus.New)
                 {
-                    // After an insert the new ID is read back with IDENT_CURRENT so the row added
+                    // After an insert the new ID is read back, the newest row of this name (not the
+                    // table's last ID, which another user's add may have taken), so the row added
                     // to the grid can later be matched by ID for edit or delete.
-                    bindRow.ID = await _db.ExecScalerAsync<short>("SELECT IDENT_CURRENT('@YEAR.[M_TAX]')");
+                    bindRow.ID = await _db.ExecScalerAsync<short>("SELECT MAX(ID) FROM @YEAR.[M_TAX] WHERE ISNULL(NAME,'') = ISNULL(@NAME,'')", bindRow);
 
                     dataItems.Add(bindRow);
                 }

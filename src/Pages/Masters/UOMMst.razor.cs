@@ -399,10 +399,11 @@ namespace zenlaFen.Pages.Masters
                 // If add.
                 if (EntryStatus == AEDVStatus.Add)
                 {
-                    // The new key is read back after the insert and stored on editRow before it
-                    // joins dataItems. Later edits, deletes and parent checks match on ID, so they
-                    // depend on this value.
-                    editRow.ID = await _db.ExecScalerAsync<short>("SELECT IDENT_CURRENT('@YEAR.[M_UOM]')", null, CommandType.Text);
+                    // The new key is read back after the insert, as the ID of the unit with this
+                    // code (not the table's last ID, which another user's add may have taken), and
+                    // stored on editRow before it joins dataItems. Later edits, deletes and parent
+                    // checks match on ID, so they depend on this value.
+                    editRow.ID = await _db.ExecScalerAsync<short>("SELECT MAX(ID) FROM @YEAR.[M_UOM] WHERE ISNULL(U_CODE,'') = ISNULL(@U_CODE,'')", editRow, CommandType.Text);
                     // The saved row is appended locally rather than reloaded, so the parent-unit
                     // choices in allPUOMList do not include it until ListData runs again.
                     dataItems.Add(editRow);

@@ -220,8 +220,10 @@ public class VehicleMst : ComponentBase
             await _db.UpdateAutoAsync<M_VEHICLE>("@YEAR.[M_VEHICLE]", EntryStatus, editRow, vehicleRow);
             if (EntryStatus == AEDVStatus.Add)
             {
-                // The new key is read back, so the row can be edited or deleted at once.
-                editRow.ID = await _db.ExecScalerAsync<short>("SELECT IDENT_CURRENT('@YEAR.[M_VEHICLE]')");
+                // The new key is read back, the newest row of this name and number (not the
+                // table's last ID, which another user's add may have taken), so the row can be
+                // edited or deleted at once.
+                editRow.ID = await _db.ExecScalerAsync<short>("SELECT MAX(ID) FROM @YEAR.[M_VEHICLE] WHERE ISNULL(VEHICLE_NAME,'') = ISNULL(@VEHICLE_NAME,'') AND ISNULL(VEHICLE_NO,'') = ISNULL(@VEHICLE_NO,'')", editRow);
                 // The new row goes to the end of dataItems. The grid holds this same list
                 // instance, so the row shows after the re-render below.
                 dataItems.Add(editRow);

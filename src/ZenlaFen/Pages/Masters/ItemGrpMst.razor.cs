@@ -412,10 +412,10 @@ namespace ZenlaFen.Pages.Masters
                     await _db.UpdateAutoAsync("@YEAR.[M_ITEM_GROUP]", EntryStatus, editRow, itemGrpRow);
                     if (EntryStatus == AEDVStatus.Add)
                     {
-                        // IDENT_CURRENT gives the last identity value made for the table. The new
-                        // row needs this ID before it goes into the grid, so later edits and
-                        // deletes can find it by ID.
-                        editRow.ID = await _db.ExecScalerAsync<short>("SELECT IDENT_CURRENT('@YEAR.[M_ITEM_GROUP]')");
+                        // The ID of the category with this name, not the table's last ID, which
+                        // another user's add may have taken. The new row needs this ID before it
+                        // goes into the grid, so later edits and deletes can find it by ID.
+                        editRow.ID = await _db.ExecScalerAsync<short>("SELECT MAX(ID) FROM @YEAR.[M_ITEM_GROUP] WHERE ITEM_GROUP = @ITEM_GROUP", editRow);
                         dataItems.Add(editRow);
                     }
                     else if (EntryStatus == AEDVStatus.Edit)
