@@ -21,6 +21,7 @@ public class PurchaseOrderTests : PageTest
     public async Task An_order_is_added_with_two_lines_edited_found_and_deleted()
     {
         SeedItems();
+        Db.Execute("INSERT INTO @YEAR.M_ITEM_GROUP (ID, GROUP_CODE, ITEM_GROUP, IS_ACTIVE) VALUES (2, 'T', 'Toiletry', 1); UPDATE @YEAR.M_ITEM SET GROUP_ID = 2 WHERE ID = 2");
         var toasts = RenderToasts();
         var page = Open<PurOrdrMst>();
         await AddOrder(page);
@@ -35,7 +36,9 @@ public class PurchaseOrderTests : PageTest
         Assert.All(lines, l => Assert.Equal(order.ID, l.PUR_ORDR_ID));
 
         await Press(page.WaitForElement(".pg-edit"));
-        await Line(page, "detGrid", 2, ("QTY1", "10"));
+        await Line(page, "detGrid", 2, ("ITEM_GRP_ID", "2"), ("QTY1", "10"));
+        // The category picked on the second line leaves the first line's item shown.
+        Assert.Equal("1", page.Find("#detGrid tbody tr:first-child [name=ITEM_ID] option[selected]").GetAttribute("value"));
         await Press(page.Find(".pg-save"));
         toasts.WaitForAssertion(() => Assert.Contains("Entry Update Successfully.", toasts.Markup));
         Assert.Equal(656m, Db.Query<decimal>("SELECT TOT_NET_AMT FROM @YEAR.T_PUR_ORDR").Single());

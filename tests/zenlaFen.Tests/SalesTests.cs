@@ -19,6 +19,7 @@ public class SalesTests : PageTest
     public async Task A_sales_order_is_added_with_two_lines_edited_and_deleted()
     {
         SeedItems();
+        Db.Execute("INSERT INTO @YEAR.M_ITEM_GROUP (ID, GROUP_CODE, ITEM_GROUP, IS_ACTIVE) VALUES (2, 'T', 'Toiletry', 1); UPDATE @YEAR.M_ITEM SET GROUP_ID = 2 WHERE ID = 2");
         var toasts = RenderToasts();
         var page = Open<SaleOrdrMst>();
         await Press(page.Find(".pg-add"));
@@ -34,7 +35,9 @@ public class SalesTests : PageTest
         Assert.Equal(2, Db.Query<int>("SELECT ID FROM @YEAR.T_SAL_ORDR_DET WHERE IS_ACTIVE = 1").Count);
 
         await Press(page.WaitForElement(".pg-edit"));
-        await Line(page, "detGrid", 2, ("QTY1", "2"));
+        await Line(page, "detGrid", 2, ("ITEM_GRP_ID", "2"), ("QTY1", "2"));
+        // The category picked on the second line leaves the first line's item shown.
+        Assert.Equal("1", page.Find("#detGrid tbody tr:first-child [name=ITEM_ID] option[selected]").GetAttribute("value"));
         await Press(page.Find(".pg-save"));
         page.WaitForAssertion(() => Assert.Equal(531.50m, Db.Query<decimal>("SELECT TOT_NET_AMT FROM @YEAR.T_SAL_ORDR").Single()));
 

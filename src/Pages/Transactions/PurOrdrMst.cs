@@ -562,15 +562,16 @@ namespace zenlaFen.Pages.Transactions {
             if (e.Row is not T_PUR_ORDR_DET row) return;
             switch (e.Column.Name) {
                 case "ITEM_GRP_ID":
-                    // Narrows the item column to the chosen group. The column's DataSource is
-                    // replaced, because it holds its own reference to a list.
-                    itemList = allItemList.FindAll(x => x.GROUP_ID == row.ITEM_GRP_ID);
+                    // Narrows the item column to the chosen group and the items the lines already
+                    // hold, which the other lines still show. The column's DataSource is replaced,
+                    // because it holds its own reference to a list.
+                    itemList = allItemList.FindAll(x => x.GROUP_ID == row.ITEM_GRP_ID || detailRows.Exists(d => d.ITEM_ID == x.ID));
                     detColumns.GetColumn("ITEM_ID").DataSource = itemList;
                     break;
                 case "ITEM_ID":
-                    // The lookup uses itemList, so an item must be in the currently filtered list
-                    // for its defaults to load.
-                    var itemRow = itemList.Find(x => x.ID == row.ITEM_ID);
+                    // The lookup uses the full list, so an item's defaults load whatever group the
+                    // item column is narrowed to.
+                    var itemRow = allItemList.Find(x => x.ID == row.ITEM_ID);
                     if (itemRow != null) {
                         row.RATE = itemRow.BUY_RATE;
                         row.RATE_ON = itemRow.UNIT_ID;
@@ -894,6 +895,8 @@ namespace zenlaFen.Pages.Transactions {
             // The lines are replaced before the header is copied. If no header row is found, the
             // form shows a blank order.
             detailRows = await _db.GetDataAsync<T_PUR_ORDR_DET>(sWhere);
+            // The item column lists every item again, so the order's lines show their items.
+            detColumns.GetColumn("ITEM_ID").DataSource = itemList = allItemList;
             if (aRows != null && aRows.Count > 0) {
                 _db.CopyClassValue(bindRow, aRows[0]);
             }

@@ -234,13 +234,13 @@ namespace zenlaFen.Pages.Transactions
             switch (e.Column.Name)
                 {
                 case "ITEM_GRP_ID":
-                    // Narrows the item list to the chosen category and repoints the ITEM_ID column
-                    // at it, so the ITEM_ID lookup below only finds items of that category.
-                    itemList = allItemList.FindAll(x => x.GROUP_ID == row.ITEM_GRP_ID);
+                    // Narrows the item list to the chosen category and the items the lines already
+                    // hold, which the other lines still show, and repoints the ITEM_ID column at it.
+                    itemList = allItemList.FindAll(x => x.GROUP_ID == row.ITEM_GRP_ID || detailRows.Exists(d => d.ITEM_ID == x.ID));
                     (detColumns.GetColumn("ITEM_ID")).DataSource = itemList;
                     break;
                 case "ITEM_ID":
-                    var item = itemList.Find(x => x.ID == row.ITEM_ID);
+                    var item = allItemList.Find(x => x.ID == row.ITEM_ID);
                     if (item != null)
                         {
                         row.RATE = item.SALE_RATE;
@@ -561,6 +561,8 @@ namespace zenlaFen.Pages.Transactions
             var aRows = await _db.GetDataAsync<T_SAL_ORDR>(sql);
             sql = $"SELECT * FROM @YEAR.T_SAL_ORDR_DET WHERE SAL_ORDR_ID = {nId}";
             detailRows = await _db.GetDataAsync<T_SAL_ORDR_DET>(sql);
+            // The item column lists every item again, so the order's lines show their items.
+            detColumns.GetColumn("ITEM_ID").DataSource = itemList = allItemList;
             if (aRows != null && aRows.Count > 0)
                 {
                 _db.CopyClassValue(bindRow, aRows[0]);
