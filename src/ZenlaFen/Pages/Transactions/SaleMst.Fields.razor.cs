@@ -10,7 +10,6 @@ using swfBlazor.Controls;
 
 namespace ZenlaFen.Pages.Transactions
 {
-	[Route("/sales")]	// voucher sale of various types
 	public partial class SaleMst : ComponentBase, IDisposable
 	{
 		private string title = "Sales Entry"; // Title

@@ -373,12 +373,12 @@ namespace ZenlaFen.Pages.Transactions
                 else if (row.AL_CAPTION.equals("Round Off"))
                     continue;
 
-                // A zero AL_AMT is filled from the percentage of TOT_AMT as it stands before the
-                // totals below are refreshed. A non-zero amount is never recomputed here.
-                if (row.AL_AMT == 0)
+                // A row with a percentage takes it of the current line amount total, unless auto
+                // tax is off and it already has an amount, so a typed amount wins over the percent.
+                if (row.AL_PER != 0 && (autoCalcTax || row.AL_AMT == 0))
                 {
                     if (row.AL_BASE_FIELD.isEmpty() || row.AL_BASE_FIELD == "TOT_AMT")
-                        row.AL_AMT = Math.Round((bindRow.TOT_AMT * (row.AL_PER / 100)), 2, MidpointRounding.AwayFromZero);
+                        row.AL_AMT = Math.Round((detailRows.Sum(x => x.AMOUNT) * (row.AL_PER / 100)), 2, MidpointRounding.AwayFromZero);
                 }
                 // A '-' type subtracts the amount; any other type adds it.
                 nAddLess += (row.AL_TYPE == '-' ? (-row.AL_AMT) : row.AL_AMT);
