@@ -327,9 +327,10 @@ namespace zenlaFen.Pages.Reports
           row.BAL_QTY = dOpen;
         }
       }
-      catch (Exception)
+      catch (Exception ex)
       {
-
+        // A failed load is shown, as the other registers do, before the grid is redrawn.
+        await js.InvokeVoidAsync("alert", ex.Message);
       }
       loading = false;
       StateHasChanged();
