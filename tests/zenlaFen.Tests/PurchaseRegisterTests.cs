@@ -49,13 +49,8 @@ public class PurchaseRegisterTests : RegisterTest
         await Load(page, 0);
         await Pick(page, "#cmbBOOK_IDs");
 
-        // A bill of another prefix with the same number, whose lines lie between those of the
-        // first bill (an UPDATE moves a row to the end of the table): each total counts once.
-        Db.Execute("""
-            INSERT INTO @YEAR.T_PUR_BILL (ID, VOU_TYPE, TRANS_CHR, TRANS_NO, TRANS_DATE, BOOK_ID, SUPPLIER_ID, IS_OPEN, TOT_NET_AMT) VALUES (9001, 'PRBL', 'A', 1, CURRENT_DATE - 1, @book, @party, 0, 500);
-            INSERT INTO @YEAR.T_PUR_BILL_DET (ID, PUR_BILL_ID, SR_NO, ITEM_ID, QTY1, AMOUNT, NET_AMOUNT) VALUES (9001, 9001, 1, 1, 1, 250, 250), (9002, 9001, 2, 2, 1, 250, 250);
-            UPDATE @YEAR.T_PUR_BILL_DET SET SR_NO = SR_NO WHERE PUR_BILL_ID <> 9001 AND SR_NO = 2;
-            """, new { book = Account("Purchase"), party = Account("Shree Traders") });
+        // A bill of another prefix with the same number: each total counts once.
+        SameNumberUnderPrefixA("PUR_BILL", "VOU_TYPE, TRANS_NO, TRANS_DATE, BOOK_ID, SUPPLIER_ID, IS_OPEN");
         await Load(page, 4);
         Assert.Equal("1,106.00", Footer(page)["Total Net Amount"]);
         await Set(page.Find("#txtInftDate"), DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
@@ -131,13 +126,8 @@ public class PurchaseRegisterTests : RegisterTest
         Assert.Equal(["Sugar", "Soap"], Shown(page).Select(r => r["Item Name"]));
         Assert.Equal(("538.00", "53.80"), (Footer(page)["Net Amount"], Footer(page)["Rate"]));
 
-        // An order of another prefix with the same number and date, whose lines lie between those
-        // of the first order (an UPDATE moves a row to the end of the table): each total counts once.
-        Db.Execute("""
-            INSERT INTO @YEAR.T_PUR_ORDR (ID, TRANS_CHR, TRANS_NO, TRANS_DATE, BOOK_ID, SUPPLIER_ID, TOT_NET_AMT) SELECT 9001, 'A', 1, TRANS_DATE, BOOK_ID, SUPPLIER_ID, 500 FROM @YEAR.T_PUR_ORDR;
-            INSERT INTO @YEAR.T_PUR_ORDR_DET (ID, PUR_ORDR_ID, SR_NO, ITEM_ID, QTY1, NET_AMOUNT) VALUES (9001, 9001, 1, 1, 1, 250), (9002, 9001, 2, 2, 1, 250);
-            UPDATE @YEAR.T_PUR_ORDR_DET SET SR_NO = SR_NO WHERE PUR_ORDR_ID <> 9001 AND SR_NO = 2;
-            """);
+        // An order of another prefix with the same number and date: each total counts once.
+        SameNumberUnderPrefixA("PUR_ORDR", "TRANS_NO, TRANS_DATE, BOOK_ID, SUPPLIER_ID");
         await Load(page, 4);
         Assert.Equal(Db.Query<decimal>("SELECT SUM(TOT_NET_AMT) FROM @YEAR.T_PUR_ORDR").Single().ToString("N0"), Footer(page)["Total.Amount"]);
     }

@@ -28,6 +28,16 @@ public abstract class RegisterTest : PageTest
     protected static Dictionary<string, string> Footer<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent
         => Cells(page, page.Find("#rptGrid tfoot tr"), "rptGrid");
 
+    /// <summary>
+    /// A copy of the one document of T_{doc} (of its columns named) under prefix A, of 500 in two
+    /// lines, whose lines lie between those of the first: an UPDATE moves a row to the table's end.
+    /// </summary>
+    protected void SameNumberUnderPrefixA(string doc, string columns) => Db.Execute($"""
+        INSERT INTO @YEAR.T_{doc} (ID, TRANS_CHR, TOT_NET_AMT, {columns}) SELECT 9001, 'A', 500, {columns} FROM @YEAR.T_{doc};
+        INSERT INTO @YEAR.T_{doc}_DET (ID, {doc}_ID, SR_NO, ITEM_ID, QTY1, NET_AMOUNT) VALUES (9001, 9001, 1, 1, 1, 250), (9002, 9001, 2, 2, 1, 250);
+        UPDATE @YEAR.T_{doc}_DET SET SR_NO = SR_NO WHERE {doc}_ID <> 9001 AND SR_NO = 2;
+        """);
+
     protected static List<string> Groups<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent
         => page.FindAll("#rptGrid tr.dg-group").Select(tr => tr.TextContent.Trim()).ToList();
 

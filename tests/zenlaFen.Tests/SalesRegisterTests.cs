@@ -48,13 +48,8 @@ public class SalesRegisterTests : RegisterTest
         await Anew(() => page.FindAll("#rptGroup input")[3].ChangeAsync(new()));
         page.WaitForState(() => Groups(page).Contains("North") && Shown(page).Count == 2);
 
-        // A bill of another prefix with the same number, whose lines lie between those of the
-        // first bill (an UPDATE moves a row to the end of the table): each total counts once.
-        Db.Execute("""
-            INSERT INTO @YEAR.T_SAL_BILL (ID, VOU_TYPE, TRANS_CHR, TRANS_NO, TRANS_DATE, BOOK_ID, CUSTOMER_ID, IS_OPEN, TOT_NET_AMT) VALUES (9001, 'SLBL', 'A', 1, CURRENT_DATE - 1, @book, @party, 0, 500);
-            INSERT INTO @YEAR.T_SAL_BILL_DET (ID, SAL_BILL_ID, SR_NO, ITEM_ID, QTY1, AMOUNT, NET_AMOUNT) VALUES (9001, 9001, 1, 1, 1, 250, 250), (9002, 9001, 2, 2, 1, 250, 250);
-            UPDATE @YEAR.T_SAL_BILL_DET SET SR_NO = SR_NO WHERE SAL_BILL_ID <> 9001 AND SR_NO = 2;
-            """, new { book = Account("Sales"), party = Account("Krishna Stores") });
+        // A bill of another prefix with the same number: each total counts once.
+        SameNumberUnderPrefixA("SAL_BILL", "VOU_TYPE, TRANS_NO, TRANS_DATE, BOOK_ID, CUSTOMER_ID, IS_OPEN");
         await Load(page, 4);
         Assert.Equal("805.00", Footer(page)["Total Net Amount"]);
     }
@@ -71,13 +66,8 @@ public class SalesRegisterTests : RegisterTest
         Assert.Equal($"salesorder?entryid={id}", page.Find("#rptGrid tbody a").GetAttribute("href"));
         Assert.Equal("591", Footer(page)["Total.Amount"]);
 
-        // An order of another prefix with the same number and date, whose lines lie between those
-        // of the first order (an UPDATE moves a row to the end of the table): each total counts once.
-        Db.Execute("""
-            INSERT INTO @YEAR.T_SAL_ORDR (ID, TRANS_CHR, TRANS_NO, TRANS_DATE, BOOK_ID, CUSTOMER_ID, TOT_NET_AMT) SELECT 9001, 'A', 1, TRANS_DATE, BOOK_ID, CUSTOMER_ID, 500 FROM @YEAR.T_SAL_ORDR;
-            INSERT INTO @YEAR.T_SAL_ORDR_DET (ID, SAL_ORDR_ID, SR_NO, ITEM_ID, QTY1, NET_AMOUNT) VALUES (9001, 9001, 1, 1, 1, 250), (9002, 9001, 2, 2, 1, 250);
-            UPDATE @YEAR.T_SAL_ORDR_DET SET SR_NO = SR_NO WHERE SAL_ORDR_ID <> 9001 AND SR_NO = 2;
-            """);
+        // An order of another prefix with the same number and date: each total counts once.
+        SameNumberUnderPrefixA("SAL_ORDR", "TRANS_NO, TRANS_DATE, BOOK_ID, CUSTOMER_ID");
         await Anew(() => page.FindAll("#rptView input")[1].ChangeAsync(new()));
         page.WaitForState(() => Shown(page).Count == 4);
         Assert.Equal("1,091", Footer(page)["Total.Amount"]);
