@@ -468,10 +468,10 @@ namespace zenlaFen.Pages.Reports
 						"  ) RO ";
 				}
 				// grpcol always ends with a comma, so the bill number and ID follow it as the final
-				// sort keys (the ID keeps the lines of two books' bills of one number apart). For
-				// example, Book then Date gives "ORDER BY BOOK,TRANS_DATE, SL.TRANS_NO, SL.ID".
-				// With no groups it gives "ORDER BY  SL.TRANS_NO, SL.ID". Only bills with IS_OPEN = 0
-				// are listed.
+				// sort keys (the ID keeps apart the lines of two bills of one number, of two books or
+				// prefixes). For example, Book then Date gives "ORDER BY BOOK,TRANS_DATE,
+				// SL.TRANS_NO, SL.ID". With no groups it gives "ORDER BY  SL.TRANS_NO, SL.ID". Only
+				// bills with IS_OPEN = 0 are listed.
 				sql += $" WHERE SL.IS_OPEN = 0 {strWhere} ORDER BY {grpcol} SL.TRANS_NO, SL.ID";
 				detailRows = await _db.GetDataAsync<R_PUR_REG>(sql);
 			}

@@ -433,8 +433,8 @@ public partial class RptSaleBillRegister : ComponentBase, IDisposable
                                 "  ) RO ";
 
             // lstg always ends with a comma when it is not empty, so SL.TRANS_NO and SL.ID can
-            // follow it directly as the last sort keys (the ID keeps the lines of two books'
-            // bills of one number apart).
+            // follow it directly as the last sort keys (the ID keeps apart the lines of two bills
+            // of one number, of two books or prefixes).
             sql += $" WHERE SL.IS_OPEN = 0 {ls} ORDER BY {lstg} SL.TRANS_NO, SL.ID";
 
             // The list is replaced rather than filled in place. Both grids read detailRows again

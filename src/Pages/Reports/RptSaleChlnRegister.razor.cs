@@ -227,7 +227,7 @@ namespace zenlaFen.Pages.Reports
             {
                 // This relies on rows of one challan arriving next to each other: the ORDER BY
                 // ends with the challan's ID, so two challans sharing a date and number (of two
-                // books) do not interleave.
+                // books or prefixes) do not interleave.
                 if (lastId == detailRows[i].BILL_ID){ 
                     detailRows[i].TOT_AMT = decimal.Zero;
                     detailRows[i].TOT_ADD = decimal.Zero;
